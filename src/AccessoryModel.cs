@@ -2,14 +2,6 @@ using System;
 
 namespace EllaLor
 {
-    /// <summary>
-    /// 악세서리 종류
-    /// </summary>
-    public enum AccessoryType
-    {
-        amulet,
-        ring,
-    }
 
     [Serializable]
     public class AccessoryModel : EquipmentModel

@@ -147,7 +147,7 @@ namespace EllaLor
 		}
 
 		/// <summary>
-		/// The waiting panel is hidden only by the success callback.
+		/// The waiting panel is hidden by the success or fail callback.
 		/// </summary>
 		void RequestArenaLeaderboard(ArenaGrade arenaGrade)
 		{
@@ -242,14 +242,14 @@ namespace EllaLor
 
 		public void OnArenaLeaderboardFail(APIResponse response)
 		{
-			lum.processingOverUI.HideOverUIPanel(true);
+			waitingPanel.SetActive(false);
 			lum.panel_error.OpenErrorPanel();
 			lum.panel_error.SetErrorMessage(response);
 		}
 
 		public void OnArenaLeaderboardFail(string message)
 		{
-			lum.processingOverUI.HideOverUIPanel(true);
+			waitingPanel.SetActive(false);
 			lum.panel_error.OpenErrorPanel();
 			lum.panel_error.SetErrorMessage(message);
 		}

@@ -50,7 +50,7 @@ namespace EllaLor
 				WeaponModel weaponModel = (WeaponModel)equipmentModel;
 
 				// Staves are rated by magic damage and every other weapon type by physical damage.
-				int weaponDamage = (int)Stats.GetWeaponDamage(weaponModel, unitItem, (weaponModel.weaponType == WeaponType.staff)?DamageType.magicDamage:DamageType.physicalDamage);
+				int weaponDamage = (int)Stats.GetWeaponDamage(weaponModel, unitItem, (weaponModel.weaponType == WeaponType.staff)?DamageType.magic:DamageType.physical);
 				text_itemvalue.text = weaponDamage.ToString();
 			}
 			else if(equipmentModel.equipmentType == EquipmentType.tool)

@@ -2,15 +2,6 @@ using System;
 
 namespace EllaLor
 {
-    /// <summary>
-    /// 방어구 종류
-    /// </summary>
-    public enum ArmorType
-    {
-        helmet,
-        armor,
-        shield
-    }
 
     [Serializable]
     public class ArmorModel : EquipmentModel

@@ -371,8 +371,8 @@ namespace EllaLor
         public void AttackTowerTakeDamage(int damage, UnitThinker from, Camp fromCamp)
         {
             TakeDamage(damage, from);
-            // Die runs only when life is exactly 0.
-            if (this.life == 0)
+            // Die runs only when life is exactly 0 and the tower is not already collapsing.
+            if (this.life == 0 && !this.dead)
             {
                 Die();
             }

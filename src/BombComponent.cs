@@ -34,7 +34,7 @@ namespace EllaLor
             var _unitMeta = RepositoryManager.Instance.GetPlayerUnitMeta(unitData.unitId);
             var _unitUpgrade = RepositoryManager.Instance.GetUnitUpgrade(unitData.unitType, _unitMeta.level);
             var _unitItems = PlayerManager.Instance.GetUnitItems(istest: true, unitData.unitId);
-            float efficiency = Stats.GetEfficiency(unitData, _unitUpgrade, _unitItems);
+            float efficiency = Stats.GetEfficiency(unitData, _unitUpgrade, _unitItems, 0);
 
             var itemlevel = unitItem.level;
             // Grows by one cell every six item levels, from 3 at level 1: level 7 gives 3 +

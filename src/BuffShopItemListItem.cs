@@ -143,10 +143,10 @@ namespace EllaLor
                     StartCoroutine(SyncManager.Instance.BuyBuff(this.shopItemData.shopItemId, true));
                     break;
                 case ShowResult.Skipped:
-                    this.shopPanel.lm.lum.processingOverUI.ShowOverUIPanel(false);
+                    this.shopPanel.lm.lum.processingOverUI.HideOverUIPanel(false);
                     break;
                 case ShowResult.Failed:
-                    this.shopPanel.lm.lum.processingOverUI.ShowOverUIPanel(false);
+                    this.shopPanel.lm.lum.processingOverUI.HideOverUIPanel(false);
                     break;
             }
         }

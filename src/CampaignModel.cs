@@ -2,18 +2,6 @@ using System;
 
 namespace EllaLor
 {
-    /// <summary>
-    /// 캠페인 타입
-    /// </summary>
-    public enum CampaignType
-    {        
-        /// <summary>
-        /// Campaign kinds.
-        /// </summary>
-        dimensionfrgate,    // 차원의 문
-        kenny,              // 케니
-        tutorial,           // 튜토리얼
-    }
 
     [Serializable]
     public class CampaignModel

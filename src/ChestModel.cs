@@ -2,41 +2,6 @@ using System;
 
 namespace EllaLor
 {
-    /// <summary>
-    /// 상자 획득 경로
-    /// </summary>
-    public enum ChestType
-    {
-        gift,
-        chapter,
-        dungeon,
-        craftpoint
-    }
-
-    /// <summary>
-    /// 상자 등급
-    /// </summary>
-    public enum ChestGrade
-    {
-        normal,
-        rare,
-        epic,
-        exclusive
-    }
-
-    /// <summary>
-    /// 상자 상태
-    /// </summary>
-    public enum ChestStatus
-    {
-        none,
-        lockdown,
-        opening,
-        salesOn,
-        opened,
-        wait,
-        expired
-    }
 
     [Serializable]
     public class ChestModel

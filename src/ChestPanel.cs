@@ -265,7 +265,7 @@ namespace EllaLor
 
             if((playerDelta.PurpleGem != 0) || (playerDelta.OrangeGem != 0))
             {
-                lm.lum.UpdateGemUI(playerDelta.PurpleGem, playerDelta.PurpleGem, true);
+                lm.lum.UpdateGemUI(playerDelta.PurpleGem, playerDelta.OrangeGem, true);
             }
             
             // Step 2. Update RewardChestList UI.

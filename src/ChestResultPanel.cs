@@ -120,9 +120,9 @@ namespace EllaLor
             }
             
             // Step 2. Make item within RewardChest.
-            ItemModel item = RepositoryManager.Instance.GetItemData(orcr.Consumable.ItemId);
             if(orcr.Consumable != null)
             {
+                ItemModel item = RepositoryManager.Instance.GetItemData(orcr.Consumable.ItemId);
                 resultItemList.Add(new ItemResultListItem(item.icon, "item_" + item.itemId, 1.ToString()));
             }
             

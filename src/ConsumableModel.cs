@@ -1,14 +1,5 @@
 namespace EllaLor
 {    
-    /// <summary>
-    /// 소비아이템 종류
-    /// </summary>
-    public enum ConsumableType
-    {
-        poison,
-        protein,
-        stamina,
-    }
 
     public class ConsumableModel : ItemModel
     {

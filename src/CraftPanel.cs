@@ -878,6 +878,7 @@ namespace EllaLor
             if (!PlayerManager.Instance.HasEnoughMaterialSet(_materials,true))
             {
                 Debug.Log("not enough materials, so return craft process. fix error");
+                lm.lum.processingOverUI.HideOverUIPanel();
                 return;
             }
             StartCoroutine(ProcessCraftHelper(itemId));
@@ -930,11 +931,11 @@ namespace EllaLor
             // A zero delta skips the animated currency update.
             if (delta.Coin != 0)
             {
-                lm.lum.UpdateCoinUI(delta.Coin, plus: true);
+                lm.lum.UpdateCoinUI(delta.Coin, withAnimation: true);
             }
             if(delta.PurpleGem != 0 || delta.OrangeGem != 0)
             {
-                lm.lum.UpdateGemUI(delta.PurpleGem, delta.PurpleGem, plus: true);
+                lm.lum.UpdateGemUI(delta.PurpleGem, delta.OrangeGem, withAnimation: true);
             }
             OpenResultPanel(itemId, haveId);
         }

@@ -3,17 +3,6 @@ using SYNONEX;
 
 namespace EllaLor
 {
-    /// <summary>
-    /// Random is resolved to one of the four facings in SetDirection and is never stored.
-    /// </summary>
-    public enum Direction
-    {
-        up,
-        right,
-        down,
-        left,
-        random,
-    }
 
     public class Entity : MonoBehaviour
     {

@@ -15,6 +15,7 @@ namespace EllaLor
         dash,
         shield,
         fling,
+        none,
     }
     public enum ArenaGrade
     {
@@ -415,6 +416,7 @@ namespace EllaLor
         gem,
         coin,
         cash,
+        ad,
     }
     public enum ShopItemType
     {
@@ -553,7 +555,8 @@ namespace EllaLor
         greenzone = 0xf,
         marker = 0x10,
         tombstone=0x11,
-        tornado=0x12
+        tornado=0x12,
+        none = 0
 
     }
 

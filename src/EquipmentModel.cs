@@ -3,16 +3,6 @@ using System.Collections.Generic;
 
 namespace EllaLor
 {
-    /// <summary>
-    /// 장비 타입
-    /// </summary>
-    public enum EquipmentType
-    {
-        weapon,
-        accessory,
-        armor,
-        tool,
-    }
 
     /// <summary>
     /// 파괴 타입

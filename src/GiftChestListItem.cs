@@ -81,7 +81,7 @@ namespace EllaLor
 
             // Statuses other than notOpened and opened leave the buttons and timer as they are in
             // the prefab.
-            if (chestData.chestStatus == ChestStatus.notOpened)
+            if (chestData.chestStatus == ChestStatus.waiting)
             {
                 button_open.gameObject.SetActive(true);
                 button_delete.gameObject.SetActive(false);

@@ -2,8 +2,6 @@ using System;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Assertions;
-using UnityEngine.Networking;
 using UnityEngine.Events;
 using TMPro;
 using Newtonsoft.Json;
@@ -181,7 +179,7 @@ namespace EllaLor
             autoInputText = autoInputText + (PlayerManager.Instance.playerUnitDatas.Count + 1).ToString("00");
             input_unitname.text = autoInputText;
 
-            if (lm.tm.isTutorialRunning)
+            if (sceneType == SceneType.play && lm.tm.isTutorialRunning)
             {
                 lm.tm.HireUnit2();
             }
@@ -715,7 +713,7 @@ namespace EllaLor
                 }
                 if (delta.PurpleGem != 0 || delta.OrangeGem != 0)
                 {
-                    lm.lum.UpdateGemUI(delta.PurpleGem, delta.PurpleGem, true);
+                    lm.lum.UpdateGemUI(delta.PurpleGem, delta.OrangeGem, true);
                 }
             }
             else if (sceneType == SceneType.main)
@@ -732,12 +730,11 @@ namespace EllaLor
                 }
                 if (delta.PurpleGem != 0 || delta.OrangeGem != 0)
                 {
-                    mm.mum.UpdateGemUI(delta.PurpleGem, delta.PurpleGem, true);
+                    mm.mum.UpdateGemUI(delta.PurpleGem, delta.OrangeGem, true);
                 }
             }
 
-            // This runs in both scene types, so it also relies on lm.
-            if (lm.tm.isTutorialRunning)
+            if (sceneType == SceneType.play && lm.tm.isTutorialRunning)
             {
                 GameManager.Instance.SetUnitListSort(SortType.datetime);
                 lm.tm.SetUnit1();
@@ -745,12 +742,19 @@ namespace EllaLor
         }
 
         /// <summary>
-        /// Both failure overloads hide the processing overlay and show the error through lm.lum,
-        /// whichever scene type is set.
+        /// Both failure overloads hide the processing overlay and show the error: in the lobby on
+        /// the error panel, in the main scene (which has none) as a toast.
         /// </summary>
         public void OnHireUnitFail(APIResponse response)
         {
             Debug.Log("CraftPanel.OnHireUnitFail(" + response.message + ")");
+            if (sceneType == SceneType.main)
+            {
+                MainManager mm = GameObject.FindGameObjectWithTag("MainManager").GetComponent<MainManager>();
+                mm.mum.processingOverUI.HideOverUIPanel(true);
+                mm.mum.toastPanel.AddToast(response.message, ToastType.danger);
+                return;
+            }
 
             lm.lum.processingOverUI.HideOverUIPanel(true);
             lm.lum.panel_error.OpenErrorPanel();
@@ -760,6 +764,13 @@ namespace EllaLor
         public void OnHireUnitFail(string message)
         {
             Debug.Log("CraftPanel.OnHireUnitFail(" + message + ")");
+            if (sceneType == SceneType.main)
+            {
+                MainManager mm = GameObject.FindGameObjectWithTag("MainManager").GetComponent<MainManager>();
+                mm.mum.processingOverUI.HideOverUIPanel(true);
+                mm.mum.toastPanel.AddToast(message, ToastType.danger);
+                return;
+            }
 
             lm.lum.processingOverUI.HideOverUIPanel(true);
             lm.lum.panel_error.OpenErrorPanel();

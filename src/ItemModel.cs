@@ -2,17 +2,6 @@ using System;
 
 namespace EllaLor
 {
-    /// <summary>
-    /// 아이템 종류
-    /// </summary>
-    public enum ItemType
-    {
-        none,
-        equipment,
-        material,
-        consumable,
-        blueprint
-    }
 
     [Serializable]
     public class ItemModel : ICloneable

@@ -2,17 +2,6 @@ using System;
 
 namespace EllaLor
 {
-    /// <summary>
-    /// 장비 옵션 종류
-    /// </summary>
-    public enum UnitProp
-    {
-        none,
-        life,
-        attack,
-        stress,
-        damageCoef
-    }
 
     /// <summary>
     /// Option tied to equipment by the type masks, with a base value and a per-upgrade addition.

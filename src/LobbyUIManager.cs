@@ -698,7 +698,7 @@ namespace EllaLor
       {
         // Only gift chests in the beforeProc status count toward the gift badge. At zero, both
         // badges are hidden.
-        if(data.chestStatus == ChestStatus.beforeProc)
+        if(data.chestStatus == ChestStatus.waiting)
         {
           giftableChestCount++;
         }

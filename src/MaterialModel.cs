@@ -2,18 +2,6 @@ using System;
 
 namespace EllaLor
 {
-    /// <summary>
-    /// 자원 종류
-    /// </summary>
-    public enum MaterialType
-    {
-        copper,
-        iron,
-        gold,
-        bonechip,
-        wood,
-        rock,       
-    }
 
     /// <summary>
     /// Material item; quantity is how many, and currency type and value give the shop price.

@@ -70,6 +70,7 @@ namespace EllaLor
 
         public void ClosePackageResultPanel()
         {
+            lm.lobbySceneState = LobbySceneState.shop;
             SetPackageResultPanelActive(false);
         }
 
@@ -120,8 +121,8 @@ namespace EllaLor
                     resultList.Add(new ItemResultListItem
                     (
                         icon: unit.Icon,
-                        itemName: unit.Name,
-                        difference: 1.ToString()
+                        name: unit.Name,
+                        quantity: 1.ToString()
                     ));
                 }
             }
@@ -132,8 +133,8 @@ namespace EllaLor
                 resultList.Add(new ItemResultListItem
                 (
                     icon: "material_silvercoin",
-                    itemName: "item_coin",
-                    difference: shopItemResponse.AddCoin.ToString()
+                    name: "item_coin",
+                    quantity: shopItemResponse.AddCoin.ToString()
                 ));
             }
 
@@ -142,8 +143,8 @@ namespace EllaLor
                 resultList.Add(new ItemResultListItem
                 (
                     icon: "material_gem",
-                    itemName: "item_gem",
-                    difference: shopItemResponse.AddGem.ToString()
+                    name: "item_gem",
+                    quantity: shopItemResponse.AddGem.ToString()
                 ));
             }
 
@@ -158,8 +159,8 @@ namespace EllaLor
                     resultList.Add(new ItemResultListItem
                     (
                         icon: itemData.icon,
-                        itemName: "item_" + item.ItemId,
-                        difference: item.Difference.ToString()
+                        name: "item_" + item.ItemId,
+                        quantity: item.Difference.ToString()
                     ));
                 }
             }

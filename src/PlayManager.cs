@@ -346,7 +346,7 @@ namespace EllaLor
             cc.isCutScene = false;
             // A room at least as tall as it is wide uses the portrait angle. For example, 4 high
             // by 3 wide is portrait and 3 high by 4 wide is landscape.
-            cc.SetCameraAngle(sm.currentRoomData.roomSizeHeight >= sm.currentRoomData.roomSizeWidth ? CameraAngleType.portrait : CameraAngleType.landscape);
+            cc.SetCameraAngle(sm.currentRoomData.roomSizeHeight >= sm.currentRoomData.roomSizeWidth ? CameraAngleType.vertical : CameraAngleType.horizontal);
 
             // Process Room Render
             sm.ProcessRoomRender(campaignStageData, sm.currentRoomData);
@@ -1254,6 +1254,7 @@ namespace EllaLor
                         List<MapNode> greenZoneCoordinateList = new List<MapNode>();
                         foreach (GreenZoneComponent greenZoneComponent in sm.currentRoomComponent.greenZones)
                         {
+                            if (greenZoneComponent.camp != Camp.camp_a) continue;
                             greenZoneCoordinateList.Add(greenZoneComponent.mapNode);
                         }
 

@@ -27,7 +27,7 @@ namespace EllaLor
                 UnitModel tmp = RepositoryManager.Instance.GetPlayerUnitDataFromUnitId(unitId);
                 UnitModel unitData = tmp.Clone() as UnitModel;
 
-                PlayerUnitMeta playerUnitMeta = RepositoryManager.Instance.GetPlayerUnitMeta(unitData.unitId);
+                UnitMeta playerUnitMeta = RepositoryManager.Instance.GetPlayerUnitMeta(unitData.unitId);
                 int unitLevel = playerUnitMeta.level;
 
                 UnitUpgrade unitUpgrade = RepositoryManager.Instance.GetUnitUpgrade(unitData.unitType, unitLevel);

@@ -307,7 +307,7 @@ namespace EllaLor
         private void UseFlagToggle()
         {
             pm.isUseFlag = !pm.isUseFlag;
-            GameManager.Instance.SetFollowCamera(pm.isUseFlag);
+            GameManager.Instance.SetUseFlag(pm.isUseFlag);
             SetUseFlagButtonState(pm.isUseFlag);
 
             if (pm.isUseFlag == true)

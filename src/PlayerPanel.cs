@@ -6,7 +6,6 @@ using UnityEngine.Advertisements;
 using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using TMPro;
-using Stores;
 using SYNONEX;
 using Amazon.Lambda;
 using Amazon.Lambda.Model;

@@ -30,7 +30,7 @@ namespace EllaLor
             DestroyChildGameObject(container_quickunit);
 
             //유저가 보유하고 있는 유닛 보드 Refresh
-            List<Formation> unitFormationList = PlayerManager.Instance.GetFormation(0, StageType.Main);
+            List<Formation> unitFormationList = PlayerManager.Instance.GetFormation(0, StageType.campaign);
             int unitNumberCap = PlayerManager.Instance.playerData.unitNumberCap;
             // A formation slotIndex at or above unitNumberCap makes quickSlots indexing throw.
             for (int i = 0; i < unitNumberCap; i++)

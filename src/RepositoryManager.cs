@@ -1940,10 +1940,10 @@ namespace EllaLor
                     {
                         tiledObject.properties.direction = Direction.down;
                     }
-                    // A tower with no contents gets the default "camp_c".
-                    if (tiledObject.properties.contents == null || tiledObject.properties.contents.Equals(string.Empty))
+                    // A tower with no camp gets the default "camp_c".
+                    if (tiledObject.properties.camp == null || tiledObject.properties.camp.Equals(string.Empty))
                     {
-                        tiledObject.properties.contents = "camp_c";
+                        tiledObject.properties.camp = "camp_c";
                     }
 
                     TowerModel tower = RepositoryManager.Instance.GetTowerData(objectId);

@@ -69,11 +69,11 @@ namespace EllaLor {
                     break;
                 case ShowResult.Skipped:
                     Debug.Log("GetBuffWithAdCallBack : skipped");
-                    lm.lum.processingOverUI.ShowOverUIPanel(false);
+                    lm.lum.processingOverUI.HideOverUIPanel(false);
                     break;
                 case ShowResult.Failed:
                     Debug.Log("GetBuffWithAdCallBack : failed");
-                    lm.lum.processingOverUI.ShowOverUIPanel(false);
+                    lm.lum.processingOverUI.HideOverUIPanel(false);
                     break;
             }
         }

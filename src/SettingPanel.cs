@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 #if UNITY_ANDROID && !UNITY_EDITOR
-using UnityEngine.Android;
 #endif
 namespace EllaLor
 {
@@ -274,8 +273,6 @@ namespace EllaLor
         }
         public void CloseSettingPanel()
         {
-            lm.lobbySceneState = LobbySceneState.root;
-
             SetCreditPanelActive(false);
 
             SetLanguagePanelActive(false);
@@ -283,6 +280,8 @@ namespace EllaLor
             SetSettingPanelActive(false);
 
             SetContactPanelActive(false);
+
+            lm.lobbySceneState = LobbySceneState.root;
         }
         private void ToggleQualityState()
         {

@@ -1,4 +1,3 @@
-using Ignite.EM;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using SYNONEX;
-using OverflowDecoder;
 using UnityEngine.UI;
 using TMPro;
 using System;
@@ -307,7 +306,7 @@ namespace EllaLor
 						op.isObstacle = thingModel.isObstacle;
 						if (thingId.Equals("thing_flower"))
 						{
-							op.direction = SYNONEX.Direction.random;
+							op.direction = Direction.random;
 						}
 						else if (thingModel.thingType == ThingType.grass)
 						{
@@ -315,7 +314,7 @@ namespace EllaLor
 							{
 								op.objectId = "thing_grass_" + stageData.theme.ToString();
 							}
-							op.direction = SYNONEX.Direction.random;
+							op.direction = Direction.random;
 						}
 						else if (thingModel.thingType == ThingType.tree)
 						{
@@ -323,14 +322,14 @@ namespace EllaLor
 							{
 								op.objectId = "thing_tree_" + stageData.theme.ToString();
 							}
-							op.direction = SYNONEX.Direction.random;
+							op.direction = Direction.random;
 							op.contents = "lumber";
 							op.life = -1;
 							op.exp = stageData.level;
 						}
 						else if (thingModel.thingType == ThingType.rock)
 						{
-							op.direction = SYNONEX.Direction.random;
+							op.direction = Direction.random;
 							if (thingId.Equals("thing_rock_stone"))
 							{
 								op.contents = "ore_stone";

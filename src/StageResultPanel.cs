@@ -162,7 +162,7 @@ namespace EllaLor {
 				stageProgressType = StageProgressType.forward;
 			}
 
-			if (resultType == StageResultType.victory) {
+			if (resultType == StageResultType.clear) {
                 SoundManager.Instance.Play("FX_High");
                     text_title.text = LanguageManager.Instance.GetTranslate("ui_victory");
 				text_title.color = color_victory;
@@ -246,7 +246,7 @@ namespace EllaLor {
             StartCoroutine(SyncManager.Instance.GetStageReward(sr));
 
             CampaignProgress campaignProgress = RepositoryManager.Instance.GetCampaignProgress(GameManager.Instance.currentCampaign.campaignId);
-            if (resultType == StageResultType.victory)
+            if (resultType == StageResultType.clear)
             {
 
                 if (pm.sm.currentStage.stageId > campaignProgress.maxPlayStageId)
@@ -262,7 +262,7 @@ namespace EllaLor {
         IEnumerator StageResultHelper(StageResultType resultType, int count)
         {
 
-            string translateId = (resultType == StageResultType.victory) ? "ui_movenextstage" : "ui_movelobby";
+            string translateId = (resultType == StageResultType.clear) ? "ui_movenextstage" : "ui_movelobby";
 
             text_stageresultmessage.text = LanguageManager.Instance.GetTranslate(translateId) + " " + count.ToString() + "...";
             lc_stageresultmessage.UpdateFontSize();

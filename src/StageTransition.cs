@@ -26,7 +26,7 @@ public class StageTransition : MonoBehaviour
         StartCoroutine(OpenStageTransitionHelper(callbackDelay, callback, campaignId, stageId, stageLoadType));
 
         animator.SetTrigger("fadein");
-            if(stageLoadType == StageLoadType.court || stageLoadType == StageLoadType.none)
+            if(stageLoadType == StageLoadType.court || stageLoadType == StageLoadType.advance)
             {
                 text_message.text = LanguageManager.Instance.GetTranslate("ui_advance");
                 image_icon.sprite = sprite_battle;

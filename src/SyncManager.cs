@@ -17,7 +17,6 @@ using Amazon;
 using com.guywald.examples.unity.awsv4signer.AWSSigners;
 using Newtonsoft.Json;
 
-using GameDataEditor;
 
 namespace EllaLor
 {		
@@ -1488,10 +1487,7 @@ namespace EllaLor
 				Region = apiGatewayRegion
 			};	
 
-			// This query string is fed only into the signature. It is not appended to the request
-			// URL.
-			var canonicalQueryString = "firstName=Alex&lastName=Sample";			
-			var authorization = signer.ComputeSignature(headers, canonicalQueryString, contentHashString, awsKey, awsSecret);
+			var authorization = signer.ComputeSignature(headers, string.Empty, contentHashString, awsKey, awsSecret);
 			headers.Add("Authorization", authorization);		
 	
 			byte[] payloadBytes = Encoding.UTF8.GetBytes(bodyJson);
@@ -2716,7 +2712,7 @@ namespace EllaLor
 			ChestListRequest clr = 
 			new ChestListRequest(
 				playerId,
-				awsKey
+				awsToken
 			);
 
 			string bodyJson = JsonUtility.ToJson(clr);
@@ -3222,11 +3218,10 @@ namespace EllaLor
 			{
 				APIResponse ar = JsonConvert.DeserializeObject<APIResponse>(www.text);
 
-				// transaction 
-				DDBTransaction tx = JsonConvert.DeserializeObject<DDBTransaction>(ar.record);
-
 				if(ar.code.Equals("GETTRANSACTIONSUCCESS"))
 				{
+					// transaction 
+					DDBTransaction tx = JsonConvert.DeserializeObject<DDBTransaction>(ar.record);
 					callback(tx);
 				}
 				else if(ar.code.Equals("GETTRANSACTIONFAIL"))

@@ -35,7 +35,7 @@ public class ThornFloorComponent : TrapComponent
   UnitThinker.SetCampMaskStatus(ref campMask, Camp.camp_a, true);
   UnitThinker.SetCampMaskStatus(ref campMask, Camp.camp_c, true);
   UnitThinker.SetCampMaskStatus(ref campMask, Camp.camp_b, true);
-  sm.um.AttackUnitOnGrids(roomData, list, campMask, attack,0 ,mapNode, false);
+  sm.um.AttackUnitOnGrids(roomData, list, campMask, attack,0 ,mapNode, false, null);
 
 
  }

@@ -156,7 +156,7 @@ namespace EllaLor
                         dockUnitListItem.SetDockUnitListItemStatus(UnitStatus.ghost);
 
                         // update playerUnitOpDictionary
-                        UnitDataOp unitDataOp = PlayerManager.Instance.playerUnitOpDictionary[unitId];
+                        SYNONEX.ObjectProperty unitDataOp = PlayerManager.Instance.playerUnitOpDictionary[unitId];
                         unitDataOp.isRevived = true;
 
 

@@ -247,6 +247,7 @@ namespace EllaLor
             overlay_unitinfo_6.SetActive(false);
             overlay_unitinfo_7.SetActive(false);
             overlay_unitinfo_8.SetActive(false);
+            overlay_unitinfo_9.SetActive(false);
             overlay_lobbybuff.SetActive(false);
             overlay_shop_1.SetActive(false);
             overlay_shop_2.SetActive(false);

@@ -1,6 +1,4 @@
-using Michsky.UI.Heat;
 using Newtonsoft.Json;
-using Telvazo.BackendSystem.Network;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -344,7 +342,7 @@ namespace EllaLor {
 			);
 
 			button_unitlistsorttoggle.onClick.AddListener(() => {
-				if (GameManager.Instance.GetUnitListSort() == SortType.none) {
+				if (GameManager.Instance.GetUnitListSort() == SortType.datetime) {
 					GameManager.Instance.SetUnitListSort(SortType.level);
 					image_unitlistsorttoggle.sprite = sprite_sortlevel;
 				} else if (GameManager.Instance.GetUnitListSort() == SortType.level) {
@@ -358,17 +356,15 @@ namespace EllaLor {
 			}
 			);
 
-			// The "none" setting shows the datetime icon. The click handler steps none to level to
-			// datetime, and from datetime neither branch matches, so the setting stays and only
-			// the list is rebuilt.
-			if (GameManager.Instance.GetUnitListSort() == SortType.none) {
+			// The click handler steps the setting between datetime and level.
+			if (GameManager.Instance.GetUnitListSort() == SortType.datetime) {
 				image_unitlistsorttoggle.sprite = sprite_sortdatetime;
 			} else if (GameManager.Instance.GetUnitListSort() == SortType.level) {
 				image_unitlistsorttoggle.sprite = sprite_sortlevel;
 			}
 
 			button_itemlistsorttoggle.onClick.AddListener(() => {
-				if (GameManager.Instance.GetItemListSort() == SortType.none) {
+				if (GameManager.Instance.GetItemListSort() == SortType.datetime) {
 					GameManager.Instance.SetItemListSort(SortType.level);
 					image_itemlistsorttoggle.sprite = sprite_sortlevel;
 				} else if (GameManager.Instance.GetItemListSort() == SortType.level) {
@@ -379,7 +375,7 @@ namespace EllaLor {
 			}
 			);
 
-			if (GameManager.Instance.GetItemListSort() == SortType.none) {
+			if (GameManager.Instance.GetItemListSort() == SortType.datetime) {
 				image_itemlistsorttoggle.sprite = sprite_sortdatetime;
 			} else if (GameManager.Instance.GetItemListSort() == SortType.level) {
 				image_itemlistsorttoggle.sprite = sprite_sortlevel;
@@ -719,7 +715,7 @@ namespace EllaLor {
 			UnitModel focusUnitData = null;
 			int count = RepositoryManager.Instance.playerUnitList.Count;
 
-			if (GameManager.Instance.GetUnitListSort() == SortType.none) {
+			if (GameManager.Instance.GetUnitListSort() == SortType.datetime) {
 				RepositoryManager.Instance.playerUnitList.Sort((a, b) => {
 					return (a.creationDateTime).CompareTo(b.creationDateTime);
 				});
@@ -1407,8 +1403,7 @@ namespace EllaLor {
 
 			List<UnitItem> itemDataList = RepositoryManager.Instance.playerItemList;
 
-			GameManager.Instance.SetItemListSort(SortType.datetime);
-			if (GameManager.Instance.GetItemListSort() == SortType.none) {
+			if (GameManager.Instance.GetItemListSort() == SortType.datetime) {
 				itemDataList.Sort((a, b) => {
 					return (a.creationDateTime).CompareTo(b.creationDateTime);
 				});
@@ -2296,7 +2291,7 @@ namespace EllaLor {
 				lum.UpdateCoinUI(playerDelta.Coin, true);
 			}
 			if (playerDelta.PurpleGem != 0 || playerDelta.OrangeGem != 0) {
-				lum.UpdateGemUI(playerDelta.PurpleGem, playerDelta.PurpleGem, true);
+				lum.UpdateGemUI(playerDelta.PurpleGem, playerDelta.OrangeGem, true);
 			}
 
 			string haveId = deserializedResponse.Item.HaveId;
@@ -2351,7 +2346,7 @@ namespace EllaLor {
 				lum.UpdateCoinUI(playerDelta.Coin, true);
 			}
 			if (playerDelta.PurpleGem != 0 || playerDelta.OrangeGem != 0) {
-				lum.UpdateGemUI(playerDelta.PurpleGem, playerDelta.PurpleGem, true);
+				lum.UpdateGemUI(playerDelta.PurpleGem, playerDelta.OrangeGem, true);
 			}
 
 			string unitId = deserializedResponse.Unit.UnitId;
@@ -2405,7 +2400,7 @@ namespace EllaLor {
 				lum.UpdateCoinUI(playerDelta.Coin, true);
 			}
 			if (playerDelta.PurpleGem != 0 || playerDelta.OrangeGem != 0) {
-				lum.UpdateGemUI(playerDelta.PurpleGem, playerDelta.PurpleGem, true);
+				lum.UpdateGemUI(playerDelta.PurpleGem, playerDelta.OrangeGem, true);
 			}
 
 			string unitId = deserializedResponse.Unit.UnitId;
@@ -2464,7 +2459,7 @@ namespace EllaLor {
 				lum.UpdateCoinUI(playerDelta.Coin, true);
 			}
 			if (playerDelta.PurpleGem != 0 || playerDelta.OrangeGem != 0) {
-				lum.UpdateGemUI(playerDelta.PurpleGem, playerDelta.PurpleGem, true);
+				lum.UpdateGemUI(playerDelta.PurpleGem, playerDelta.OrangeGem, true);
 			}
 
 			ItemModel itemData = RepositoryManager.Instance.GetItemData(deserializedResponse.Item.ItemId);
@@ -2584,10 +2579,18 @@ namespace EllaLor {
 
 		public void OnUseItemFail(APIResponse response)
 		{
+			Debug.Log("UnitInfoPanel.OnUseItemFail(" + response.message + ")");
+			lum.processingOverUI.HideOverUIPanel();
+			lum.panel_error.OpenErrorPanel();
+			lum.panel_error.SetErrorMessage(response);
 		}
 
 		public void OnUseItemFail(string message)
 		{
+			Debug.Log("UnitInfoPanel.OnUseItemFail(" + message + ")");
+			lum.processingOverUI.HideOverUIPanel();
+			lum.panel_error.OpenErrorPanel();
+			lum.panel_error.SetErrorMessage(message);
 		}
 		#endregion Use Item
 
@@ -2703,7 +2706,7 @@ namespace EllaLor {
 				lum.UpdateCoinUI(playerDelta.Coin, true);
 			}
 			if (playerDelta.PurpleGem != 0 || playerDelta.OrangeGem != 0) {
-				lum.UpdateGemUI(playerDelta.PurpleGem, playerDelta.PurpleGem, true);
+				lum.UpdateGemUI(playerDelta.PurpleGem, playerDelta.OrangeGem, true);
 			}
 
 			int slotIndex = deserializedResponse.SlotIndex;

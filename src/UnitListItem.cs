@@ -141,10 +141,6 @@ namespace EllaLor
             {
                 this.image_buttonbg.color = color_legend;
             }
-
-            // This runs after the grade branches, so every card ends up with the trainee colour
-            // whatever its grade.
-            this.image_buttonbg.color = color_trainee;
         }
 
         public void UpdateListItem()

@@ -1699,7 +1699,7 @@ namespace EllaLor
 			// The manual state aims units at the enemy nexus. Hold keeps them on the spawn node,
 			// retreat sends them to the own nexus, and gather sends them to the chosen node. Any
 			// other state keeps the default set above.
-			if (pm.pum.panel_control.controlState == ControlState.manual)
+			if (pm.pum.panel_control.controlState == ControlState.advance)
 			{
 				isForceMove = false;
 

@@ -237,7 +237,7 @@ namespace EllaLor
                 else if (itemData.equipmentType == EquipmentType.accessory)
                 {
                     AccessoryModel accessory = (AccessoryModel)itemData;
-                    MakeItemOption(accessory.accessoryType == AccessoryType.amulet ? UnitProp.attack_magic : UnitProp.attack_physical, mainPropValue, true);
+                    MakeItemOption(accessory.accessoryType == AccessoryType.amulet ? UnitProp.damage_magic : UnitProp.damage_physical, mainPropValue, true);
                     MakeItemOption(UnitProp.life, subPropValue, true);
                 }
 
@@ -320,7 +320,7 @@ namespace EllaLor
                     subPropValue += "<color=green> +" + string.Format("{0:F1}", nextItemUpgradeData.subProp - itemUpgradeData.subProp) + "</color>";
                 }
 
-                MakeItemOption(accessory.accessoryType == AccessoryType.amulet ? UnitProp.attack_magic : UnitProp.attack_physical, mainPropValue, true);
+                MakeItemOption(accessory.accessoryType == AccessoryType.amulet ? UnitProp.damage_magic : UnitProp.damage_physical, mainPropValue, true);
                 MakeItemOption(UnitProp.life, subPropValue, true);
             }
 

@@ -1,0 +1,119 @@
+// The host's scene builders: what Unity's scene files would hold. Each creates the scene's root objects (the ones the game
+// finds by tag or FindObjectOfType, shared/GAPS.md "Scenes"); the engine stand-in fills their other references with blank
+// placeholders. Art (animation clips, prefabs, sprites) is not here.
+using System;
+using System.Linq;
+using EllaLor;
+using UnityEngine;
+
+namespace EllaLor.Host
+{
+	public static class Scenes
+	{
+		/// <summary>Brains every scene with units knows by name (src/UnitManager.cs:1631-1668).</summary>
+		static readonly string[] brainNames = { "swordman", "spearman", "cleric", "archer", "wizard", "miner", "lumberjack" };
+
+		public static void Register()
+		{
+			Engine.RegisterScene("splash", BuildSplash);
+			Engine.RegisterScene("main", BuildMain);
+			Engine.RegisterScene("lobby", BuildLobby);
+			Engine.RegisterScene("play", BuildPlay);
+			Engine.RegisterScene("GoogleSignInSample", () => Root("GoogleSignInTest", null, typeof(GoogleSignInTest)));
+		}
+
+		static GameObject Root(string name, string tag, params Type[] components)
+		{
+			GameObject go = new GameObject(name);
+			if (tag != null)
+			{
+				go.tag = tag;
+			}
+			foreach (Type t in components)
+			{
+				go.AddComponent(t);
+			}
+			return go;
+		}
+
+		static void BuildSplash()
+		{
+			Root("SplashManager", null, typeof(SplashManager), typeof(SplashClip));
+		}
+
+		static void BuildMain()
+		{
+			// The persistent singletons, each on its own object (a duplicate destroys its whole object).
+			foreach (Type t in new[] { typeof(GameManager), typeof(LanguageManager), typeof(AdManager), typeof(SyncManager), typeof(RepositoryManager),
+				typeof(SpriteManager), typeof(PrefabManager), typeof(AWSManager), typeof(PatchManager), typeof(PurchaseManager), typeof(PlayerManager),
+				typeof(SoundManager), typeof(MusicManager) })
+			{
+				Root(t.Name, null, t);
+			}
+			Root("MainManager", "MainManager", typeof(MainManager), typeof(Consolation.Console));
+			Root("MainUIManager", "MainUIManager", typeof(MainUIManager));
+			BuildStage();
+		}
+
+		static void BuildLobby()
+		{
+			Root("LobbyManager", "LobbyManager", typeof(LobbyManager), typeof(ObjectPool), typeof(TutorialManager), typeof(Consolation.Console));
+			Root("LobbyUIManager", "LobbyUIManager", typeof(LobbyUIManager));
+			Root("UIManager", "UIManager", typeof(UIManager));
+			BuildStage();
+		}
+
+		static void BuildPlay()
+		{
+			Root("PlayManager", "PlayManager", typeof(PlayManager), typeof(ObjectPool), typeof(InputManager), typeof(Consolation.Console));
+			Root("PlayUIManager", "PlayUIManager", typeof(PlayUIManager));
+			Root("UIManager", "UIManager", typeof(UIManager));
+			BuildStage();
+		}
+
+		/// <summary>The stage, its units and the camera, common to main, lobby and play.</summary>
+		static void BuildStage()
+		{
+			Root("StageManager", "StageManager", typeof(StageManager), typeof(Pathfinding.Pathfinding), typeof(Pathfinding.PathRequestManager));
+			Root("CameraController", "CameraController", typeof(CameraController), typeof(Camera));
+			UnitManager um = (UnitManager)Root("UnitManager", "UnitManager", typeof(UnitManager)).GetComponent(typeof(UnitManager));
+			// Animal, beast, monster and etc units use a brain named after their unitId.
+			var named = brainNames.AsEnumerable();
+			RepositoryManager rm = UnityEngine.Object.FindObjectOfType<RepositoryManager>();
+			if (rm != null)
+			{
+				named = named.Concat(rm.stageUnitList
+					.Where(u => u.unitType == UnitType.animal || u.unitType == UnitType.beast || u.unitType == UnitType.monster || u.unitType == UnitType.etc)
+					.Select(u => u.unitId));
+			}
+			foreach (string name in named.Distinct())
+			{
+				NonControlBrain brain = ScriptableObject.CreateInstance<NonControlBrain>();
+				brain.name = name;
+				um.brainList.Add(brain);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Stands in for the splash animation clip, which is art and not here: the clip's end event calls
+	/// SplashAnimator.LoadMainScene once the clip has played, or when a tap fires its "skip" trigger.
+	/// </summary>
+	public class SplashClip : MonoBehaviour
+	{
+		public float length = 3f;
+		float elapsed;
+		bool fired;
+
+		void Update()
+		{
+			SplashAnimator splashAnimator = GetComponent<SplashManager>().splashAnimator;
+			elapsed += Time.deltaTime;
+			if (!fired && (elapsed >= length || splashAnimator.animator.triggers.Contains("skip")))
+			{
+				fired = true;
+				splashAnimator.LoadMainScene();
+			}
+		}
+	}
+}

@@ -1,0 +1,113 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace EllaLor
+{
+	/// <summary>
+	/// A magic bolt that flies straight along its forward axis at a fixed speed (the caster sets
+	/// only the direction). It strikes the first tile past its start that holds a target unit, or
+	/// the ground it runs into, and is gone after lifeTime seconds.
+	/// </summary>
+	public class DirectFiringProjectile : MonoBehaviour
+	{
+		public float speed = 8f;
+		public float lifeTime = 3f;
+
+		int damage_physical;
+		int damage_magic;
+		Camp targetMask;
+		UnitThinker fromUnit;
+		TowerComponent fromTower;
+		TrapComponent fromTrap;
+
+		bool isFlying;
+		float flightTime;
+		MapNode startMapNode;
+
+		StageManager _sm;
+		public StageManager sm
+		{
+			get
+			{
+				if (_sm == null)
+				{
+					_sm = GameObject.FindGameObjectWithTag("StageManager").GetComponent<StageManager>();
+				}
+				return _sm;
+			}
+		}
+
+		public void Init(int physical, int magic, Camp targetMask, UnitThinker fromUnit, TowerComponent fromTower, TrapComponent fromTrap, Color color)
+		{
+			this.damage_physical = physical;
+			this.damage_magic = magic;
+			this.targetMask = targetMask;
+			this.fromUnit = fromUnit;
+			this.fromTower = fromTower;
+			this.fromTrap = fromTrap;
+
+			isFlying = true;
+			flightTime = 0f;
+			startMapNode = HighAngleProjectile.GetMapNode(sm.currentRoomData, transform.position);
+		}
+
+		void Update()
+		{
+			if (!isFlying)
+			{
+				return;
+			}
+
+			transform.position = transform.position + transform.forward * (speed * Time.deltaTime);
+			flightTime += Time.deltaTime;
+
+			RoomModel roomData = sm.currentRoomData;
+			MapNode mapNode = HighAngleProjectile.GetMapNode(roomData, transform.position);
+
+			if (flightTime > lifeTime || mapNode.x < 0 || mapNode.x >= roomData.w || mapNode.y < 0 || mapNode.y >= roomData.h)
+			{
+				Destroy(gameObject);
+				return;
+			}
+
+			float groundHeight = -3f + roomData.metaNode[mapNode.x, mapNode.y].walkHeight / 3f;
+			if (transform.position.y <= groundHeight || (mapNode != startMapNode && HasTargetUnit(mapNode)))
+			{
+				Hit(roomData, mapNode);
+			}
+		}
+
+		bool HasTargetUnit(MapNode mapNode)
+		{
+			foreach (GameObject unitGameObject in sm.currentRoomComponent.unitGameObjectList)
+			{
+				UnitThinker unitThinker = unitGameObject.GetComponent<UnitThinker>();
+				if (!unitThinker.unitHealth.dead && UnitThinker.GetCampMaskStatus(targetMask, unitThinker.myCamp) && unitThinker.unitMovement.mapNode == mapNode)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Towers take damage only from a unit's shot: the tower attack needs the attacker's camp.
+		/// </summary>
+		void Hit(RoomModel roomData, MapNode mapNode)
+		{
+			isFlying = false;
+
+			List<MapNode> range = new List<MapNode>();
+			range.Add(mapNode);
+
+			sm.um.AttackUnitOnGrids(roomData, range, targetMask, damage_physical, damage_magic, mapNode, false, fromUnit);
+			sm.um.AttackThingOnGrids(roomData, AttackType.magic, range, damage_magic, false, false, fromUnit);
+			if (fromUnit != null)
+			{
+				sm.um.AttackTowerOnGrids(roomData, AttackType.magic, range, targetMask, damage_physical + damage_magic, fromUnit);
+			}
+
+			Destroy(gameObject);
+		}
+	}
+}

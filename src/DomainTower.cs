@@ -1,0 +1,26 @@
+namespace EllaLor
+{
+	/// <summary>
+	/// A tower that is captured, not destroyed: when its life runs out it passes to the camp that
+	/// dealt the last hit and starts again at full life.
+	/// </summary>
+	public class DomainTower : TowerComponent
+	{
+		public void DomainTowerTakeDamage(int damage, UnitThinker from, Camp fromCamp)
+		{
+			TakeDamage(damage, from);
+
+			if (life == 0 && !dead && fromCamp != camp)
+			{
+				camp = fromCamp;
+				towerOp.camp = camp.ToString();
+				SetTowerColor(camp);
+
+				life = startingLife;
+				towerOp.life = life;
+				healthUI.UpdateHpSlider(life);
+				healthUI.SetHeartColor(RepositoryManager.Instance.GetColor(camp == Camp.camp_a ? "heart_red" : "heart_blue", 1f));
+			}
+		}
+	}
+}

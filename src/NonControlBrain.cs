@@ -1,0 +1,125 @@
+using System.Collections;
+using UnityEngine;
+
+namespace EllaLor
+{
+	/// <summary>
+	/// The brain of units that act on their own. Each think, in order: attack what is in weapon
+	/// range; open or switch a thing next to it; chase the nearest enemy unit, enemy tower or (for
+	/// workers) tree or rock within sight; go for the nearest item or thing to use within
+	/// itemSight; otherwise walk to the target tile. A force-moved unit skips all but the walk and
+	/// fights only once it has arrived.
+	/// </summary>
+	public class NonControlBrain : UnitBrain
+	{
+		/// <summary>
+		/// Seconds between thinks.
+		/// </summary>
+		public float thinkStep = 0.2f;
+
+		public override void Think(UnitThinker unitThinker)
+		{
+			if (!unitThinker.IsReadyToThink())
+			{
+				return;
+			}
+
+			if (!unitThinker.isForceMove || unitThinker.IsAtDestination())
+			{
+				if (unitThinker.TryAttack())
+				{
+					return;
+				}
+			}
+
+			if (!unitThinker.isForceMove)
+			{
+				if (unitThinker.TryInteract())
+				{
+					return;
+				}
+
+				UnitThinker enemy = unitThinker.FindNearestEnemyUnit(sight);
+				if (enemy != null)
+				{
+					unitThinker.MoveToward(enemy.unitMovement.mapNode);
+					return;
+				}
+
+				TowerComponent tower = unitThinker.FindNearestEnemyTower(sight);
+				if (tower != null)
+				{
+					unitThinker.MoveToward(tower.mapNode);
+					return;
+				}
+
+				ThingComponent workThing = unitThinker.FindNearestWorkThing(sight);
+				if (workThing != null)
+				{
+					unitThinker.MoveToward(workThing.mapNode);
+					return;
+				}
+
+				MapNode goal;
+				if (unitThinker.FindNearestItemOrInteractable(itemSight, out goal))
+				{
+					unitThinker.MoveToward(goal);
+					return;
+				}
+			}
+
+			unitThinker.MoveToward(unitThinker.targetMapNode);
+		}
+
+		/// <summary>
+		/// Runs Think every thinkStep seconds on the unit itself, so the loop stops with the unit.
+		/// </summary>
+		public override Coroutine PeriodicalThink(UnitThinker unitThinker)
+		{
+			return unitThinker.StartCoroutine(PeriodicalThinkCo(unitThinker));
+		}
+
+		IEnumerator PeriodicalThinkCo(UnitThinker unitThinker)
+		{
+			while (true)
+			{
+				Think(unitThinker);
+				yield return new WaitForSeconds(thinkStep);
+			}
+		}
+
+		/// <summary>
+		/// A swipe sends the unit one tile that way and holds it there; a tap lets it act on its own
+		/// again, heading for its tile.
+		/// </summary>
+		public override void PlayerInput(UnitThinker unitThinker, TouchInput input)
+		{
+			Direction direction = Direction.none;
+			if (input == TouchInput.swipeup)
+			{
+				direction = Direction.up;
+			}
+			else if (input == TouchInput.swiperight)
+			{
+				direction = Direction.right;
+			}
+			else if (input == TouchInput.swipedown)
+			{
+				direction = Direction.down;
+			}
+			else if (input == TouchInput.swipeleft)
+			{
+				direction = Direction.left;
+			}
+
+			if (direction != Direction.none)
+			{
+				unitThinker.SetTargetMapNode(UnitMovement.GetNeighbour(unitThinker.unitMovement.mapNode, direction), true);
+			}
+			else if (input == TouchInput.tap)
+			{
+				unitThinker.SetTargetMapNode(unitThinker.unitMovement.mapNode, false);
+			}
+		}
+	}
+}
