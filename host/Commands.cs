@@ -35,8 +35,15 @@ namespace EllaLor.Host
 			this.output = output;
 		}
 
-		/// <summary>Runs one command line; returns false on quit.</summary>
+		/// <summary>Runs one command line in the game's main-thread context; returns false on quit.</summary>
 		public bool Run(string line)
+		{
+			bool goOn = true;
+			Engine.RunOnMain(() => goOn = RunCommand(line));
+			return goOn;
+		}
+
+		bool RunCommand(string line)
 		{
 			string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
 			if (words.Length == 0 || words[0].StartsWith("#"))

@@ -59,7 +59,14 @@ namespace EllaLor.Host
 		{
 			Root("LobbyManager", "LobbyManager", typeof(LobbyManager), typeof(ObjectPool), typeof(TutorialManager), typeof(Consolation.Console));
 			Root("LobbyUIManager", "LobbyUIManager", typeof(LobbyUIManager));
-			Root("UIManager", "UIManager", typeof(UIManager));
+			UIManager uim = Root("UIManager", "UIManager", typeof(UIManager)).GetComponent<UIManager>();
+			// The HUD's play dock is hidden in the lobby.
+			GameObject playOnly = new GameObject("PlayOnly");
+			playOnly.SetActive(false);
+			uim.dockPanel = playOnly.AddComponent<PlayDockPanel>();
+			uim.playSpellDock = playOnly.AddComponent<PlaySpellDock>();
+			uim.attackRange = playOnly.AddComponent<AttackRange>();
+			Root("LobbyDockPanel", null, typeof(LobbyDockPanel)).GetComponent<LobbyDockPanel>().listItemWrappers = DockSlots<LobbyDockListItemWrapper>();
 			BuildStage();
 		}
 
@@ -68,7 +75,14 @@ namespace EllaLor.Host
 			Root("PlayManager", "PlayManager", typeof(PlayManager), typeof(ObjectPool), typeof(InputManager), typeof(Consolation.Console));
 			Root("PlayUIManager", "PlayUIManager", typeof(PlayUIManager));
 			Root("UIManager", "UIManager", typeof(UIManager));
+			Root("PlayDockPanel", null, typeof(PlayDockPanel)).GetComponent<PlayDockPanel>().listItemWrappers = DockSlots<PlayDockListItemWrapper>();
 			BuildStage();
+		}
+
+		/// <summary>The dock's slot wrappers, one per formation slot the server gives (8).</summary>
+		static T[] DockSlots<T>() where T : Component
+		{
+			return Enumerable.Range(0, 8).Select(i => new GameObject("dockslot_" + i).AddComponent<T>()).ToArray();
 		}
 
 		/// <summary>The stage, its units and the camera, common to main, lobby and play.</summary>

@@ -225,7 +225,6 @@ namespace EllaLor
 			life = Mathf.Max(0, life - damage);
 			unitThinker.unitOp.life = life;
 
-			uim.MakeCanvasMessageHud(transform, "-" + damage.ToString(), new Vector3(0f, 1.5f, 0f), Color.red, Color.white);
 			healthUI.SetLifeSliderActive(true);
 			healthUI.UpdateHpSlider(life);
 
@@ -243,6 +242,8 @@ namespace EllaLor
 			{
 				unitThinker.unitMovement.KnockBack(direction);
 			}
+
+			uim.MakeCanvasMessageHud(transform, "-" + damage.ToString(), new Vector3(0f, 1.5f, 0f), Color.red, Color.white);
 		}
 
 		/// <summary>

@@ -115,17 +115,10 @@ namespace EllaLor
 		/// <summary>
 		/// A stage or lobby unit: its camp comes from unitOp.camp (camp_a when empty), it is the
 		/// enemy of every other camp, it keeps to its own tile when nothing is in sight, and its
-		/// brain is picked by unit type as for player units. A stage unit gets the level of its
-		/// object property.
+		/// brain is picked by unit type as for player units.
 		/// </summary>
 		public void Setup(UnitModel unitData, UnitStyle unitStyle, RoomModel roomData, MapNode mapNode, bool isForceMove, Direction direction, ObjectProperty unitOp, RoomComponent roomComponent)
 		{
-			if (unitData.unitMeta == null)
-			{
-				unitData = (UnitModel)unitData.Clone();
-				unitData.unitMeta = new UnitMeta(unitData.unitId, Mathf.Max(1, unitOp.level), 0, 0);
-			}
-
 			Camp camp = string.IsNullOrEmpty(unitOp.camp) ? Camp.camp_a : (Camp)Enum.Parse(typeof(Camp), unitOp.camp);
 			Camp enemies = Camp.none;
 			SetCampMaskStatus(ref enemies, Camp.camp_a, true);
@@ -163,10 +156,17 @@ namespace EllaLor
 		}
 
 		/// <summary>
-		/// Resets a (possibly pooled) unit object for its new use and places it.
+		/// Resets a (possibly pooled) unit object for its new use and places it. A stage unit's
+		/// data has no meta, so it gets a copy with the level of its object property (the hit roll
+		/// reads the level).
 		/// </summary>
 		void SetupUnit(MapNode mapNode, Direction direction)
 		{
+			if (unitData.unitMeta == null)
+			{
+				unitData = (UnitModel)unitData.Clone();
+				unitData.unitMeta = new UnitMeta(unitData.unitId, Mathf.Max(1, unitOp.level), 0, 0);
+			}
 			isPlayerUnit = PlayerManager.Instance.playerUnitOpDictionary.ContainsKey(unitData.unitId);
 
 			unitHealth = GetComponent<UnitHealth>();

@@ -764,18 +764,26 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(AllInstance))
 				{
 					Type ft = f.FieldType;
-					// Unity deserializes an unset list as an empty one. An unset array of art (prefabs, transforms, engine
-					// components) gets blank placeholders, enough for the style and slot indices the data uses; others stay empty.
+					// Unity deserializes an unset list as an empty one. An unset array of art (prefabs, transforms, textures,
+					// engine components) gets blank placeholders, enough for the style and slot indices the data uses. Other
+					// arrays, game components' among them, stay empty: the scene builders set those the code needs.
 					if (IsSerialized(f) && (ft.IsArray || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))) && f.GetValue(c) == null)
 					{
 						Type et = ft.IsArray ? ft.GetElementType() : null;
-						bool art = et != null && (et == typeof(GameObject) || (typeof(Component).IsAssignableFrom(et) && et.Assembly == stubs && !et.IsAbstract));
+						bool art = et != null && (et == typeof(GameObject) || (typeof(Object).IsAssignableFrom(et) && et.Assembly == stubs && !et.IsAbstract));
 						Array array = et == null ? null : Array.CreateInstance(et, art ? ArtArrayLength : 0);
 						for (int i = 0; array != null && i < array.Length; i++)
 						{
 							array.SetValue(MakePlaceholder(c, f.Name + "_" + i, et, depth + 1), i);
 						}
 						f.SetValue(c, array ?? Activator.CreateInstance(ft));
+						continue;
+					}
+					// A field of a [Serializable] class is never null after Unity deserializes it.
+					if (IsSerialized(f) && ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && ft != typeof(string) && ft.IsDefined(typeof(SerializableAttribute), false)
+						&& !typeof(System.Collections.IEnumerable).IsAssignableFrom(ft) && f.GetValue(c) == null)
+					{
+						f.SetValue(c, CreateBlank(ft));
 						continue;
 					}
 					if (!IsSerialized(f) || !typeof(Object).IsAssignableFrom(ft) || ft.IsAbstract || ft == typeof(Object)
@@ -1190,11 +1198,6 @@ namespace UnityEngine
 					i.cancelled = true;
 				}
 			}
-		}
-
-		internal static bool IsInvoking(MonoBehaviour owner, string name)
-		{
-			return invokes.Exists(i => !i.cancelled && i.owner == (object)owner && (name == null || i.name == name));
 		}
 
 		private static void RunInvokes()

@@ -51,8 +51,6 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj, float t) { Engine.ScheduleDestroy(obj, t); }
 
-		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
-
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -215,12 +213,6 @@ namespace UnityEngine
 			return isPlaceholder ? Engine.AddPlaceholderComponent(this, type) : null;
 		}
 
-		public bool TryGetComponent<T>(out T component)
-		{
-			component = GetComponent<T>();
-			return component != null;
-		}
-
 		public T[] GetComponents<T>()
 		{
 			List<T> list = new List<T>();
@@ -360,8 +352,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			List<GameObject> list = new List<GameObject>();
@@ -416,8 +406,6 @@ namespace UnityEngine
 		public T GetComponent<T>() { return gameObjectValue.GetComponent<T>(); }
 
 		public Component GetComponent(Type type) { return gameObjectValue.GetComponent(type); }
-
-		public bool TryGetComponent<T>(out T component) { return gameObjectValue.TryGetComponent(out component); }
 
 		public T[] GetComponents<T>() { return gameObjectValue.GetComponents<T>(); }
 
@@ -489,12 +477,6 @@ namespace UnityEngine
 		public void CancelInvoke() { Engine.CancelInvoke(this, null); }
 
 		public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
-
-		public bool IsInvoking() { return Engine.IsInvoking(this, null); }
-
-		public bool IsInvoking(string methodName) { return Engine.IsInvoking(this, methodName); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	/// <summary>
@@ -574,8 +556,6 @@ namespace UnityEngine
 			return new Vector3(s.x != 0f ? v.x / s.x : 0f, s.y != 0f ? v.y / s.y : 0f, s.z != 0f ? v.z / s.z : 0f);
 		}
 
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-
 		public Transform parent
 		{
 			get { return parentValue; }
@@ -623,26 +603,6 @@ namespace UnityEngine
 				Vector3 ps = parentValue == null ? Vector3.one : parentValue.lossyScale;
 				localScaleValue = new Vector3(ps.x != 0f ? scale.x / ps.x : 0f, ps.y != 0f ? scale.y / ps.y : 0f, ps.z != 0f ? scale.z / ps.z : 0f);
 			}
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform c in children.ToArray())
-			{
-				c.SetParent(null);
-			}
-		}
-
-		public bool IsChildOf(Transform t)
-		{
-			for (Transform p = this; p != null; p = p.parentValue)
-			{
-				if (p == t)
-				{
-					return true;
-				}
-			}
-			return false;
 		}
 
 		public void SetAsFirstSibling() { SetSiblingIndex(0); }

@@ -99,8 +99,6 @@ namespace UnityEngine
 
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 
-		public static bool isEditor { get { return false; } }
-
 		public static void Quit()
 		{
 			Debug.Log("Application.Quit");
@@ -201,7 +199,6 @@ namespace UnityEngine
 	{
 		public static int width { get; private set; } = 1280;
 		public static int height { get; private set; } = 720;
-		public static bool fullScreen { get; set; } = true;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 
 		public static Resolution currentResolution { get { return new Resolution { width = 1280, height = 720, refreshRate = 60 }; } }
@@ -210,7 +207,6 @@ namespace UnityEngine
 		{
 			Screen.width = width;
 			Screen.height = height;
-			fullScreen = fullscreen;
 		}
 	}
 
@@ -479,15 +475,11 @@ namespace UnityEngine
 		public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
 
 		public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName); }
-
-		public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
 	}
 
 	public static class QualitySettings
 	{
 		private static int level = 2;
-
-		public static int GetQualityLevel() { return level; }
 
 		public static void SetQualityLevel(int index) { level = index; }
 	}

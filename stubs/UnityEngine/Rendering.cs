@@ -199,6 +199,11 @@ namespace UnityEngine
 		private readonly int m_Height;
 		private Color[] pixels;
 
+		/// <summary>A blank texture: what an unassigned texture field (missing art) gets.</summary>
+		private Texture2D() : this(32, 32)
+		{
+		}
+
 		public Texture2D(int width, int height)
 		{
 			m_Width = width;
