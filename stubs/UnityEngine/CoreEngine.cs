@@ -750,7 +750,8 @@ namespace UnityEngine
 		/// Fills each unassigned serialized reference of c (public or [SerializeField] fields of a UnityEngine.Object type):
 		/// a GameObject field gets a child placeholder; a game component type gets the scene's one instance of it (made on a
 		/// new root placeholder if absent); an engine component type gets a child placeholder carrying one; other asset types
-		/// get a blank instance when they have a parameterless constructor. Lists, arrays and abstract types are left alone.
+		/// get a blank instance when they have a parameterless constructor; abstract types are left alone. Unset lists, arrays
+		/// and [Serializable] class fields are filled as the comments below say.
 		/// </summary>
 		public static void FillReferences(Component c)
 		{
