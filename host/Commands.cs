@@ -17,7 +17,7 @@ namespace EllaLor.Host
 		const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
 
 		public const string Help = @"commands:
-  press Type[#N].field[.field]   invoke a Button's onClick
+  press Type[#N].field[.field]   invoke a Button's onClick (a field path may index a list: .list.0)
   call Type[#N].Method [args]    call a public method (a coroutine is started on its component)
   type Type[#N].field text       set an input field's text
   toggle Type[#N].field on|off   set a Toggle
@@ -139,7 +139,7 @@ namespace EllaLor.Host
 			return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
 		}
 
-		/// <summary>Type[#N] then fields or properties, e.g. LobbyUIManager.panel_hire.gameObject.</summary>
+		/// <summary>Type[#N] then fields, properties or list indices, e.g. LobbyUIManager.panel_hire.gameObject, UnitInfoPanel.emptySlots.0.button.</summary>
 		public static object Resolve(string path)
 		{
 			string[] parts = path.Split('.');
@@ -155,6 +155,11 @@ namespace EllaLor.Host
 			object value = found[index];
 			foreach (string part in parts.Skip(1))
 			{
+				if (value is IList list && int.TryParse(part, out int i))
+				{
+					value = list[i];
+					continue;
+				}
 				Type t = value.GetType();
 				FieldInfo field = t.GetField(part, Members);
 				PropertyInfo property = field == null ? t.GetProperty(part, Members) : null;

@@ -67,15 +67,32 @@ namespace EllaLor.Host
 			uim.playSpellDock = playOnly.AddComponent<PlaySpellDock>();
 			uim.attackRange = playOnly.AddComponent<AttackRange>();
 			Root("LobbyDockPanel", null, typeof(LobbyDockPanel)).GetComponent<LobbyDockPanel>().listItemWrappers = DockSlots<LobbyDockListItemWrapper>();
+			// The hire panel calls the lobby "play" (src/HirePanel.cs:18-19).
+			Root("HirePanel", null, typeof(HirePanel)).GetComponent<HirePanel>().sceneType = SceneType.play;
+			// The item list's type tabs, in the order their counts are kept (src/UnitInfoPanel.cs:808-857).
+			Root("UnitInfoPanel", null, typeof(UnitInfoPanel)).GetComponent<UnitInfoPanel>().buttons_itemtypetab = new[]
+			{
+				(ItemType.equipment, EquipmentType.weapon), (ItemType.equipment, EquipmentType.tool), (ItemType.equipment, EquipmentType.armor),
+				(ItemType.equipment, EquipmentType.accessory), (ItemType.material, EquipmentType.none), (ItemType.consumable, EquipmentType.none),
+			}.Select(t =>
+			{
+				ItemTypeTab tab = new GameObject("itemtypetab_" + t.Item1 + "_" + t.Item2).AddComponent<ItemTypeTab>();
+				tab.itemType = t.Item1;
+				tab.equipmentType = t.Item2;
+				return tab;
+			}).ToArray();
 			BuildStage();
 		}
 
 		static void BuildPlay()
 		{
-			Root("PlayManager", "PlayManager", typeof(PlayManager), typeof(ObjectPool), typeof(InputManager), typeof(Consolation.Console));
+			Root("PlayManager", "PlayManager", typeof(PlayManager), typeof(ObjectPool), typeof(InputManager), typeof(Consolation.Console), typeof(StageClips));
 			Root("PlayUIManager", "PlayUIManager", typeof(PlayUIManager));
 			Root("UIManager", "UIManager", typeof(UIManager));
 			Root("PlayDockPanel", null, typeof(PlayDockPanel)).GetComponent<PlayDockPanel>().listItemWrappers = DockSlots<PlayDockListItemWrapper>();
+			// The result's two reward tabs: unit exp, then spoils.
+			Root("StageResultPanel", null, typeof(StageResultPanel)).GetComponent<StageResultPanel>().button_stageresultrewardTab =
+				new[] { new GameObject("tab_exp").AddComponent<StageResultRewardTab>(), new GameObject("tab_spoil").AddComponent<StageResultRewardTab>() };
 			BuildStage();
 		}
 
@@ -104,6 +121,8 @@ namespace EllaLor.Host
 			{
 				NonControlBrain brain = ScriptableObject.CreateInstance<NonControlBrain>();
 				brain.name = name;
+				// An inspector value of the brain assets: how far a unit looks for enemies.
+				brain.sight = 8;
 				um.brainList.Add(brain);
 			}
 		}
@@ -127,6 +146,84 @@ namespace EllaLor.Host
 			{
 				fired = true;
 				splashAnimator.LoadMainScene();
+			}
+		}
+	}
+
+	/// <summary>
+	/// Stands in for the stage's animation clips, which are art and not here, by firing their animation events: a tower's
+	/// "cast" and "fire" clips call CastAction/FireAction as they end; an enabled arrow launcher's clip fires an arrow every
+	/// 2 s; an enabled thorn floor's clip raises its thorns for 1 s of every 2.
+	/// </summary>
+	public class StageClips : MonoBehaviour
+	{
+		const float clipLength = 0.5f;
+		const float cycle = 2f;
+		readonly System.Collections.Generic.Dictionary<AttackTower, int> seen = new System.Collections.Generic.Dictionary<AttackTower, int>();
+		readonly System.Collections.Generic.Dictionary<Component, float> clock = new System.Collections.Generic.Dictionary<Component, float>();
+
+		void Update()
+		{
+			foreach (AttackTower tower in FindObjectsOfType<AttackTower>())
+			{
+				seen.TryGetValue(tower, out int count);
+				for (; count < tower.animator.triggers.Count; count++)
+				{
+					string trigger = tower.animator.triggers[count];
+					if (trigger == "cast" || trigger == "fire")
+					{
+						StartCoroutine(EndOfClip(tower, trigger));
+					}
+				}
+				seen[tower] = count;
+			}
+			foreach (ArrowLauncherComponent launcher in FindObjectsOfType<ArrowLauncherComponent>())
+			{
+				if (Tick(launcher, launcher.animator) < Time.deltaTime)
+				{
+					launcher.FireArrow();
+				}
+			}
+			foreach (ThornFloorComponent thorn in FindObjectsOfType<ThornFloorComponent>())
+			{
+				float t = Tick(thorn, thorn.animator);
+				if (t >= 0 && t < Time.deltaTime)
+				{
+					thorn.ThornUp();
+				}
+				else if (t >= cycle / 2 && t < cycle / 2 + Time.deltaTime)
+				{
+					thorn.ThornDown();
+				}
+			}
+		}
+
+		/// <summary>Time into the looping clip of an enabled animator (-1 while it is off).</summary>
+		float Tick(Component owner, Animator animator)
+		{
+			if (!animator.enabled)
+			{
+				clock.Remove(owner);
+				return -1;
+			}
+			clock.TryGetValue(owner, out float t);
+			clock[owner] = (t + Time.deltaTime) % cycle;
+			return t;
+		}
+
+		System.Collections.IEnumerator EndOfClip(AttackTower tower, string trigger)
+		{
+			yield return new WaitForSeconds(clipLength);
+			if (tower != null && !tower.dead)
+			{
+				if (trigger == "cast")
+				{
+					tower.CastAction();
+				}
+				else
+				{
+					tower.FireAction();
+				}
 			}
 		}
 	}

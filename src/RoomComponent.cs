@@ -62,10 +62,15 @@ namespace EllaLor
 			}
 		}
 
+		/// <summary>
+		/// Starts an empty room: the nexus slots are filled only by RenderRoom.
+		/// </summary>
 		public void Init(RoomModel roomData)
 		{
 			this.roomData = roomData;
 			this.topLeftPosition = roomData.topLeft;
+			this.alphaNexusTower = null;
+			this.bravoNexusTower = null;
 
 			if (thingContainer == null)
 			{
@@ -468,12 +473,15 @@ namespace EllaLor
 
 		public TombstoneComponent GetTombstoneComponent(string unitId)
 		{
-			foreach (GameObject thingGameObject in thingGameObjectList)
+			foreach (List<ThingComponent> thingList in thingGameObjectDictionary.Values)
 			{
-				TombstoneComponent tombstoneComponent = thingGameObject.GetComponent<TombstoneComponent>();
-				if (tombstoneComponent != null && tombstoneComponent.unitId == unitId)
+				foreach (ThingComponent thingComponent in thingList)
 				{
-					return tombstoneComponent;
+					TombstoneComponent tombstoneComponent = thingComponent as TombstoneComponent;
+					if (tombstoneComponent != null && tombstoneComponent.unitId == unitId)
+					{
+						return tombstoneComponent;
+					}
 				}
 			}
 			return null;

@@ -19,6 +19,11 @@ namespace com.guywald.examples.unity.awsv4signer.AWSSigners
 
 		public static HashAlgorithm CanonicalRequestHashAlgorithm = SHA256.Create();
 
+		/// <summary>
+		/// The clock the signature's date comes from; a test may fix it to check a published test vector.
+		/// </summary>
+		public static Func<DateTime> UtcNow = () => DateTime.UtcNow;
+
 		public Uri EndpointUri { get; set; }
 		public string HttpMethod { get; set; }
 		public string Service { get; set; }
@@ -35,7 +40,7 @@ namespace com.guywald.examples.unity.awsv4signer.AWSSigners
 		/// </summary>
 		protected string Sign(IDictionary<string, string> headers, string queryParameters, string bodyHash, string accessKey, string secretKey)
 		{
-			DateTime now = DateTime.UtcNow;
+			DateTime now = UtcNow();
 			string dateTime = now.ToString("yyyyMMdd'T'HHmmss'Z'");
 			string date = now.ToString("yyyyMMdd");
 			headers["X-Amz-Date"] = dateTime;

@@ -121,6 +121,17 @@ namespace EllaLor.Server
 		}
 
 		/// <summary>
+		/// Test hook: the live unit record (null if unknown); change it only between requests.
+		/// </summary>
+		public JObject Unit(string unitId)
+		{
+			lock (state)
+			{
+				return state.Units.GetValueOrDefault(unitId ?? "");
+			}
+		}
+
+		/// <summary>
 		/// Test hook: gives the player a waiting gift chest holding quantity of itemId (none when
 		/// itemId is null) and coin and gem; returns its HaveId.
 		/// </summary>
@@ -468,7 +479,7 @@ namespace EllaLor.Server
 				["Name"] = request["Name"], ["Locale"] = request["Locale"], ["LastPlayCampaign"] = campaignId, ["ArenaGrade"] = "arena_a", ["ArenaPoint"] = "0",
 				["StageClearRecord"] = new JArray(),
 				["ChestProgress"] = new JArray(new JObject { ["ChestType"] = "reward", ["Point"] = 0, ["Count"] = 0 }),
-				["CampaignProgress"] = new JArray(new JObject { ["CampaignId"] = campaignId, ["LastPlayStageId"] = Math.Max(1, firstStage), ["MaxPlayStageId"] = 0 }),
+				["CampaignProgress"] = new JArray(new JObject { ["CampaignId"] = campaignId, ["LastPlayStageId"] = Math.Max(1, firstStage), ["MaxPlayStageId"] = Math.Max(1, firstStage) }),
 				["Formation"] = new JArray(Enumerable.Range(0, 8).Select(i => new JObject { ["SlotIndex"] = i, ["UnitId"] = "", ["IsLocked"] = i >= 4 })),
 				["FormationRating"] = 0, ["Buff"] = new JArray(), ["BuyCounter"] = new JObject(),
 				["CreationDateTime"] = GameState.Now(), ["LoginDateTime"] = GameState.Now(),
@@ -479,8 +490,9 @@ namespace EllaLor.Server
 		}
 
 		/// <summary>
-		/// Adds the request's unit (and its start item, worn in the given slot); hiring has no
-		/// price in the game data, so it costs nothing here.
+		/// Adds the request's unit (and its start item, worn in the given slot) for the price the
+		/// hire panel shows for its grade (src/HirePanel.cs:458-460): trainee 100 coin, normal 10
+		/// gem, master 100 gem.
 		/// </summary>
 		private Answer Hire(Call c)
 		{
@@ -493,6 +505,11 @@ namespace EllaLor.Server
 			if (!string.IsNullOrEmpty(startItemId) && row == null)
 			{
 				return new Answer("PUTUNITFAIL", null, "unknown start item " + startItemId);
+			}
+			string grade = S(c.Body["Unit"], "UnitGrade");
+			if (!state.Spend(c.Player, grade == "trainee" ? "coin" : "gem", grade == "trainee" ? 100 : grade == "normal" ? 10 : 100))
+			{
+				return new Answer("NOTENOUGHTCURRENCY");
 			}
 			JObject unit = (JObject)(c.Body["Unit"] as JObject ?? new JObject()).DeepClone();
 			unit["UnitId"] = state.NewId("u");
@@ -604,8 +621,8 @@ namespace EllaLor.Server
 		}
 
 		/// <summary>
-		/// set/reset puts a unit in or takes it out of a deck slot; buy unlocks the slot (no price
-		/// for it in the game data).
+		/// set/reset puts a unit in or takes it out of a deck slot; buy unlocks the slot for the gems
+		/// the slot shows (src/LobbyDockSlotListItem.cs:108-126: slots 4-7 cost 5, 25, 75, 125).
 		/// </summary>
 		private Answer Formation(Call c, string action)
 		{
@@ -621,6 +638,11 @@ namespace EllaLor.Server
 			}
 			if (action == "buy")
 			{
+				int index = I(slot, "SlotIndex");
+				if (!state.Spend(c.Player, "gem", index == 4 ? 5 : index == 5 ? 25 : index == 6 ? 75 : index == 7 ? 125 : 0))
+				{
+					return new Answer("NOTENOUGHTCURRENCY");
+				}
 				slot["IsLocked"] = false;
 				return new Answer("BUYFORMATIONSUCCESS", new JObject { ["Player"] = c.Player, ["SlotIndex"] = slot["SlotIndex"] });
 			}
@@ -919,16 +941,18 @@ namespace EllaLor.Server
 		}
 
 		/// <summary>
-		/// A new reward chest in the first free slot of four, openable at once.
+		/// A new reward chest for 30 reward points, in the first free slot of four, openable at once.
 		/// </summary>
 		private Answer AddRewardChest(Call c)
 		{
 			JArray chests = c.Player == null ? null : ChestsOf(c, "reward");
 			int slot = chests == null ? -1 : Enumerable.Range(0, 4).Where(i => !chests.Any(o => I(o, "SlotIndex") == i)).DefaultIfEmpty(-1).First();
-			if (slot < 0)
+			JObject progress = Each(c.Player?["ChestProgress"]).FirstOrDefault(p => S(p, "ChestType") == "reward");
+			if (slot < 0 || I(progress, "Point") < 30)
 			{
-				return new Answer("FAIL", null, c.Player == null ? "no player" : "no free chest slot");
+				return new Answer("FAIL", null, c.Player == null ? "no player" : slot < 0 ? "no free chest slot" : "not enough reward points");
 			}
+			progress["Point"] = I(progress, "Point") - 30;
 			string haveId = NewChest(Pid(c), "reward", slot, null, null);
 			return new Answer("ADDREWARDCHESTSUCCESS", new JObject { ["Player"] = c.Player, ["Chests"] = ChestsOf(c, "reward"), ["Chest"] = state.Chests[haveId] });
 		}
@@ -956,7 +980,7 @@ namespace EllaLor.Server
 			}
 			JObject found = state.Get(state.Chests, c.Args["h"], Pid(c));
 			JObject content = found?["Payload"]?["Content"] as JObject;
-			if (content == null || S(found, "ChestType") != "gift")
+			if (content == null || S(found, "ChestType") != "gift" || S(found, "ChestStatus") != "waiting")
 			{
 				return new Answer("GETPLAYERGIFTCHESTFAIL");
 			}
@@ -964,7 +988,10 @@ namespace EllaLor.Server
 			{
 				return new Answer("ADDGIFTCHESTCONTENTFAIL");
 			}
-			JObject chest = TakeChest(c, "gift", "opened");
+			// An opened gift chest stays in the player's gift list, with a delete button (src/GiftChestListItem.cs:90-95), until deleted.
+			JObject chest = found;
+			chest["ChestStatus"] = "opened";
+			chest["OpenDateTime"] = GameState.Now();
 			int coin = I(content["Currency"], "coin");
 			int gem = I(content["Currency"], "gem");
 			state.Credit(c.Player, coin, gem);

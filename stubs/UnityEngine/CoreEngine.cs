@@ -737,7 +737,28 @@ namespace UnityEngine
 			{
 				return null;
 			}
+			// A blank prefab is one kind of thing: it carries no second game component of the same family (e.g. a tree
+			// thing asked whether it is a tombstone thing answers no).
+			foreach (Component c in go.GetComponents<Component>())
+			{
+				if (c.GetType().Assembly != stubs && type.Assembly != stubs && SharedGameBase(c.GetType(), type))
+				{
+					return null;
+				}
+			}
 			return AddComponent(go, type, true);
+		}
+
+		private static bool SharedGameBase(Type a, Type b)
+		{
+			for (Type t = a.BaseType; t != null && t.Assembly != stubs; t = t.BaseType)
+			{
+				if (t.IsAssignableFrom(b))
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		private static bool IsSerialized(FieldInfo f)
@@ -780,6 +801,12 @@ namespace UnityEngine
 						f.SetValue(c, array ?? Activator.CreateInstance(ft));
 						continue;
 					}
+					// Unity deserializes an unset string as "", never null.
+					if (IsSerialized(f) && ft == typeof(string) && f.GetValue(c) == null)
+					{
+						f.SetValue(c, "");
+						continue;
+					}
 					// A field of a [Serializable] class is never null after Unity deserializes it.
 					if (IsSerialized(f) && ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && ft != typeof(string) && ft.IsDefined(typeof(SerializableAttribute), false)
 						&& !typeof(System.Collections.IEnumerable).IsAssignableFrom(ft) && f.GetValue(c) == null)
@@ -803,6 +830,13 @@ namespace UnityEngine
 
 		private static Object MakePlaceholder(Component owner, string name, Type type, int depth)
 		{
+			// A field named as a prefab references an asset, not a scene object: it stays out of the scene and its
+			// components run nothing until it is instantiated.
+			if (name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0 && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)))
+			{
+				GameObject asset = NewAssetPlaceholder(name);
+				return type == typeof(GameObject) ? asset : asset.GetComponent(type);
+			}
 			if (type == typeof(GameObject))
 			{
 				return NewChildPlaceholder(owner, name);

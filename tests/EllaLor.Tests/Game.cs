@@ -20,17 +20,22 @@ namespace EllaLor.Tests
 		readonly StringWriter output = new StringWriter();
 		readonly Commands commands;
 
-		public Game()
+		/// <summary>Starts the game on a fresh device; given an earlier game, starts it again on that device and server.</summary>
+		public Game(Game earlier = null)
 		{
-			Environment.SetEnvironmentVariable("ELLALOR_DATA_PATH", Directory.CreateTempSubdirectory("ellalor-test").FullName);
+			if (earlier == null)
+			{
+				Environment.SetEnvironmentVariable("ELLALOR_DATA_PATH", Directory.CreateTempSubdirectory("ellalor-test").FullName);
+				Facebook.Unity.FB.LogOut();
+			}
 			Engine.LogToConsole = false;
 			Engine.Reset();
-			Server = EllaLor.Server.GameServer.Start(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "zentabex.sql"));
+			Server = earlier?.Server ?? EllaLor.Server.GameServer.Start(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "zentabex.sql"));
 			WWW.baseAddress = Server.BaseAddress;
 			Scenes.Register();
 			commands = new Commands(output);
 			Engine.LoadScene("main");
-			Assert.True(Engine.RunUntil(() => MainUI != null && MainUI.button_googlelogin.interactable && PlayerManager.Instance != null, 10));
+			Assert.True(Engine.RunUntil(() => MainUI != null && (MainUI.button_googlelogin.interactable || MainUI.button_start.interactable) && PlayerManager.Instance != null, 10));
 			Run("wait 2");
 		}
 

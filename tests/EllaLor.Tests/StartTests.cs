@@ -20,5 +20,114 @@ namespace EllaLor.Tests
 			Assert.Equal(System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("Ella")), PlayerManager.Instance.playerData.Name);
 			Assert.Equal("", game.Errors);
 		}
+
+		[Fact]
+		public void SplashTapSkipsToMain()
+		{
+			using Game game = new Game();
+			Engine.LoadScene("splash");
+			game.Run("tap 100 100");
+			Assert.Equal("main", Engine.ActiveScene);
+			Assert.Equal("", game.Errors);
+		}
+
+		[Fact]
+		public void FacebookSignInAgreesAndChecksTheName()
+		{
+			using Game game = new Game();
+			game.Run("press MainUIManager.button_facebooklogin");
+			Assert.Equal("1", game.Show("AgreePanel.canvasGroup.alpha"));
+			game.Run("toggle AgreePanel.toggle_termsofservice on");
+			Assert.Equal("disabled", game.Show("AgreePanel.button_confirm"));
+			game.Run("toggle AgreePanel.toggle_privacy on", "press AgreePanel.button_confirm");
+			Assert.Equal("0", game.Show("AgreePanel.canvasGroup.alpha"));
+			game.Run("press MainUIManager.button_playerconfirm");
+			Assert.Equal(Color.red, game.MainUI.text_newplayernameplaceholder.color);
+			game.Run("type MainUIManager.input_playername E", "press MainUIManager.button_playerconfirm");
+			Assert.Equal(Color.red, game.MainUI.text_newplayername.color);
+			Assert.Equal("2", game.Show("ToastPanel.container_toast.childCount"));
+			game.Run("type MainUIManager.input_playername Fella", "press MainUIManager.button_playerconfirm");
+			Assert.Equal("fb-player", PlayerManager.Instance.playerData.FacebookId);
+			Assert.Equal("active", game.Show("HirePanel.gameObject"));
+			Assert.Equal("", game.Errors);
+		}
+
+		[Fact]
+		public void ReturningPlayerSignsInSilentlyAndIsLoaded()
+		{
+			using Game first = new Game();
+			first.NewPlayer("Ella");
+			first.Run("call HirePanel.ProcessHireUnit");
+			string playerId = PlayerManager.Instance.playerData.PlayerId;
+			using Game second = new Game(first);
+			Assert.Equal(playerId, PlayerManager.Instance.playerData.PlayerId);
+			Assert.Single(RepositoryManager.Instance.playerUnitList);
+			Assert.Equal("enabled", second.Show("MainUIManager.button_start"));
+			Assert.Equal("", second.Errors);
+		}
+
+		[Fact]
+		public void OldClientIsSentToTheStore()
+		{
+			using Game game = new Game();
+			game.Server.RequiredClientVersion = "9.9.9";
+			game.Run("press MainUIManager.button_googlelogin");
+			Assert.Equal("1", game.Show("ClientUpdatePanel.canvasGroup.alpha"));
+			Assert.Equal("9.9.9", game.Show("ClientUpdatePanel.text_latestclientversion"));
+			game.Run("press ClientUpdatePanel.button_updateclient");
+			Assert.Equal("active", game.Show("MainUIManager.wrapper_login"));
+			Assert.Equal("", game.Errors);
+		}
+
+		[Fact]
+		public void BackKeyAsksThenQuitsInMainAndLobby()
+		{
+			using Game game = new Game();
+			game.Run("key escape");
+			Assert.False(Engine.QuitRequested);
+			game.Run("key escape");
+			Assert.True(Engine.QuitRequested);
+			Engine.QuitRequested = false;
+			game.NewPlayerInLobby();
+			game.Run("press LobbyUIManager.button_playerpanel");
+			Assert.Equal("player", game.Show("LobbyManager.lobbySceneState"));
+			game.Run("key escape", "key escape");
+			Assert.Equal("0", game.Show("PlayerPanel.canvasGroup.alpha"));
+			Assert.False(Engine.QuitRequested);
+			game.Run("key escape");
+			Assert.True(Engine.QuitRequested);
+			Assert.Equal("", game.Errors);
+		}
+
+		[Fact]
+		public void ProfileShowsAndCopiesTheCodeThenLogsOut()
+		{
+			using Game game = new Game().NewPlayerInLobby();
+			string playerId = PlayerManager.Instance.playerData.PlayerId;
+			game.Run("press LobbyUIManager.button_playerpanel");
+			Assert.Equal(playerId, game.Show("PlayerPanel.text_usercode"));
+			game.Run("press PlayerPanel.button_copyusercode");
+			Assert.Equal(playerId, GUIUtility.systemCopyBuffer);
+			game.Run("press PlayerPanel.button_logout", "wait 3");
+			Assert.Equal("main", Engine.ActiveScene);
+			Assert.Equal("enabled", game.Show("MainUIManager.button_googlelogin"));
+			Assert.Equal("", game.Errors);
+		}
+
+		[Fact]
+		public void DevButtonsInMain()
+		{
+			using Game game = new Game();
+			game.NewPlayer("Ella");
+			game.Run("press MainUIManager.button_getplayer");
+			Assert.Equal("active", game.Show("MainUIManager.wrapper_newplayer"));
+			Assert.Equal("", game.Run("press MainUIManager.button_equipitem", "press MainUIManager.button_importmaterial", "press MainUIManager.button_rewardad"));
+			for (int i = 0; i < 5; i++)
+			{
+				game.Run("press MainUIManager.button_copyright");
+			}
+			Assert.True(game.MainUI.mm.GetComponent<Consolation.Console>().visible);
+			Assert.Equal("", game.Errors);
+		}
 	}
 }

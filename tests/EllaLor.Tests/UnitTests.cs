@@ -1,0 +1,132 @@
+using UnityEngine;
+using Xunit;
+
+namespace EllaLor.Tests
+{
+	/// <summary>Unit jobs: hire, browse, deck (set, remove, buy a slot), upgrade and rebirth.</summary>
+	public class UnitTests
+	{
+		static string Pid => PlayerManager.Instance.playerData.PlayerId;
+
+		/// <summary>Logs out and in again, so the client reloads what a test changed on the server.</summary>
+		static void Relogin(Game game)
+		{
+			game.Run("press LobbyUIManager.button_playerpanel", "press PlayerPanel.button_logout", "wait 2",
+				"press MainUIManager.button_googlelogin", "wait 2", "press MainUIManager.button_start", "wait 3");
+			Assert.Equal("lobby", Engine.ActiveScene);
+		}
+
+		[Fact]
+		public void HireChargesTheGradePriceAndFailsWhenShort()
+		{
+			using Game game = new Game().NewPlayerInLobby();
+			game.Run("press LobbyUIManager.button_hirepanel", "call HirePanel.ProcessHireUnit");
+			Assert.Equal(2, RepositoryManager.Instance.playerUnitList.Count);
+			Assert.Equal(800, PlayerManager.Instance.playerData.Coin);
+			Assert.Equal("1", game.Show("UnitInfoPanel.canvasGroup.alpha"));
+
+			game.Server.Player(Pid)["Coin"] = 0;
+			game.Run("press UnitInfoPanel.button_hire", "call HirePanel.ProcessHireUnit");
+			Assert.Equal("NOTENOUGHTCURRENCY", game.Show("ErrorPanel.text_code"));
+			Assert.Equal(2, RepositoryManager.Instance.playerUnitList.Count);
+			Assert.Equal("", game.Errors);
+		}
+
+		[Fact]
+		public void BrowseUnitsAndTheirItems()
+		{
+			using Game game = new Game().NewPlayerInLobby();
+			game.Run("press LobbyUIManager.button_hirepanel", "call HirePanel.ProcessHireUnit", "press UnitInfoPanel.button_close");
+			game.Run("press LobbyUIManager.button_unitinfo");
+			string first = RepositoryManager.Instance.playerUnitList[0].unitId;
+			Assert.Equal(first, game.Show("UnitInfoPanel.unitId"));
+			game.Run("press UnitInfoPanel.unitListItems.1.button");
+			Assert.Equal(RepositoryManager.Instance.playerUnitList[1].name, game.Show("UnitInfoPanel.text_unitname"));
+			game.Run("press UnitInfoPanel.equippedItems.0.button");
+			Assert.Equal("item", game.Show("UnitInfoPanel.unitInfoPanelState"));
+			Assert.Equal("Short Sword", game.Show("UnitInfoPanel.text_itemname"));
+
+			game.Run("press UnitInfoPanel.button_close", "press LobbyUIManager.button_iteminfo", "press UnitInfoPanel.button_showequippeditemtoggle",
+				"press UnitInfoPanel.buttons_itemtypetab.0.button", "press UnitInfoPanel.itemListItems.1.button");
+			Assert.Equal("2 entries", game.Show("UnitInfoPanel.itemListItems"));
+			Assert.Equal(RepositoryManager.Instance.playerItemList[1].haveId, game.Show("UnitInfoPanel.haveId"));
+			Assert.Equal("", game.Errors);
+		}
+
+		[Fact]
+		public void SetAndRemoveADeckUnit()
+		{
+			using Game game = new Game().NewPlayerInLobby();
+			string unitId = RepositoryManager.Instance.playerUnitList[0].unitId;
+			game.Run("press LobbyUIManager.button_unitinfo", "press UnitInfoPanel.unitListItems.0.button_use");
+			Assert.Equal("True", game.Show("UnitInfoPanel.isWaitUnitChange"));
+			game.Run("press UnitInfoPanel.emptySlots.1.button");
+			Assert.Equal(unitId, (string)game.Server.Player(Pid)["Formation"][1]["UnitId"]);
+			Assert.Equal("1 entries", game.Show("UnitInfoPanel.dockUnits"));
+
+			game.Run("press UnitInfoPanel.unitListItems.0.button");
+			Assert.Equal("active", game.Show("UnitInfoPanel.unitListItems.0.button_unuse.gameObject"));
+			game.Run("press UnitInfoPanel.unitListItems.0.button_unuse");
+			Assert.Equal("", (string)game.Server.Player(Pid)["Formation"][1]["UnitId"]);
+			Assert.Equal("0 entries", game.Show("UnitInfoPanel.dockUnits"));
+			Assert.Null(RepositoryManager.Instance.GetFormation(unitId));
+			Assert.Equal("", game.Errors);
+		}
+
+		[Fact]
+		public void BuyADeckSlotForGemsAndFailWhenShort()
+		{
+			using Game game = new Game().NewPlayerInLobby();
+			game.Server.Player(Pid)["Level"] = 21;
+			Relogin(game);
+			game.Run("press LobbyUIManager.button_unitinfo");
+			Assert.Equal("3 entries", game.Show("UnitInfoPanel.buyLockSlots"));
+			game.Run("press UnitInfoPanel.buyLockSlots.0.button");
+			Assert.False(RepositoryManager.Instance.GetFormationFromSlotIndex(4).isLocked);
+			Assert.Equal(95, PlayerManager.Instance.totalGemValue);
+			Assert.Equal("2 entries", game.Show("UnitInfoPanel.buyLockSlots"));
+
+			game.Server.Player(Pid)["PurpleGem"] = 0;
+			game.Run("press UnitInfoPanel.buyLockSlots.0.button");
+			Assert.Equal("NOTENOUGHTCURRENCY", game.Show("ErrorPanel.text_code"));
+			Assert.True(RepositoryManager.Instance.GetFormationFromSlotIndex(5).isLocked);
+			Assert.Equal("", game.Errors);
+		}
+
+		[Fact]
+		public void UpgradeAUnitAndFailWhenShort()
+		{
+			using Game game = new Game().NewPlayerInLobby();
+			string unitId = RepositoryManager.Instance.playerUnitList[0].unitId;
+			game.Server.Unit(unitId)["UnitMeta"]["Exp"] = 120;
+			Relogin(game);
+			game.Run("press LobbyUIManager.button_unitinfo", "press UnitInfoPanel.button_upgradeunit");
+			Assert.Equal("enabled", game.Show("UpgradeUnitPanel.button_upgrade"));
+			game.Run("press UpgradeUnitPanel.button_upgrade");
+			Assert.Equal(2, RepositoryManager.Instance.GetPlayerUnitMeta(unitId).level);
+			Assert.Equal(700, PlayerManager.Instance.playerData.Coin);
+
+			game.Server.Player(Pid)["Coin"] = 0;
+			game.Run("press UpgradeUnitPanel.button_upgrade");
+			Assert.Equal("NOTENOUGHTCURRENCY", game.Show("ErrorPanel.text_code"));
+			Assert.Equal(2, RepositoryManager.Instance.GetPlayerUnitMeta(unitId).level);
+			Assert.Equal("", game.Errors);
+		}
+
+		[Fact]
+		public void RebirthAUnitOfLevelTen()
+		{
+			using Game game = new Game().NewPlayerInLobby();
+			string unitId = RepositoryManager.Instance.playerUnitList[0].unitId;
+			game.Server.Unit(unitId)["UnitMeta"]["Level"] = 10;
+			Relogin(game);
+			game.Run("press LobbyUIManager.button_unitinfo", "press UnitInfoPanel.button_unitinfo");
+			Assert.Equal("enabled", game.Show("UpgradeUnitPanel.button_rebirth"));
+			game.Run("press UpgradeUnitPanel.button_rebirth");
+			UnitMeta meta = RepositoryManager.Instance.GetPlayerUnitMeta(unitId);
+			Assert.Equal((1, 1), (meta.rebirth, meta.level));
+			Assert.Equal(50, PlayerManager.Instance.totalGemValue);
+			Assert.Equal("", game.Errors);
+		}
+	}
+}
