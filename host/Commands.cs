@@ -104,7 +104,13 @@ namespace EllaLor.Host
 			}
 			catch (Exception e)
 			{
-				output.WriteLine("error: " + (e is TargetInvocationException ? e.InnerException : e).Message);
+				Exception thrown = e is TargetInvocationException ? e.InnerException : e;
+				output.WriteLine("error: " + thrown.Message);
+				// A mistyped command is the typist's; anything else was thrown by the game's code, as a frame's would be.
+				if (!(thrown is ArgumentException || thrown is InvalidCastException || thrown is FormatException))
+				{
+					Engine.Errors.Add(thrown);
+				}
 				return true;
 			}
 			// Let the game answer: the request, its reply and the screens it opens.

@@ -1,35 +1,101 @@
 using System;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace EllaLor.Tests
 {
-	/// <summary>Lobby jobs: tutorial and messages, campaign, chests, rest reward, arena and settings.</summary>
+	/// <summary>Lobby jobs: the tutorial and its message, campaign and stage select, reward chests, rest reward, arena, settings.</summary>
 	public class LobbyTests
 	{
-		readonly ITestOutputHelper log;
-		public LobbyTests(ITestOutputHelper log) { this.log = log; }
-
 		[Fact]
-		public void Campaign()
+		public void TutorialOffersItselfOnTheFirstLobbyAndItsFirstStepsAdvanceFromTheirButtons()
 		{
 			using Game game = new Game();
 			game.NewPlayerInLobby();
-			log.WriteLine(game.Run("press MessagePanel.button_b", "press LobbyUIManager.button_campaign", "show CampaignPanel.canvasGroup.alpha", "show StageListItem.button", "show StageListItem.stageData.stageId",
-				"press StageListItem.button", "show MessagePanel.text_title", "show LobbyManager.lobbySceneState", "press MessagePanel.button_close", "show LobbyManager.lobbySceneState",
-				"press CampaignPanel.button_close",
-				"press LobbyUIManager.button_unitinfo", "press UnitListItem.button_use", "press LobbyDockSlotListItem#8.button", "press UnitInfoPanel.button_close",
-				"press LobbyUIManager.button_campaign", "show StageListItem.stageData.stageId", "press StageListItem.button", "wait 3"));
-			log.WriteLine(Engine.ActiveScene + " " + PlayerManager.Instance.stageId + " " + game.Play?.sm.currentStage?.stageId);
-			log.WriteLine(game.Errors);
+			Assert.Equal("1", game.Show("MessagePanel.canvasGroup.alpha"));
+			game.Run("press MessagePanel.button_a");
+			Assert.Equal("active", game.Show("TutorialManager.overlay_lobbyhire"));
+			game.Run("press LobbyUIManager.button_hirepanel");
+			Assert.Equal("active", game.Show("TutorialManager.overlay_hire"));
+			game.Run("call HirePanel.ProcessHireUnit");
+			Assert.Equal("active", game.Show("TutorialManager.overlay_unitinfo_1"));
+			game.Run("press LobbyUIManager.button_unitinfo", "press UnitListItem#1.button_use");
+			Assert.Equal("active", game.Show("TutorialManager.overlay_unitinfo_2"));
+			Assert.Equal("", game.Errors);
 		}
 
 		[Fact]
-		public void Arena()
+		public void StageSelectNeedsADeckUnitThenLoadsThePlaySceneOnThatStage()
 		{
 			using Game game = new Game();
 			game.NewPlayerInLobby();
+			game.Run("press MessagePanel.button_b", "press LobbyUIManager.button_campaign");
+			Assert.Equal("enabled", game.Show("StageListItem.button"));
+			game.Run("press StageListItem.button");
+			Assert.Equal("No warrior", game.Show("MessagePanel.text_title"));
+			game.Run("press MessagePanel.button_close", "press CampaignPanel.button_close",
+				"press LobbyUIManager.button_unitinfo", "press UnitListItem.button_use", "press LobbyDockSlotListItem#8.button", "press UnitInfoPanel.button_close",
+				"press LobbyUIManager.button_campaign", "press StageListItem.button", "wait 3");
+			Assert.Equal("play", Engine.ActiveScene);
+			Assert.Equal(1, game.Play.sm.currentStage.stageId);
+			Assert.Equal("", game.Errors);
+		}
+
+		[Fact]
+		public void RewardChestIsAddedForThirtyPointsAndOpened()
+		{
+			using Game game = new Game();
+			game.NewPlayerInLobby();
+			JToken progress = game.Server.Player(PlayerManager.Instance.playerData.PlayerId)["ChestProgress"][0];
+			progress["Point"] = 70;
+			// Sign in again to load the points.
+			game.Run("press MessagePanel.button_b", "press LobbyUIManager.button_playerpanel", "press PlayerPanel.button_logout", "wait 2",
+				"press MainUIManager.button_googlelogin", "wait 2", "press MainUIManager.button_start", "wait 3");
+			game.Run("press LobbyUIManager.button_chestpanel", "press ChestPanel.button_addrewardchest");
+			Assert.Equal("40/100", game.Show("ChestPanel.text_rewardpoint"));
+			Assert.Equal("1", game.Show("RewardChestInfoPanel.canvasGroup.alpha"));
+			int items = RepositoryManager.Instance.playerItemList.Count;
+			game.Run("press RewardChestInfoPanel.button_confirm", "press RewardChestListItem.button");
+			Assert.Empty(RepositoryManager.Instance.rewardChestList);
+			Assert.Equal("1", game.Show("ChestResultPanel.canvasGroup.alpha"));
+			Assert.Equal(items + 1, RepositoryManager.Instance.playerItemList.Count);
+
+			progress["Point"] = 0;
+			game.Run("press ChestResultPanel.button_confirm", "press ChestPanel.button_addrewardchest");
+			Assert.Equal("1", game.Show("ErrorPanel.canvasGroup.alpha"));
+			Assert.Equal("", game.Errors);
+		}
+
+		[Fact]
+		public void RestRewardIsGivenAfterThirtyMinutesInTheLobby()
+		{
+			using Game game = new Game();
+			game.NewPlayerInLobby();
+			game.Run("press MessagePanel.button_b", "press LobbyUIManager.button_restbonus");
+			Assert.Equal("disabled", game.Show("RestPanel.button_getrestbonus"));
+			// Thirty minutes of lobby frames, at 2 s a frame and one fixed step each.
+			Time.timeScale = 60;
+			Time.fixedDeltaTime = 2;
+			game.Run("press RestPanel.button_close", "wait 30");
+			Time.timeScale = 1;
+			Time.fixedDeltaTime = 0.02f;
+			int coin = PlayerManager.Instance.coin;
+			game.Run("press LobbyUIManager.button_restbonus", "press RestPanel.button_getrestbonus");
+			Assert.Equal(coin + 10, PlayerManager.Instance.coin);
+			Assert.Equal("0", game.Show("RestPanel.canvasGroup.alpha"));
+			Assert.True(GameManager.Instance.RestTime < 60);
+			Assert.Equal("", game.Errors);
+		}
+
+		[Fact]
+		public void ArenaLeaderboardListsPlayersAndShowsAnotherPlayer()
+		{
+			using Game game = new Game();
+			game.NewPlayerInLobby("Ella");
+			string ella = PlayerManager.Instance.playerData.Name;
 			game.Run("press MessagePanel.button_b", "press LobbyUIManager.button_playerpanel", "press PlayerPanel.button_logout", "wait 2");
 			try
 			{
@@ -40,56 +106,30 @@ namespace EllaLor.Tests
 			{
 				Environment.SetEnvironmentVariable("ELLALOR_USER", null);
 			}
-			log.WriteLine(game.Run("press MessagePanel.button_b", "call ArenaPanel.OpenArenaPanel", "show ArenaPanel.container_rankerlist.childCount",
-				"show RankerListItem.text_name", "show RankerListItem#1.text_name", "show RankerListItem.button_info", "press RankerListItem.button_info",
-				"show ArenaPlayerPanel.gameObject", "show ArenaPlayerPanel.text_unitname", "show LobbyManager.lobbySceneState"));
-			log.WriteLine(game.Errors);
+			game.Run("press MessagePanel.button_b", "call ArenaPanel.OpenArenaPanel");
+			Assert.Equal("2", game.Show("ArenaPanel.container_rankerlist.childCount"));
+			Assert.Equal(ella, game.Show("RankerListItem.text_name"));
+			game.Run("press RankerListItem.button_info");
+			Assert.Equal("1", game.Show("ArenaPlayerPanel.canvasGroup.alpha"));
+			Assert.Equal(ella, game.Show("ArenaPlayerPanel.text_playername"));
+			Assert.Equal("", game.Errors);
 		}
 
 		[Fact]
-		public void Chests()
+		public void SettingsToggleAndPersistQualityCameraMusicAndSound()
 		{
 			using Game game = new Game();
 			game.NewPlayerInLobby();
-			game.Server.Player(PlayerManager.Instance.playerData.PlayerId)["ChestProgress"][0]["Point"] = 70;
-			game.Run("press MessagePanel.button_b", "press LobbyUIManager.button_playerpanel", "press PlayerPanel.button_logout", "wait 2",
-				"press MainUIManager.button_googlelogin", "wait 2", "press MainUIManager.button_start", "wait 3");
-			log.WriteLine(game.Run("press LobbyUIManager.button_chestpanel", "show ChestPanel.text_rewardpoint", "show ChestPanel.button_addrewardchest",
-				"press ChestPanel.button_addrewardchest", "show ChestPanel.text_rewardpoint", "show RewardChestInfoPanel.canvasGroup.alpha", "show RepositoryManager.rewardChestList",
-				"press RewardChestInfoPanel.button_confirm", "show RewardChestListItem.text_remain", "press RewardChestListItem.button", "show ChestResultPanel.canvasGroup.alpha", "show RepositoryManager.rewardChestList"));
-			log.WriteLine(game.Errors);
-		}
-
-		[Fact]
-		public void Rest()
-		{
-			using Game game = new Game();
-			game.NewPlayerInLobby();
-			game.Run("press MessagePanel.button_b");
-			Time.timeScale = 60;
-			Time.fixedDeltaTime = 2;
-			var sw = System.Diagnostics.Stopwatch.StartNew();
-			game.Run("wait 30");
-			log.WriteLine(sw.Elapsed.ToString());
-			Time.timeScale = 1;
-			Time.fixedDeltaTime = 0.02f;
-			log.WriteLine(game.Run("show LobbyUIManager.text_resttime", "press LobbyUIManager.button_restbonus", "show RestPanel.button_getrestbonus", "press RestPanel.button_getrestbonuswithad",
-				"show RestPanel.canvasGroup.alpha", "show PlayerManager.coin", "show GameManager.RestTime"));
-			log.WriteLine(game.Errors);
-		}
-
-		[Fact]
-		public void Settings()
-		{
-			using Game game = new Game();
-			game.NewPlayerInLobby();
-			log.WriteLine(game.Run("press MessagePanel.button_b", "press LobbyUIManager.button_settingpanel", "show SettingPanel.text_quality", "press SettingPanel.button_quality", "show SettingPanel.text_quality",
-				"press SettingPanel.button_music", "show SettingPanel.text_music", "press SettingPanel.button_sfx", "show SettingPanel.text_sfx",
-				"press SettingPanel.button_camera", "press SettingPanel.button_camerazoom", "show SettingPanel.text_camerazoom", "press SettingPanel.button_cameraprojection", "show SettingPanel.text_cameraprojection",
-				"press SettingPanel.button_cameraback", "press SettingPanel.button_contact", "press SettingPanel.button_contact_type_0", "press SettingPanel.button_privacy", "press SettingPanel.button_close"));
-			log.WriteLine(PlayerPrefs.GetInt("quality") + " " + PlayerPrefs.GetInt("music") + " " + PlayerPrefs.GetInt("sfx") + " " + PlayerPrefs.GetInt("cameraZoom") + " " + PlayerPrefs.GetInt("cameraProjection"));
-			log.WriteLine(string.Join("\n", Engine.ErrorLogs));
-			log.WriteLine(game.Errors);
+			game.Run("press MessagePanel.button_b", "press LobbyUIManager.button_settingpanel",
+				"press SettingPanel.button_quality", "press SettingPanel.button_music", "press SettingPanel.button_sfx",
+				"press SettingPanel.button_camera", "press SettingPanel.button_camerazoom", "press SettingPanel.button_cameraprojection", "press SettingPanel.button_cameraback",
+				"press SettingPanel.button_contact", "press SettingPanel.button_contact_type_0", "press SettingPanel.button_contactback", "press SettingPanel.button_privacy");
+			Assert.Equal("Quality : Low", game.Show("SettingPanel.text_quality"));
+			Assert.Equal("Music : Off", game.Show("SettingPanel.text_music"));
+			Assert.Equal("Zoom : Middle", game.Show("SettingPanel.text_camerazoom"));
+			JToken saved = JObject.Parse(File.ReadAllText(Path.Combine(Application.persistentDataPath, "playerprefs.json")))["ints"];
+			Assert.Equal(new[] { 1, 0, 0, 1, 0 }, new[] { "quality", "music", "sfx", "cameraZoom", "cameraProjection" }.Select(k => (int)saved[k]));
+			Assert.Equal("", game.Errors);
 		}
 	}
 }
