@@ -60,7 +60,14 @@ namespace EllaLor.Host
 						Engine.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
 						return true;
 					case "press":
-						((Button)Resolve(words[1])).onClick.Invoke();
+						Button button = (Button)Resolve(words[1]);
+						if (!button.interactable)
+						{
+							// A player can't press a disabled button either.
+							output.WriteLine("disabled: " + words[1]);
+							return true;
+						}
+						button.onClick.Invoke();
 						break;
 					case "call":
 						Call(words[1], words.Length > 2 ? words[2].Split(' ') : new string[0]);

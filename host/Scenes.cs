@@ -70,7 +70,15 @@ namespace EllaLor.Host
 			// The hire panel calls the lobby "play" (src/HirePanel.cs:18-19).
 			Root("HirePanel", null, typeof(HirePanel)).GetComponent<HirePanel>().sceneType = SceneType.play;
 			// The item list's type tabs, in the order their counts are kept (src/UnitInfoPanel.cs:808-857).
-			Root("UnitInfoPanel", null, typeof(UnitInfoPanel)).GetComponent<UnitInfoPanel>().buttons_itemtypetab = new[]
+			UnitInfoPanel unitInfoPanel = Root("UnitInfoPanel", null, typeof(UnitInfoPanel)).GetComponent<UnitInfoPanel>();
+			// Its deck, unit and item tabs.
+			unitInfoPanel.buttons_unitinfo = new[] { UnitInfoPanelState.deck, UnitInfoPanelState.unit, UnitInfoPanelState.item }.Select(state =>
+			{
+				UnitInfoTabButton tab = new GameObject("unitinfotab_" + state).AddComponent<UnitInfoTabButton>();
+				tab.unitInfoPanelState = state;
+				return tab;
+			}).ToArray();
+			unitInfoPanel.buttons_itemtypetab = new[]
 			{
 				(ItemType.equipment, EquipmentType.weapon), (ItemType.equipment, EquipmentType.tool), (ItemType.equipment, EquipmentType.armor),
 				(ItemType.equipment, EquipmentType.accessory), (ItemType.material, EquipmentType.none), (ItemType.consumable, EquipmentType.none),
@@ -86,7 +94,7 @@ namespace EllaLor.Host
 
 		static void BuildPlay()
 		{
-			Root("PlayManager", "PlayManager", typeof(PlayManager), typeof(ObjectPool), typeof(InputManager), typeof(Consolation.Console), typeof(StageClips));
+			Root("PlayManager", "PlayManager", typeof(PlayManager), typeof(ObjectPool), typeof(InputManager), typeof(PlayInputManager), typeof(Consolation.Console), typeof(StageClips));
 			Root("PlayUIManager", "PlayUIManager", typeof(PlayUIManager));
 			Root("UIManager", "UIManager", typeof(UIManager));
 			Root("PlayDockPanel", null, typeof(PlayDockPanel)).GetComponent<PlayDockPanel>().listItemWrappers = DockSlots<PlayDockListItemWrapper>();
@@ -106,7 +114,15 @@ namespace EllaLor.Host
 		static void BuildStage()
 		{
 			Root("StageManager", "StageManager", typeof(StageManager), typeof(Pathfinding.Pathfinding), typeof(Pathfinding.PathRequestManager));
-			Root("CameraController", "CameraController", typeof(CameraController), typeof(Camera));
+			// The camera rig: the controller moves the root, its pivot tilts the view, the main camera looks down the pivot from
+			// 50 back (src/CameraController.cs:198,245).
+			CameraController cc = Root("CameraController", "CameraController", typeof(CameraController)).GetComponent<CameraController>();
+			cc.cameraPivot = new GameObject("CameraPivot").transform;
+			cc.cameraPivot.SetParent(cc.transform, false);
+			cc.mainCamera = new GameObject("MainCamera").AddComponent<Camera>();
+			cc.mainCamera.gameObject.tag = "MainCamera";
+			cc.mainCamera.transform.SetParent(cc.cameraPivot, false);
+			cc.mainCamera.transform.localPosition = new Vector3(0, 0, -50);
 			UnitManager um = (UnitManager)Root("UnitManager", "UnitManager", typeof(UnitManager)).GetComponent(typeof(UnitManager));
 			// Animal, beast, monster and etc units use a brain named after their unitId.
 			var named = brainNames.AsEnumerable();

@@ -150,7 +150,15 @@ namespace EllaLor
 					}
 
 					blockGameObject.transform.SetParent(transform);
-					blockGameObject.GetComponent<BlockComponent>().InitBlock(roomData, new MapNode(x, y), (MapTerrainType)terrainType);
+					BlockComponent blockComponent = blockGameObject.GetComponent<BlockComponent>();
+					// A tap finds its tile by a trigger on the block itself, on the "Terrain" layer (PlayInputManager).
+					if (blockComponent.boxTrigger == null || blockComponent.boxTrigger.gameObject != blockGameObject)
+					{
+						blockComponent.boxTrigger = blockGameObject.AddComponent<BoxCollider>();
+						blockComponent.boxTrigger.isTrigger = true;
+					}
+					blockGameObject.layer = LayerMask.NameToLayer("Terrain");
+					blockComponent.InitBlock(roomData, new MapNode(x, y), (MapTerrainType)terrainType);
 					blockGameObjectList.Add(blockGameObject);
 				}
 			}

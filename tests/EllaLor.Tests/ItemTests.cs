@@ -34,7 +34,8 @@ namespace EllaLor.Tests
 		public void CraftNeedsMaterialsAndCoinThenMakesTheItem()
 		{
 			using Game game = new Game().NewPlayerInLobby();
-			game.Run("press LobbyUIManager.button_craftpanel", "press CraftPanel.button_processcraft");
+			// Short of materials the craft button is off; the handler itself also stops and hides its overlay.
+			game.Run("press LobbyUIManager.button_craftpanel", "call CraftPanel.ProcessCraft sword_shortsword");
 			Assert.Equal("sword_shortsword", game.Show("CraftPanel.itemId"));
 			Assert.Equal("fadeout", LastOverlayTrigger(game));
 			Assert.Single(RepositoryManager.Instance.playerItemList);
@@ -99,7 +100,9 @@ namespace EllaLor.Tests
 		public void SalvageTheSword()
 		{
 			using Game game = new Game().NewPlayerInLobby();
-			game.Run("press LobbyUIManager.button_unitinfo", "press UnitInfoPanel.equippedItems.0.button", "press UnitInfoPanel.button_salvage");
+			// A worn item can't be salvaged until it is taken off.
+			game.Run("press LobbyUIManager.button_unitinfo", "press UnitInfoPanel.equippedItems.0.button", "press UnitInfoPanel.button_unequipitem",
+				"press LobbyUIManager.button_iteminfo", "press ItemTypeTab#0.button", "press UnitInfoPanel.button_salvage");
 			Assert.Null(Item("sword_shortsword"));
 			Assert.Equal("0 entries", game.Show("UnitInfoPanel.equippedItems"));
 			Relogin(game);

@@ -70,24 +70,33 @@ namespace EllaLor.Tests
 		}
 
 		[Fact]
-		public void RestRewardIsGivenAfterThirtyMinutesInTheLobby()
+		public void RestRewardIsGivenAfterThirtyMinutesInTheLobbyWithOrWithoutAnAd()
 		{
 			using Game game = new Game();
 			game.NewPlayerInLobby();
 			game.Run("press MessagePanel.button_b", "press LobbyUIManager.button_restbonus");
 			Assert.Equal("disabled", game.Show("RestPanel.button_getrestbonus"));
-			// Thirty minutes of lobby frames, at 2 s a frame and one fixed step each.
+			game.Run("press RestPanel.button_close");
+			foreach ((string button, int reward) in new[] { ("button_getrestbonus", 10), ("button_getrestbonuswithad", 20) })
+			{
+				Rest(game);
+				int coin = PlayerManager.Instance.coin;
+				game.Run("press LobbyUIManager.button_restbonus", "press RestPanel." + button);
+				Assert.Equal(coin + reward, PlayerManager.Instance.coin);
+				Assert.Equal("0", game.Show("RestPanel.canvasGroup.alpha"));
+				Assert.True(GameManager.Instance.RestTime < 60);
+			}
+			Assert.Equal("", game.Errors);
+		}
+
+		/// <summary>Thirty minutes of lobby frames, at 2 s a frame and one fixed step each.</summary>
+		static void Rest(Game game)
+		{
 			Time.timeScale = 60;
 			Time.fixedDeltaTime = 2;
-			game.Run("press RestPanel.button_close", "wait 30");
+			game.Run("wait 30");
 			Time.timeScale = 1;
 			Time.fixedDeltaTime = 0.02f;
-			int coin = PlayerManager.Instance.coin;
-			game.Run("press LobbyUIManager.button_restbonus", "press RestPanel.button_getrestbonus");
-			Assert.Equal(coin + 10, PlayerManager.Instance.coin);
-			Assert.Equal("0", game.Show("RestPanel.canvasGroup.alpha"));
-			Assert.True(GameManager.Instance.RestTime < 60);
-			Assert.Equal("", game.Errors);
 		}
 
 		[Fact]
@@ -96,7 +105,10 @@ namespace EllaLor.Tests
 			using Game game = new Game();
 			game.NewPlayerInLobby("Ella");
 			string ella = PlayerManager.Instance.playerData.Name;
-			game.Run("press MessagePanel.button_b", "press LobbyUIManager.button_playerpanel", "press PlayerPanel.button_logout", "wait 2");
+			string unit = RepositoryManager.Instance.playerUnitList[0].name;
+			game.Run("press MessagePanel.button_b",
+				"press LobbyUIManager.button_unitinfo", "press UnitListItem.button_use", "press LobbyDockSlotListItem#8.button", "press UnitInfoPanel.button_close",
+				"press LobbyUIManager.button_playerpanel", "press PlayerPanel.button_logout", "wait 2");
 			try
 			{
 				Environment.SetEnvironmentVariable("ELLALOR_USER", "rival");
@@ -112,6 +124,7 @@ namespace EllaLor.Tests
 			game.Run("press RankerListItem.button_info");
 			Assert.Equal("1", game.Show("ArenaPlayerPanel.canvasGroup.alpha"));
 			Assert.Equal(ella, game.Show("ArenaPlayerPanel.text_playername"));
+			Assert.Equal(unit, game.Show("ArenaPlayerPanel.text_unitname"));
 			Assert.Equal("", game.Errors);
 		}
 

@@ -1,49 +1,134 @@
-using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace EllaLor.Tests
 {
-	/// <summary>Playing a campaign stage: deploy, fight, pause, and the stage result.</summary>
+	/// <summary>A campaign stage: the room, deploying, fighting and spells, pause, and the stage result.</summary>
 	public class StageTests
 	{
-		readonly ITestOutputHelper log;
-		public StageTests(ITestOutputHelper log) { this.log = log; }
-
-		void Dump(Game game)
+		/// <summary>Signs a new player in, puts the hired unit (u2) in the deck's first slot and enters campaign stage 1.</summary>
+		static Game EnterStage()
 		{
-			RoomComponent room = game.Play.sm.currentRoomComponent;
-			log.WriteLine("stage " + game.Play.sm.currentStage.stageId + " room " + room.roomData.roomId + " " + room.roomData.w + "x" + room.roomData.h
-				+ " blocks " + room.blockGameObjectList.Count + " things " + room.thingGameObjectList.Count + " towers " + room.towerGameObjectDictionary.Count
-				+ " items " + room.fieldItemDictionary.Count + " units " + room.unitGameObjectList.Count + " sp " + game.Play.currentSp + " time " + game.Play.pum.text_time.text);
-			foreach (var t in room.thingGameObjectList.Select(g => g.GetComponent<ThingComponent>()))
-				log.WriteLine("  thing " + t.thingType + " " + t.thingId + " " + t.mapNode.x + "," + t.mapNode.y + " " + t.thingOp.camp);
-			foreach (var kv in room.towerGameObjectDictionary)
-				log.WriteLine("  tower " + kv.Value.GetType().Name + " " + kv.Key.x + "," + kv.Key.y + " life " + kv.Value.towerOp.life + " dead " + kv.Value.dead);
-			foreach (var u in UnityEngine.Object.FindObjectsOfType<UnitThinker>())
-				log.WriteLine("  unit " + u.unitData.unitId + " " + u.myCamp + " " + u.unitMovement.mapNode.x + "," + u.unitMovement.mapNode.y + " life " + u.unitHealth.life + " dead " + u.unitHealth.dead);
+			Game game = new Game().NewPlayerInLobby();
+			game.Run("press MessagePanel.button_b",
+				"press LobbyUIManager.button_unitinfo", "press UnitListItem.button_use", "press LobbyDockSlotListItem#8.button", "press UnitInfoPanel.button_close",
+				"press LobbyUIManager.button_campaign", "press StageListItem.button", "wait 2");
+			Assert.Equal("play", Engine.ActiveScene);
+			return game;
+		}
+
+		static RoomComponent Room(Game game) => game.Play.sm.currentRoomComponent;
+
+		/// <summary>The tap command on a tile's top face.</summary>
+		static string TapOn(MapNode tile)
+		{
+			Vector3 top = Object.FindObjectsOfType<BlockComponent>().First(b => b.mapNode == tile).transform.position;
+			Vector3 screen = Camera.main.WorldToScreenPoint(top);
+			return string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", screen.x, screen.y);
+		}
+
+		/// <summary>Runs scaled game time until the condition holds.</summary>
+		static bool RunUntil(System.Func<bool> condition, float gameSeconds)
+		{
+			Time.timeScale = 3;
+			bool met = Engine.RunUntil(condition, gameSeconds / 3);
+			Time.timeScale = 1;
+			return met;
 		}
 
 		[Fact]
-		public void Explore()
+		public void StageLoadsAndUnitsDeployByAutoSpawnAndTapAndCastSpells()
 		{
-			using Game game = new Game();
-			game.NewPlayerInLobby();
-			log.WriteLine(game.Run("press MessagePanel.button_b",
-				"press LobbyUIManager.button_unitinfo", "press UnitListItem.button_use", "press LobbyDockSlotListItem#8.button", "press UnitInfoPanel.button_close",
-				"press LobbyUIManager.button_campaign", "show StageListItem.stageData.stageId", "press StageListItem.button", "wait 3"));
-			log.WriteLine(Engine.ActiveScene + " " + GameManager.Instance.currentCampaign.campaignId + " autospawn " + game.Play.isAutoSpawn);
-			Dump(game);
-			for (int i = 0; i < 6; i++)
-			{
-				game.Run("wait 10");
-				Dump(game);
-			}
-			log.WriteLine(game.Run("show StageResultPanel.canvasGroup.alpha", "show PlayManager.playSceneState"));
-			log.WriteLine(game.Errors);
-			log.WriteLine(string.Join("\n", Engine.ErrorLogs));
+			using Game game = EnterStage();
+			RoomComponent room = Room(game);
+			Assert.Equal(room.roomData.w * room.roomData.h, room.blockGameObjectList.Count);
+			Assert.Contains(room.thingGameObjectList, t => t.GetComponent<ThingComponent>().thingType == ThingType.tree);
+			Assert.True(room.alphaNexusTower != null && room.bravoNexusTower != null);
+			Assert.Contains(room.unitGameObjectList, u => u.GetComponent<UnitThinker>().myCamp == Camp.camp_b);
+			// Auto-spawn put the deck unit on the field; its potion spell is cast, then cools down.
+			Assert.Contains("u2", game.Play.um.spawnedPlayerUnitIdList);
+			Assert.Equal("enabled", game.Show("PlayDockListItemWrapper#0.button_itemspell"));
+			game.Run("press PlayDockListItemWrapper#0.button_itemspell");
+			Assert.Equal("disabled", game.Show("PlayDockListItemWrapper#0.button_itemspell"));
+
+			// Without auto-spawn the restarted stage waits for the player: pick the dock unit, tap a green zone.
+			game.Run("press PlayUIManager.button_autospawn", "press PlayUIManager.button_pause", "press PausePanel.button_restart", "wait 2");
+			Assert.Empty(game.Play.um.spawnedPlayerUnitIdList);
+			int sp = game.Play.currentSp;
+			MapNode zone = Room(game).greenZones.First(z => z.camp == Camp.camp_a && Room(game).roomData.GetStandStatus(z.mapNode)).mapNode;
+			game.Run("press PlayDockPanel.dockUnits.0.button", TapOn(zone));
+			Assert.Contains("u2", game.Play.um.spawnedPlayerUnitIdList);
+			Assert.True(game.Play.currentSp < sp);
+			Assert.Equal("", game.Errors);
+		}
+
+		[Fact]
+		public void PauseResumesRestartsAndGivesUp()
+		{
+			using Game game = EnterStage();
+			game.Run("press PlayUIManager.button_pause");
+			Assert.Equal(PlaySceneState.pause, game.Play.playSceneState);
+			Assert.Equal(0, Time.timeScale);
+			game.Run("press PausePanel.button_resume");
+			Assert.Equal(PlaySceneState.root, game.Play.playSceneState);
+			Assert.Equal(1, Time.timeScale);
+			int loads = game.Play.loadStageCounter;
+			game.Run("press PlayUIManager.button_pause", "press PausePanel.button_restart", "wait 2");
+			Assert.Equal(loads + 1, game.Play.loadStageCounter);
+			Assert.Equal(1, game.Play.sm.currentStage.stageId);
+			game.Run("press PlayUIManager.button_pause", "press PausePanel.button_giveup", "wait 2");
+			Assert.Equal("lobby", Engine.ActiveScene);
+			Assert.Equal("", game.Errors);
+		}
+
+		[Fact]
+		public void EnemyNexusFallingClearsTheStageAndGoesOnToTheNext()
+		{
+			using Game game = EnterStage();
+			string pid = PlayerManager.Instance.playerData.PlayerId;
+			Assert.True(RunUntil(() => game.Play.playSceneState == PlaySceneState.stageresult, 60));
+			Assert.True(Room(game).bravoNexusTower.dead);
+			Assert.NotEmpty(game.Play.pum.panel_spoil.expDictionary);
+			game.Run("wait 1");
+			Assert.Equal("inactive", game.Show("StageResultPanel.panel_waiting"));
+			Assert.Contains(1, game.Server.Player(pid)["StageClearRecord"][0]["ClearedStage"].Select(s => (int)s));
+			game.Run("press StageResultPanel.button_gonow", "wait 3");
+			Assert.Equal(2, game.Play.sm.currentStage.stageId);
+			Assert.Equal("", game.Errors);
+		}
+
+		[Fact]
+		public void TimerOrAllUnitsFallingIsDefeatAndGoesToTheLobby()
+		{
+			using Game game = EnterStage();
+			game.Run("call PlayManager.SetTimer 1", "wait 3");
+			Assert.Equal(PlaySceneState.stageresult, game.Play.playSceneState);
+			Assert.Equal(LanguageManager.Instance.GetTranslate("ui_defeat"), game.Show("StageResultPanel.text_title"));
+			game.Run("press StageResultPanel.button_gonow", "wait 3");
+			Assert.Equal("lobby", Engine.ActiveScene);
+
+			// The only deck unit falls; once its tombstone breaks the stage is lost.
+			game.Run("press LobbyUIManager.button_campaign", "press StageListItem.button", "wait 2");
+			UnitThinker unit = game.Play.um.playerUnitComponentDictionary["u2"];
+			UnitThinker enemy = Room(game).unitGameObjectList.Select(u => u.GetComponent<UnitThinker>()).First(u => u.myCamp == Camp.camp_b);
+			unit.unitHealth.TakeDamage(1000, 1000, Direction.down, false, enemy);
+			Assert.True(RunUntil(() => game.Play.playSceneState == PlaySceneState.stageresult, 20));
+			Assert.Equal(LanguageManager.Instance.GetTranslate("ui_defeat"), game.Show("StageResultPanel.text_title"));
+			Assert.True(RunUntil(() => Engine.ActiveScene == "lobby", 12));
+			Assert.Equal("", game.Errors);
+		}
+
+		[Fact]
+		public void FailedRewardShowsTheError()
+		{
+			using Game game = EnterStage();
+			game.Server.Player(PlayerManager.Instance.playerData.PlayerId)["CampaignProgress"] = new Newtonsoft.Json.Linq.JArray();
+			game.Run("call PlayManager.SetTimer 1", "wait 3");
+			Assert.Equal("1", game.Show("ErrorPanel.canvasGroup.alpha"));
+			Assert.Equal(0, Time.timeScale);
+			Assert.Equal("", game.Errors);
 		}
 	}
 }
