@@ -9,7 +9,6 @@ namespace EllaLor
     /// </summary>
     public class CraftListItem : MonoBehaviour
     {
-        CraftPanel craftPanel;
         public EquipmentModel itemData;
 
         public Button button;
@@ -20,7 +19,6 @@ namespace EllaLor
 
         public void InitCraftListItem(CraftPanel craftPanel, EquipmentModel itemData)
         {
-            this.craftPanel = craftPanel;
             this.itemData = itemData;
 
             this.image_icon.sprite = SpriteManager.Instance.GetSprite(itemData.icon);

@@ -10,7 +10,6 @@ namespace EllaLor
     /// </summary>
     public class ItemListItem : MonoBehaviour
     {
-        UnitInfoPanel unitInfoPanel;
         ItemModel itemData;
         public UnitItem unitItem;
 
@@ -24,7 +23,6 @@ namespace EllaLor
 
         public void Init(UnitInfoPanel unitInfoPanel, UnitItem unitItem, ItemModel itemData, ItemSlotType itemSlotType)
         {
-            this.unitInfoPanel = unitInfoPanel;
             this.unitItem = unitItem;
             this.itemData = itemData;
             this.UpdateListItem();

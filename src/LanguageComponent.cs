@@ -24,16 +24,7 @@ namespace EllaLor
         {
             if (!string.IsNullOrEmpty(key))
             {
-                string translated = LanguageManager.Instance.GetTranslate(key);
-                TextMeshProUGUI tmpText = GetComponent<TextMeshProUGUI>();
-                if (tmpText != null)
-                {
-                    tmpText.text = translated;
-                }
-                else
-                {
-                    GetComponent<Text>().text = translated;
-                }
+                GetComponent<TextMeshProUGUI>().text = LanguageManager.Instance.GetTranslate(key);
             }
             UpdateFontSize();
             UpdateFontType();

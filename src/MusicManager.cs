@@ -4,16 +4,11 @@ namespace EllaLor
 {
 	/// <summary>
 	/// Persistent singleton for background music (track 1 lobby, 2 play). There is no audio here:
-	/// it keeps the on/off setting in PlayerPrefs and remembers the current track.
+	/// it keeps the on/off setting in PlayerPrefs.
 	/// </summary>
 	public class MusicManager : MonoBehaviour
 	{
 		private static MusicManager _instance;
-
-		/// <summary>
-		/// Track last asked for; 0 before any.
-		/// </summary>
-		public int currentTrack;
 
 		public static MusicManager Instance
 		{
@@ -44,7 +39,6 @@ namespace EllaLor
 
 		public void PlayTrack(int track)
 		{
-			currentTrack = track;
 		}
 
 		public bool GetMusicState()

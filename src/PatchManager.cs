@@ -46,7 +46,6 @@ namespace EllaLor
 			string dbPath = Application.persistentDataPath + "/zentabex.db";
 			string sql = File.ReadAllText(Application.streamingAssetsPath + "/zentabex.sql");
 			string shippedHash = GetHash(sql);
-			yield return null;
 
 			if (File.Exists(dbPath) && GetInstalledHash(dbPath) == shippedHash)
 			{
@@ -76,32 +75,23 @@ namespace EllaLor
 			sQLiteDB.Close();
 
 			hashString = shippedHash;
-			yield return null;
 		}
 
 		/// <summary>
-		/// The hash recorded in an installed database, or null when it has none (or is no
-		/// database of ours).
+		/// The hash recorded in an installed database, or null when it has none.
 		/// </summary>
 		private string GetInstalledHash(string dbPath)
 		{
 			string installedHash = null;
 			SQLiteDB sQLiteDB = new SQLiteDB();
 			sQLiteDB.Open(dbPath);
-			try
+			SQLiteQuery q = new SQLiteQuery(sQLiteDB, "select * from _database where key=?");
+			q.Bind("hash");
+			while (q.Step())
 			{
-				SQLiteQuery q = new SQLiteQuery(sQLiteDB, "select * from _database where key=?");
-				q.Bind("hash");
-				while (q.Step())
-				{
-					installedHash = q.GetString("value");
-				}
-				q.Release();
+				installedHash = q.GetString("value");
 			}
-			catch (Exception)
-			{
-				installedHash = null;
-			}
+			q.Release();
 			sQLiteDB.Close();
 			return installedHash;
 		}

@@ -107,12 +107,9 @@ namespace EllaLor
 		public void UpdateBuffData(List<DDBBuff> buffList)
 		{
 			buffExpireTimes.Clear();
-			if (buffList != null)
+			foreach (DDBBuff buff in buffList)
 			{
-				foreach (DDBBuff buff in buffList)
-				{
-					buffExpireTimes[buff.BuffId] = DateTime.Parse(buff.ExpireDateTime);
-				}
+				buffExpireTimes[buff.BuffId] = DateTime.Parse(buff.ExpireDateTime);
 			}
 		}
 
@@ -127,7 +124,7 @@ namespace EllaLor
 
 		public void UpdateBuyCounter(Dictionary<string, int> counter)
 		{
-			buyCounter = counter ?? new Dictionary<string, int>();
+			buyCounter = counter;
 		}
 
 		public int GetBuyCount(string shopItemId)
@@ -172,8 +169,8 @@ namespace EllaLor
 		}
 
 		/// <summary>
-		/// Material shop basket holding the shortfall of each material of the set; currencies and
-		/// materials the shop doesn't sell are left out.
+		/// Material shop basket holding the shortfall of each material of the set; currencies are
+		/// left out.
 		/// </summary>
 		public List<ShopItemSet> MakeBasketWithNeed(List<MaterialSet> materials)
 		{
@@ -192,24 +189,16 @@ namespace EllaLor
 					continue;
 				}
 				ShopItemModel shopItem = shopItemList.Find(s => s.itemId == materialSet.materialId);
-				if (shopItem != null)
-				{
-					basket.Add(new ShopItemSet(shopItem.shopItemId, need));
-				}
+				basket.Add(new ShopItemSet(shopItem.shopItemId, need));
 			}
 			return basket;
 		}
 
 		public bool IsStageCleared(string campaignId, int stageId)
 		{
-			if (playerData.StageClearRecord == null)
-			{
-				return false;
-			}
-
 			foreach (DDBStageClearRecord record in playerData.StageClearRecord)
 			{
-				if (record.CampaignId == campaignId && record.ClearedStage != null && Array.IndexOf(record.ClearedStage, stageId) >= 0)
+				if (record.CampaignId == campaignId && Array.IndexOf(record.ClearedStage, stageId) >= 0)
 				{
 					return true;
 				}
@@ -309,8 +298,8 @@ namespace EllaLor
 		// Unit items
 		//////
 		/// <summary>
-		/// One entry per equipment slot, in slot order, null for an empty slot. istest true reads
-		/// the player's items, false the stage units' items.
+		/// One entry per equipment slot, in slot order, null for an empty slot. Every caller passes
+		/// istest true: the player's items.
 		/// </summary>
 		public List<UnitItem> GetUnitItems(bool istest, string unitId)
 		{
@@ -318,14 +307,14 @@ namespace EllaLor
 
 			for (int i = 0; i < UnitEquipment.numberOfEquipmentSlot; i++)
 			{
-				unitItems.Add(GetUnitItem(istest, unitId, i));
+				unitItems.Add(RepositoryManager.Instance.GetPlayerItem(unitId, i));
 			}
 			return unitItems;
 		}
 
 		/// <summary>
-		/// One EquipmentSlot per slot index, in slot order. A filled slot holds a clone of the item
-		/// data with the item's own options.
+		/// One EquipmentSlot per slot index of the player's unit, in slot order. A filled slot holds a
+		/// clone of the item data with the item's own options.
 		/// </summary>
 		public List<EquipmentSlot> GetEquipmentSlotsData(bool istest, string unitId)
 		{
@@ -342,7 +331,7 @@ namespace EllaLor
 				EquipmentSlot equipmentSlot = new EquipmentSlot(i, ItemSlotType.equipment, ItemType.equipment, 0, 0, equipmentType);
 				equipmentSlotList.Add(equipmentSlot);
 
-				UnitItem unitItem = GetUnitItem(istest, unitId, i);
+				UnitItem unitItem = RepositoryManager.Instance.GetPlayerItem(unitId, i);
 				if (unitItem != null)
 				{
 					// Clone is virtual, so the copy keeps its Weapon/Armor/Tool/AccessoryModel type.
@@ -355,13 +344,6 @@ namespace EllaLor
 			}
 
 			return equipmentSlotList;
-		}
-
-		private UnitItem GetUnitItem(bool istest, string unitId, int slotIndex)
-		{
-			return istest
-				? RepositoryManager.Instance.GetPlayerItem(unitId, slotIndex)
-				: RepositoryManager.Instance.GetStageUnitItem(unitId, slotIndex);
 		}
 
 		//////

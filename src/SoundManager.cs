@@ -4,16 +4,11 @@ namespace EllaLor
 {
 	/// <summary>
 	/// Persistent singleton for sound effects. There is no audio here: it keeps the on/off setting
-	/// in PlayerPrefs and remembers the last effect asked for.
+	/// in PlayerPrefs.
 	/// </summary>
 	public class SoundManager : MonoBehaviour
 	{
 		private static SoundManager _instance;
-
-		/// <summary>
-		/// Id of the last effect played while sound effects were on.
-		/// </summary>
-		public string lastPlayedId;
 
 		public static SoundManager Instance
 		{
@@ -44,10 +39,6 @@ namespace EllaLor
 
 		public void Play(string id)
 		{
-			if (GetSFXState())
-			{
-				lastPlayedId = id;
-			}
 		}
 
 		public bool GetSFXState()

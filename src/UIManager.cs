@@ -7,8 +7,8 @@ namespace EllaLor
 {
     /// <summary>
     /// Scene HUD found by the tag "UIManager" in the lobby and in play: toasts, the scene
-    /// transition, the SP gauge, the play dock and spell dock, the attack range, floating message
-    /// huds and the lobby unit preview.
+    /// transition, the SP gauge, the play dock and spell dock, the attack range and floating
+    /// message huds. There is no unit render here: the lobby unit preview draws nothing.
     /// </summary>
     public class UIManager : MonoBehaviour
     {
@@ -31,11 +31,6 @@ namespace EllaLor
         [Header("Canvas Hud")]
         public CanvasHud prefab_canvashud;
         public Transform container_canvashud;
-
-        [Header("Unit Preview")]
-        public UnitModel previewUnitData;
-        public UnitStyle previewUnitStyle;
-        public List<EquipmentSlot> previewEquipmentSlots;
 
         /// <summary>
         /// The transition object is activated in Awake so that it is active before Init closes it.
@@ -75,16 +70,13 @@ namespace EllaLor
             if (weaponUnitItem != null)
             {
                 WeaponModel weaponData = (WeaponModel)RepositoryManager.Instance.GetItemData(weaponUnitItem.itemId);
-                if (weaponData.range != null)
+                foreach (MapNode offset in weaponData.range)
                 {
-                    foreach (MapNode offset in weaponData.range)
+                    MapNode node = mapNode + offset;
+                    // Tiles outside the room are left out.
+                    if (node.x >= 0 && node.x < roomData.w && node.y >= 0 && node.y < roomData.h)
                     {
-                        MapNode node = mapNode + offset;
-                        // Tiles outside the room are left out.
-                        if (node.x >= 0 && node.x < roomData.w && node.y >= 0 && node.y < roomData.h)
-                        {
-                            meleeRange.Add(node);
-                        }
+                        meleeRange.Add(node);
                     }
                 }
             }
@@ -102,21 +94,12 @@ namespace EllaLor
             canvasHud.Init(target, message, offset, fontColor, outlineColor);
         }
 
-        /// <summary>
-        /// The preview keeps the last unit shown until it is cleared.
-        /// </summary>
         public void UpdateUnitPreview(UnitModel unitData, UnitStyle unitStyle, List<EquipmentSlot> equipmentSlots)
         {
-            previewUnitData = unitData;
-            previewUnitStyle = unitStyle;
-            previewEquipmentSlots = equipmentSlots;
         }
 
         public void ClearUnitPreview()
         {
-            previewUnitData = null;
-            previewUnitStyle = null;
-            previewEquipmentSlots = null;
         }
     }
 }

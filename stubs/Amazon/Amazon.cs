@@ -19,7 +19,6 @@ namespace Amazon
 	{
 		public enum HttpClientOption
 		{
-			UnityWWW,
 			UnityWebRequest,
 		}
 
@@ -78,14 +77,12 @@ namespace Amazon.Runtime
 
 	public class AmazonServiceResult<TRequest, TResponse>
 	{
-		public AmazonServiceResult(TRequest request, TResponse response, Exception exception)
+		public AmazonServiceResult(TResponse response, Exception exception)
 		{
-			Request = request;
 			Response = response;
 			Exception = exception;
 		}
 
-		public TRequest Request { get; private set; }
 		public TResponse Response { get; private set; }
 		public Exception Exception { get; private set; }
 	}

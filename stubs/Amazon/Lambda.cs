@@ -20,7 +20,7 @@ namespace Amazon.Lambda
 		public void InvokeAsync(InvokeRequest request, AmazonServiceCallback<InvokeRequest, InvokeResponse> callback)
 		{
 			InvokeResponse response = new InvokeResponse { Payload = new MemoryStream(Encoding.UTF8.GetBytes("{}")) };
-			callback(new AmazonServiceResult<InvokeRequest, InvokeResponse>(request, response, null));
+			callback(new AmazonServiceResult<InvokeRequest, InvokeResponse>(response, null));
 		}
 	}
 }

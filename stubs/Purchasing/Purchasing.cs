@@ -7,7 +7,7 @@
 //   builder.AddProduct("gem_a", ProductType.Consumable);             // ... one per shop item id
 //   UnityPurchasing.Initialize(this, builder);                        // this : IStoreListener; OnInitialized(controller, extensions) at once
 //   controller.InitiatePurchase("gem_a");                             // answers at once:
-//     paid   -> ProcessPurchase(e): e.purchasedProduct.definition.id / .receipt / .transactionID; return PurchaseProcessingResult.Complete
+//     paid   -> ProcessPurchase(e): e.purchasedProduct.definition.id / .receipt; return PurchaseProcessingResult.Complete
 //     unpaid -> OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined)
 using System;
 using System.Collections.Generic;
@@ -18,33 +18,21 @@ namespace UnityEngine.Purchasing
 	public enum ProductType
 	{
 		Consumable,
-		NonConsumable,
-		Subscription,
 	}
 
 	public enum PurchaseProcessingResult
 	{
 		Complete,
-		Pending,
 	}
 
 	public enum PurchaseFailureReason
 	{
-		PurchasingUnavailable,
-		ExistingPurchasePending,
 		ProductUnavailable,
-		SignatureInvalid,
-		UserCancelled,
 		PaymentDeclined,
-		DuplicateTransaction,
-		Unknown,
 	}
 
 	public enum InitializationFailureReason
 	{
-		PurchasingUnavailable,
-		NoProductsAvailable,
-		AppNotKnown,
 	}
 
 	public interface IPurchasingModule
@@ -79,7 +67,6 @@ namespace UnityEngine.Purchasing
 	public class ProductDefinition
 	{
 		public string id { get; internal set; }
-		public ProductType type { get; internal set; }
 	}
 
 	public class Product
@@ -87,7 +74,6 @@ namespace UnityEngine.Purchasing
 		public ProductDefinition definition { get; internal set; }
 		/// <summary>The store receipt (JSON), null until paid.</summary>
 		public string receipt { get; internal set; }
-		public string transactionID { get; internal set; }
 	}
 
 	public class PurchaseEventArgs
@@ -106,7 +92,7 @@ namespace UnityEngine.Purchasing
 
 		public ConfigurationBuilder AddProduct(string id, ProductType type)
 		{
-			products[id] = new ProductDefinition { id = id, type = type };
+			products[id] = new ProductDefinition { id = id };
 			return this;
 		}
 	}
@@ -159,11 +145,10 @@ namespace UnityEngine.Purchasing
 				return;
 			}
 			payNext = false;
-			product.transactionID = Guid.NewGuid().ToString();
 			product.receipt = JsonConvert.SerializeObject(new Dictionary<string, string>
 			{
 				{ "Store", "StandInStore" },
-				{ "TransactionID", product.transactionID },
+				{ "TransactionID", Guid.NewGuid().ToString() },
 				{ "Payload", productId },
 			});
 			listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Animator: records triggers and bools; there are no clips, so no animation event fires.
+// Stand-in for UnityEngine.Animator: records triggers (bools are not kept: nothing reads them back); there are no clips, so no animation event fires.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,8 +10,6 @@ namespace UnityEngine
 		/// <summary>Every trigger set, oldest first.</summary>
 		public readonly List<string> triggers = new List<string>();
 
-		private readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-
 		public void SetTrigger(string name)
 		{
 			triggers.Add(name);
@@ -19,14 +17,6 @@ namespace UnityEngine
 
 		public void SetBool(string name, bool value)
 		{
-			bools[name] = value;
-		}
-
-		public bool GetBool(string name)
-		{
-			bool value;
-			bools.TryGetValue(name, out value);
-			return value;
 		}
 	}
 }

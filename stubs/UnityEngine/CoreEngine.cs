@@ -13,12 +13,10 @@
 //   Engine.RunOnMain(Action body)                    runs game code now inside the main-thread context (use it to press buttons
 //                                                    or call handlers between frames, so ContinueWith/await land on the main thread).
 //   Engine.Post(Action action)                       queues an action for the start of the next frame.
-//   Engine.SendToAll(string message, object arg)     calls a message (e.g. "OnApplicationQuit", "OnApplicationFocus") on every live behaviour.
 //   Engine.Errors                                    exceptions thrown by game code during frames (also logged with Debug.LogError).
-//   Engine.ErrorLogs                                 every Debug.LogError/LogException message.
-//   Engine.LogToConsole                              false silences Debug.Log* console output (ErrorLogs still records).
+//   Engine.LogToConsole                              false silences Debug.Log* console output.
 //   Engine.QuitRequested                             set by Application.Quit().
-//   Engine.ActiveScene, Engine.ScenesLoaded          name of the current scene; number of scene loads so far.
+//   Engine.ActiveScene                               name of the current scene.
 // A frame: queued task continuations, Start, FixedUpdate (fixed step 0.02 s), Update, coroutines, Invoke timers, LateUpdate,
 // end-of-frame coroutines, the destroy queue, a pending scene load. It runs as a Task on a main-thread TaskScheduler (and a
 // matching SynchronizationContext), so ContinueWith/await inside a frame continue on the caller's thread at the next frame.
@@ -45,11 +43,9 @@ namespace UnityEngine
 		private const BindingFlags AllInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
 		public static readonly List<Exception> Errors = new List<Exception>();
-		public static readonly List<string> ErrorLogs = new List<string>();
 		public static bool LogToConsole = true;
 		public static bool QuitRequested;
 		public static string ActiveScene { get; private set; } = "";
-		public static int ScenesLoaded { get; private set; }
 
 		private static readonly Assembly stubs = typeof(Engine).Assembly;
 		private static readonly List<GameObject> objects = new List<GameObject>();
@@ -75,7 +71,6 @@ namespace UnityEngine
 			public MonoBehaviour owner;
 			public string name;
 			public float due;
-			public float repeat;
 			public bool cancelled;
 		}
 
@@ -135,24 +130,8 @@ namespace UnityEngine
 			Resources.Reset();
 			PlayerPrefs.Reset();
 			Errors.Clear();
-			ErrorLogs.Clear();
 			QuitRequested = false;
 			ActiveScene = "";
-			ScenesLoaded = 0;
-		}
-
-		public static void SendToAll(string message, object arg)
-		{
-			RunOnMain(() =>
-			{
-				foreach (Component c in components.ToArray())
-				{
-					if (c is MonoBehaviour && c.awoken && !c.destroyed)
-					{
-						CallMessage(c, message, arg);
-					}
-				}
-			});
 		}
 
 		/// <summary>
@@ -237,7 +216,7 @@ namespace UnityEngine
 					mb.started = true;
 					if (CallMessage(mb, "Start", null) is IEnumerator routine && IsRunning(mb))
 					{
-						StartCoroutine(mb, routine, null);
+						StartCoroutine(mb, routine);
 					}
 				}
 			}
@@ -683,7 +662,6 @@ namespace UnityEngine
 				}
 			}
 			ActiveScene = name;
-			ScenesLoaded++;
 			List<KeyValuePair<Component, bool>> list = new List<KeyValuePair<Component, bool>>();
 			built = list;
 			try
@@ -718,14 +696,14 @@ namespace UnityEngine
 		/// </summary>
 		public static GameObject NewPlaceholder(string name)
 		{
-			GameObject go = new GameObject(name, true, null);
+			GameObject go = new GameObject(name, true);
 			go.isPlaceholder = true;
 			return go;
 		}
 
 		internal static GameObject NewAssetPlaceholder(string name)
 		{
-			GameObject go = new GameObject(name, true, null, true);
+			GameObject go = new GameObject(name, true, true);
 			go.isPlaceholder = true;
 			return go;
 		}
@@ -971,7 +949,7 @@ namespace UnityEngine
 
 		private static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map, List<Component> made)
 		{
-			GameObject clone = new GameObject(source.name, source.transform is RectTransform, null);
+			GameObject clone = new GameObject(source.name, source.transform is RectTransform);
 			clone.tag = source.tag;
 			clone.layer = source.layer;
 			clone.activeSelfValue = source.activeSelfValue;
@@ -1086,7 +1064,7 @@ namespace UnityEngine
 		#endregion
 
 		#region coroutines
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null)
 			{
@@ -1097,7 +1075,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			Coroutine co = new Coroutine(owner, routine, methodName);
+			Coroutine co = new Coroutine(owner, routine);
 			coroutines.Add(co);
 			Advance(co);
 			return co;
@@ -1148,7 +1126,7 @@ namespace UnityEngine
 					continue;
 				}
 				object current = top.Current;
-				if (current is IEnumerator nested && !(current is CustomYieldInstruction))
+				if (current is IEnumerator nested)
 				{
 					co.stack.Push(nested);
 					continue;
@@ -1158,10 +1136,6 @@ namespace UnityEngine
 				if (current is WaitForSeconds ws)
 				{
 					co.resumeAt = Time.time + ws.seconds;
-				}
-				else if (current is WaitForSecondsRealtime wr)
-				{
-					co.resumeAt = Time.realtimeSinceStartup + wr.waitTime;
 				}
 				return;
 			}
@@ -1197,8 +1171,6 @@ namespace UnityEngine
 			{
 				case WaitForSeconds _:
 					return Time.time >= co.resumeAt;
-				case WaitForSecondsRealtime _:
-					return Time.realtimeSinceStartup >= co.resumeAt;
 				case Coroutine other:
 					return other.done;
 				case CustomYieldInstruction custom:
@@ -1219,9 +1191,9 @@ namespace UnityEngine
 		#endregion
 
 		#region invoke
-		internal static void AddInvoke(MonoBehaviour owner, string name, float time, float repeat)
+		internal static void AddInvoke(MonoBehaviour owner, string name, float time)
 		{
-			invokes.Add(new Invocation { owner = owner, name = name, due = Time.time + time, repeat = repeat });
+			invokes.Add(new Invocation { owner = owner, name = name, due = Time.time + time });
 		}
 
 		internal static void CancelInvoke(MonoBehaviour owner, string name)
@@ -1248,14 +1220,7 @@ namespace UnityEngine
 					i.cancelled = true;
 					continue;
 				}
-				if (i.repeat > 0f)
-				{
-					i.due += i.repeat;
-				}
-				else
-				{
-					i.cancelled = true;
-				}
+				i.cancelled = true;
 				CallMethod(i.owner, i.name, null);
 			}
 		}
@@ -1268,19 +1233,15 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal readonly MonoBehaviour owner;
-		internal readonly IEnumerator routine;
-		internal readonly string methodName;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object wait;
 		internal float resumeAt;
 		internal int yieldFrame;
 		internal bool done;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			this.owner = owner;
-			this.routine = routine;
-			this.methodName = methodName;
 			stack.Push(routine);
 		}
 	}
@@ -1299,38 +1260,16 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	/// <summary>
-	/// Waits the given seconds of unscaled time.
-	/// </summary>
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		public float waitTime { get; set; }
-
-		public WaitForSecondsRealtime(float time) { waitTime = time; }
-
-		public override bool keepWaiting { get { return false; } }
-	}
-
 	public sealed class WaitForEndOfFrame : YieldInstruction
-	{
-	}
-
-	public sealed class WaitForFixedUpdate : YieldInstruction
 	{
 	}
 
 	/// <summary>
 	/// A yield instruction that waits while keepWaiting is true (checked once a frame).
 	/// </summary>
-	public abstract class CustomYieldInstruction : IEnumerator
+	public abstract class CustomYieldInstruction
 	{
 		public abstract bool keepWaiting { get; }
-
-		public object Current { get { return null; } }
-
-		public bool MoveNext() { return keepWaiting; }
-
-		public virtual void Reset() { }
 	}
 
 	public class MissingReferenceException : Exception
@@ -1344,9 +1283,7 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime { get; internal set; }
-		public static float unscaledDeltaTime { get; private set; }
 		public static float time { get; private set; }
-		public static float unscaledTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
 		public static float timeScale { get; set; } = 1f;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -1355,8 +1292,6 @@ namespace UnityEngine
 		internal static void Advance(float step)
 		{
 			frameCount++;
-			unscaledDeltaTime = step;
-			unscaledTime += step;
 			realtimeSinceStartup += step;
 			deltaTime = step * timeScale;
 			time += deltaTime;
@@ -1365,9 +1300,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			deltaTime = 0f;
-			unscaledDeltaTime = 0f;
 			time = 0f;
-			unscaledTime = 0f;
 			realtimeSinceStartup = 0f;
 			timeScale = 1f;
 			fixedDeltaTime = 0.02f;

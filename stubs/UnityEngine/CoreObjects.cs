@@ -62,20 +62,11 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original) { return Engine.Clone(original, null, false, Vector3.zero, Quaternion.identity); }
 
-		public static Object Instantiate(Object original, Transform parent) { return Engine.Clone(original, parent, false, Vector3.zero, Quaternion.identity); }
-
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, null, true, position, rotation); }
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Engine.Clone(original, parent, true, position, rotation); }
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent); }
-
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Instantiate((Object)original, position, rotation, parent); }
-
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 
 		public static Object FindObjectOfType(Type type)
@@ -103,40 +94,18 @@ namespace UnityEngine
 		internal bool isAsset;
 		private Transform transformValue;
 
-		public GameObject() : this("New Game Object") { }
+		public GameObject(string name) : this(name, false) { }
 
-		public GameObject(string name) : this(name, false, null) { }
-
-		public GameObject(string name, params Type[] components) : this(name, false, components) { }
-
-		internal GameObject(string name, bool rect, Type[] types, bool asset = false)
+		internal GameObject(string name, bool rect, bool asset = false)
 		{
 			this.name = name;
 			isAsset = asset;
-			bool useRect = rect;
-			if (types != null)
-			{
-				foreach (Type t in types)
-				{
-					useRect |= typeof(RectTransform).IsAssignableFrom(t);
-				}
-			}
-			transformValue = useRect ? new RectTransform() : new Transform();
+			transformValue = rect ? new RectTransform() : new Transform();
 			transformValue.gameObject = this;
-			this.components.Add(transformValue);
+			components.Add(transformValue);
 			if (!asset)
 			{
 				Engine.Register(this);
-			}
-			if (types != null)
-			{
-				foreach (Type t in types)
-				{
-					if (!typeof(Transform).IsAssignableFrom(t))
-					{
-						AddComponent(t);
-					}
-				}
 			}
 		}
 
@@ -226,8 +195,6 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
 			T found = FindInChildren<T>(this, includeInactive);
@@ -294,52 +261,6 @@ namespace UnityEngine
 			}
 		}
 
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = transform; t != null; t = t.parent)
-			{
-				foreach (Component c in t.gameObject.components)
-				{
-					if (c is T found && !c.destroyed)
-					{
-						return found;
-					}
-				}
-			}
-			return default(T);
-		}
-
-		/// <summary>
-		/// Finds an active object by name, or by a "a/b/c" path from a root.
-		/// </summary>
-		public static GameObject Find(string name)
-		{
-			foreach (GameObject go in Engine.LiveObjects())
-			{
-				if (!go.activeInHierarchy)
-				{
-					continue;
-				}
-				if (name.Contains("/"))
-				{
-					string path = name.TrimStart('/');
-					if (go.transform.parent == null && path.StartsWith(go.name + "/"))
-					{
-						Transform t = go.transform.Find(path.Substring(go.name.Length + 1));
-						if (t != null && t.gameObject.activeInHierarchy)
-						{
-							return t.gameObject;
-						}
-					}
-				}
-				else if (go.name == name)
-				{
-					return go;
-				}
-			}
-			return null;
-		}
-
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
 			foreach (GameObject go in Engine.LiveObjects())
@@ -350,19 +271,6 @@ namespace UnityEngine
 				}
 			}
 			return null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in Engine.LiveObjects())
-			{
-				if (go.tag == tag && go.activeInHierarchy)
-				{
-					list.Add(go);
-				}
-			}
-			return list.ToArray();
 		}
 	}
 
@@ -395,29 +303,11 @@ namespace UnityEngine
 			}
 		}
 
-		public string tag
-		{
-			get { return gameObjectValue.tag; }
-			set { gameObjectValue.tag = value; }
-		}
-
-		public bool CompareTag(string tag) { return gameObjectValue.tag == tag; }
-
 		public T GetComponent<T>() { return gameObjectValue.GetComponent<T>(); }
-
-		public Component GetComponent(Type type) { return gameObjectValue.GetComponent(type); }
-
-		public T[] GetComponents<T>() { return gameObjectValue.GetComponents<T>(); }
 
 		public T GetComponentInChildren<T>() { return gameObjectValue.GetComponentInChildren<T>(false); }
 
-		public T GetComponentInChildren<T>(bool includeInactive) { return gameObjectValue.GetComponentInChildren<T>(includeInactive); }
-
 		public T[] GetComponentsInChildren<T>() { return gameObjectValue.GetComponentsInChildren<T>(false); }
-
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObjectValue.GetComponentsInChildren<T>(includeInactive); }
-
-		public T GetComponentInParent<T>() { return gameObjectValue.GetComponentInParent<T>(); }
 	}
 
 	/// <summary>
@@ -452,29 +342,19 @@ namespace UnityEngine
 	{
 		internal bool started;
 
-		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
+		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
 			IEnumerator routine = Engine.CallMethod(this, methodName, value) as IEnumerator;
-			return routine == null ? null : Engine.StartCoroutine(this, routine, methodName);
+			return routine == null ? null : Engine.StartCoroutine(this, routine);
 		}
 
 		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
 
-		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.routine == routine); }
-
-		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.methodName == methodName); }
-
-		public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
-
-		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
-
-		public void CancelInvoke() { Engine.CancelInvoke(this, null); }
+		public void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time); }
 
 		public void CancelInvoke(string methodName) { Engine.CancelInvoke(this, methodName); }
 	}
@@ -520,8 +400,6 @@ namespace UnityEngine
 
 		public Vector3 localScale { get { return localScaleValue; } set { localScaleValue = value; } }
 
-		public Vector3 localEulerAngles { get { return localRotationValue.eulerAngles; } set { localRotationValue = Quaternion.Euler(value); } }
-
 		public Vector3 position
 		{
 			get { return parentValue == null ? localPositionValue : parentValue.TransformPoint(localPositionValue); }
@@ -534,18 +412,12 @@ namespace UnityEngine
 			set { localRotationValue = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-
 		public Vector3 lossyScale
 		{
 			get { return parentValue == null ? localScaleValue : Vector3.Scale(parentValue.lossyScale, localScaleValue); }
 		}
 
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-
-		public Vector3 right { get { return rotation * Vector3.right; } }
-
-		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
 
@@ -577,8 +449,6 @@ namespace UnityEngine
 
 		public int childCount { get { return children.Count; } }
 
-		public Transform GetChild(int index) { return children[index]; }
-
 		public void SetParent(Transform parent) { SetParent(parent, true); }
 
 		public void SetParent(Transform newParent, bool worldPositionStays)
@@ -607,10 +477,6 @@ namespace UnityEngine
 
 		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-		public int GetSiblingIndex() { return parentValue == null ? 0 : parentValue.children.IndexOf(this); }
-
 		public void SetSiblingIndex(int index)
 		{
 			if (parentValue == null)
@@ -622,48 +488,9 @@ namespace UnityEngine
 			list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
 		}
 
-		/// <summary>
-		/// Finds a child by name, or a descendant by an "a/b/c" path.
-		/// </summary>
-		public Transform Find(string n)
-		{
-			Transform t = this;
-			foreach (string part in n.Split('/'))
-			{
-				Transform next = null;
-				foreach (Transform c in t.children)
-				{
-					if (c.name == part)
-					{
-						next = c;
-						break;
-					}
-				}
-				if (next == null)
-				{
-					return null;
-				}
-				t = next;
-			}
-			return t;
-		}
-
 		public void Translate(Vector3 translation) { position += rotation * translation; }
 
 		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			position += relativeTo == Space.World ? translation : rotation * translation;
-		}
-
-		public void Rotate(Vector3 eulers) { localRotationValue = localRotationValue * Quaternion.Euler(eulers); }
-
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-
-		public void LookAt(Transform target) { LookAt(target.position); }
-
-		public void LookAt(Vector3 worldPosition) { rotation = Quaternion.LookRotation(worldPosition - position); }
 
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 	}
@@ -675,13 +502,8 @@ namespace UnityEngine
 	{
 		public Vector2 anchoredPosition { get; set; }
 		public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
-		public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 offsetMin { get; set; }
 		public Vector2 offsetMax { get; set; }
-
-		public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
 
 		internal override void CopyLocal(Transform other)
 		{
@@ -690,18 +512,9 @@ namespace UnityEngine
 			{
 				anchoredPosition = r.anchoredPosition;
 				sizeDelta = r.sizeDelta;
-				anchorMin = r.anchorMin;
-				anchorMax = r.anchorMax;
-				pivot = r.pivot;
 				offsetMin = r.offsetMin;
 				offsetMax = r.offsetMax;
 			}
 		}
-	}
-
-	public enum Space
-	{
-		World = 0,
-		Self = 1
 	}
 }

@@ -9,7 +9,7 @@ using Newtonsoft.Json;
 namespace UnityEngine
 {
 	/// <summary>
-	/// Writes to the console; errors are also kept in Engine.ErrorLogs.
+	/// Writes to the console (errors to standard error).
 	/// </summary>
 	public static class Debug
 	{
@@ -28,10 +28,6 @@ namespace UnityEngine
 			string text = message == null ? "Null" : message.ToString();
 			lock (gate)
 			{
-				if (error)
-				{
-					Engine.ErrorLogs.Add(text);
-				}
 				if (Engine.LogToConsole)
 				{
 					(error ? Console.Error : Console.Out).WriteLine(prefix + text);
@@ -42,32 +38,19 @@ namespace UnityEngine
 
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0,
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
-		WindowsEditor = 7,
 		IPhonePlayer = 8,
 		Android = 11,
-		LinuxPlayer = 13,
-		LinuxEditor = 16
+		LinuxPlayer = 13
 	}
 
 	public enum SystemLanguage
 	{
 		English = 10,
-		Korean = 23,
-		Unknown = 42
+		Korean = 23
 	}
 
 	public enum DeviceOrientation
 	{
-		Unknown = 0,
-		Portrait = 1,
-		PortraitUpsideDown = 2,
-		LandscapeLeft = 3,
-		LandscapeRight = 4,
-		FaceUp = 5,
-		FaceDown = 6
 	}
 
 	/// <summary>
@@ -90,8 +73,6 @@ namespace UnityEngine
 		}
 
 		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
-
-		public static string dataPath { get { return AppContext.BaseDirectory; } }
 
 		public static string version { get { return "1.0.0"; } }
 
@@ -163,16 +144,12 @@ namespace UnityEngine
 			Data.strings[key] = value;
 		}
 
-		public static bool HasKey(string key) { return Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key); }
-
 		public static void DeleteKey(string key)
 		{
 			Data.ints.Remove(key);
 			Data.floats.Remove(key);
 			Data.strings.Remove(key);
 		}
-
-		public static void DeleteAll() { store = new Store(); }
 
 		public static void Save() { File.WriteAllText(FilePath, JsonConvert.SerializeObject(Data, Formatting.Indented)); }
 	}
@@ -224,29 +201,17 @@ namespace UnityEngine
 	public static class Input
 	{
 		private static readonly Queue<Action> script = new Queue<Action>();
-		private static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
 		private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-		private static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
-		private static readonly bool[] held = new bool[3];
 		private static readonly bool[] down = new bool[3];
 		private static readonly bool[] up = new bool[3];
 
 		public static Vector3 mousePosition { get; private set; }
 
-		public static bool GetMouseButton(int button) { return held[button]; }
-
 		public static bool GetMouseButtonDown(int button) { return down[button]; }
 
 		public static bool GetMouseButtonUp(int button) { return up[button]; }
 
-		public static bool GetKey(KeyCode key) { return keysHeld.Contains(key); }
-
 		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-
-		public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
-
-		/// <summary>Next frame: the mouse moves to position (no button change).</summary>
-		public static void SimulateMouseMove(Vector3 position) { script.Enqueue(() => mousePosition = position); }
 
 		/// <summary>Next frame: the button goes down at position.</summary>
 		public static void SimulateMouseDown(Vector3 position, int button = 0)
@@ -254,7 +219,6 @@ namespace UnityEngine
 			script.Enqueue(() =>
 			{
 				mousePosition = position;
-				held[button] = true;
 				down[button] = true;
 			});
 		}
@@ -265,7 +229,6 @@ namespace UnityEngine
 			script.Enqueue(() =>
 			{
 				mousePosition = position;
-				held[button] = false;
 				up[button] = true;
 			});
 		}
@@ -277,19 +240,10 @@ namespace UnityEngine
 			SimulateMouseUp(position);
 		}
 
-		/// <summary>A key press: down next frame, up the frame after.</summary>
+		/// <summary>A key press: down next frame.</summary>
 		public static void SimulateKeyPress(KeyCode key)
 		{
-			script.Enqueue(() =>
-			{
-				keysHeld.Add(key);
-				keysDown.Add(key);
-			});
-			script.Enqueue(() =>
-			{
-				keysHeld.Remove(key);
-				keysUp.Add(key);
-			});
+			script.Enqueue(() => keysDown.Add(key));
 		}
 
 		internal static void BeginFrame()
@@ -297,7 +251,6 @@ namespace UnityEngine
 			Array.Clear(down, 0, down.Length);
 			Array.Clear(up, 0, up.Length);
 			keysDown.Clear();
-			keysUp.Clear();
 			if (script.Count > 0)
 			{
 				script.Dequeue()();
@@ -307,8 +260,6 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			script.Clear();
-			keysHeld.Clear();
-			Array.Clear(held, 0, held.Length);
 			BeginFrame();
 			mousePosition = Vector3.zero;
 		}
@@ -321,13 +272,9 @@ namespace UnityEngine
 	{
 		private readonly string content;
 
-		public TextAsset() : this("") { }
-
 		public TextAsset(string text) { content = text; }
 
 		public string text { get { return content; } }
-
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(content); } }
 
 		public override string ToString() { return content; }
 	}
@@ -373,8 +320,6 @@ namespace UnityEngine
 		}
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
-
-		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
 		public static Object Load(string path, Type type)
 		{
@@ -460,28 +405,18 @@ namespace UnityEngine
 
 		/// <summary>Every live object of the type, inactive ones included; the array's element type is the given type.</summary>
 		public static Object[] FindObjectsOfTypeAll(Type type) { return Engine.FindObjects(type, true); }
-
-		public static T[] FindObjectsOfTypeAll<T>() where T : Object { return (T[])Engine.FindObjects(typeof(T), true); }
 	}
 
 	public struct LayerMask
 	{
 		private static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Terrain", "Unit", "HealthUI" };
 
-		public int value;
-
-		public static implicit operator int(LayerMask mask) { return mask.value; }
-
-		public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
-
 		public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName); }
 	}
 
 	public static class QualitySettings
 	{
-		private static int level = 2;
-
-		public static void SetQualityLevel(int index) { level = index; }
+		public static void SetQualityLevel(int index) { }
 	}
 
 	public static class GUIUtility
@@ -497,9 +432,7 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 	public sealed class HeaderAttribute : Attribute
 	{
-		public readonly string header;
-
-		public HeaderAttribute(string header) { this.header = header; }
+		public HeaderAttribute(string header) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]

@@ -47,18 +47,11 @@ namespace UnityEngine.EventSystems
 		}
 	}
 
-	public class BaseEventData
-	{
-		public BaseEventData(EventSystem eventSystem)
-		{
-		}
-	}
-
-	public class PointerEventData : BaseEventData
+	public class PointerEventData
 	{
 		public Vector2 position;
 
-		public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+		public PointerEventData(EventSystem eventSystem)
 		{
 		}
 	}
@@ -68,31 +61,27 @@ namespace UnityEngine.EventSystems
 		public GameObject gameObject;
 	}
 
-	public interface IEventSystemHandler
-	{
-	}
-
-	public interface IPointerDownHandler : IEventSystemHandler
+	public interface IPointerDownHandler
 	{
 		void OnPointerDown(PointerEventData eventData);
 	}
 
-	public interface IPointerUpHandler : IEventSystemHandler
+	public interface IPointerUpHandler
 	{
 		void OnPointerUp(PointerEventData eventData);
 	}
 
-	public interface IPointerEnterHandler : IEventSystemHandler
+	public interface IPointerEnterHandler
 	{
 		void OnPointerEnter(PointerEventData eventData);
 	}
 
-	public interface IPointerExitHandler : IEventSystemHandler
+	public interface IPointerExitHandler
 	{
 		void OnPointerExit(PointerEventData eventData);
 	}
 
-	public interface IDropHandler : IEventSystemHandler
+	public interface IDropHandler
 	{
 		void OnDrop(PointerEventData eventData);
 	}

@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
@@ -23,25 +22,11 @@ namespace UnityEngine
 
 		public static string ToJson(object obj)
 		{
-			return ToJson(obj, false);
-		}
-
-		public static string ToJson(object obj, bool prettyPrint)
-		{
 			if (obj == null)
 			{
 				return "";
 			}
-			JObject json = WriteObject(obj, obj.GetType(), 0);
-			if (!prettyPrint)
-			{
-				return json.ToString(Formatting.None);
-			}
-			StringWriter writer = new StringWriter();
-			JsonTextWriter jsonWriter = new JsonTextWriter(writer) { Formatting = Formatting.Indented, Indentation = 4 };
-			json.WriteTo(jsonWriter);
-			jsonWriter.Flush();
-			return writer.ToString();
+			return WriteObject(obj, obj.GetType(), 0).ToString(Formatting.None);
 		}
 
 		private static JObject WriteObject(object obj, Type type, int depth)

@@ -7,7 +7,6 @@ namespace UnityEngine
 {
 	public class Collider : Component
 	{
-		public bool enabled = true;
 		public bool isTrigger;
 	}
 
@@ -27,19 +26,13 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider;
-		public Vector3 point;
 		public float distance;
-
-		public Transform transform
-		{
-			get { return collider != null ? collider.transform : null; }
-		}
 	}
 
 	public static class Physics
 	{
 		/// <summary>
-		/// Every enabled box collider on an active object that the ray enters (triggers included),
+		/// Every box collider on an active object that the ray enters (triggers included),
 		/// nearest first. A ray starting inside a box does not hit it.
 		/// </summary>
 		public static RaycastHit[] RaycastAll(Ray ray)
@@ -48,12 +41,11 @@ namespace UnityEngine
 			foreach (BoxCollider box in Object.FindObjectsOfType<BoxCollider>())
 			{
 				float distance;
-				if (box.enabled && Intersect(ray, box, out distance))
+				if (Intersect(ray, box, out distance))
 				{
 					RaycastHit hit = new RaycastHit();
 					hit.collider = box;
 					hit.distance = distance;
-					hit.point = ray.GetPoint(distance);
 					hits.Add(hit);
 				}
 			}

@@ -15,11 +15,6 @@ namespace UnityEngine
 			this.origin = origin;
 			this.direction = Vector3.Normalize(direction);
 		}
-
-		public Vector3 GetPoint(float distance)
-		{
-			return origin + direction * distance;
-		}
 	}
 
 	/// <summary>
@@ -178,15 +173,15 @@ namespace UnityEngine
 		}
 	}
 
-	public enum FilterMode { Point, Bilinear, Trilinear }
+	public enum FilterMode { Point }
 
-	public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
+	public enum TextureWrapMode { Repeat, Clamp }
 
 	public abstract class Texture : Object
 	{
 		public abstract int width { get; }
 		public abstract int height { get; }
-		public FilterMode filterMode = FilterMode.Bilinear;
+		public FilterMode filterMode;
 		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
 	}
 
@@ -265,7 +260,6 @@ namespace UnityEngine
 
 	public class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
 
 		internal Sprite()
@@ -275,7 +269,6 @@ namespace UnityEngine
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
 			Sprite sprite = new Sprite();
-			sprite.texture = texture;
 			sprite.rect = rect;
 			return sprite;
 		}

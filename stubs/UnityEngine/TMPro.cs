@@ -8,7 +8,7 @@ namespace TMPro
 	{
 	}
 
-	public abstract class TMP_Text : MaskableGraphic
+	public abstract class TMP_Text : Graphic
 	{
 		private string m_text = "";
 

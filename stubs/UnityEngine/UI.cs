@@ -24,11 +24,7 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public abstract class MaskableGraphic : Graphic
-	{
-	}
-
-	public class Image : MaskableGraphic
+	public class Image : Graphic
 	{
 		public Sprite sprite;
 
@@ -53,11 +49,11 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class RawImage : MaskableGraphic
+	public class RawImage : Graphic
 	{
 	}
 
-	public class Text : MaskableGraphic
+	public class Text : Graphic
 	{
 		private string m_Text = "";
 
@@ -136,12 +132,6 @@ namespace UnityEngine.UI
 
 	public class Slider : Selectable
 	{
-		public class SliderEvent : UnityEvent<float>
-		{
-		}
-
-		public SliderEvent onValueChanged = new SliderEvent();
-
 		private float m_MinValue;
 		private float m_MaxValue = 1f;
 		private float m_Value;
@@ -158,7 +148,7 @@ namespace UnityEngine.UI
 			set { m_MaxValue = value; Set(m_Value); }
 		}
 
-		/// <summary>Clamped to the range; a change fires onValueChanged.</summary>
+		/// <summary>Clamped to the range.</summary>
 		public float value
 		{
 			get { return m_Value; }
@@ -167,19 +157,13 @@ namespace UnityEngine.UI
 
 		private void Set(float input)
 		{
-			float clamped = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
-			if (m_Value == clamped)
-			{
-				return;
-			}
-			m_Value = clamped;
-			onValueChanged.Invoke(clamped);
+			m_Value = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
 		}
 	}
 
 	public class InputField : Selectable
 	{
-		public enum CharacterValidation { None, Integer, Decimal, Alphanumeric, Name, EmailAddress }
+		public enum CharacterValidation { None }
 
 		public class OnChangeEvent : UnityEvent<string>
 		{
@@ -227,14 +211,9 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public abstract class LayoutGroup : UIBehaviour
+	public class VerticalLayoutGroup : UIBehaviour
 	{
-		public abstract void SetLayoutVertical();
-	}
-
-	public class VerticalLayoutGroup : LayoutGroup
-	{
-		public override void SetLayoutVertical()
+		public void SetLayoutVertical()
 		{
 		}
 	}

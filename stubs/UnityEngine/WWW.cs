@@ -10,9 +10,9 @@ namespace UnityEngine
 {
 	/// <summary>
 	/// Starts the request when constructed (POST when postData is given, else GET); a coroutine
-	/// that yields it waits until isDone.
+	/// that yields it waits until the reply is in.
 	/// </summary>
-	public class WWW : CustomYieldInstruction, IDisposable
+	public class WWW : CustomYieldInstruction
 	{
 		private static readonly HttpClient client = new HttpClient();
 
@@ -39,10 +39,6 @@ namespace UnityEngine
 		/// <summary>Null on success, else "code reason" or the transport error.</summary>
 		public string error { get { return done ? errorText : null; } }
 
-		public bool isDone { get { return done; } }
-
-		public byte[] bytes { get { return done ? body : new byte[0]; } }
-
 		public string text { get { return done ? Encoding.UTF8.GetString(body) : ""; } }
 
 		/// <summary>
@@ -54,10 +50,6 @@ namespace UnityEngine
 		public static string EscapeURL(string s)
 		{
 			return HttpUtility.UrlEncode(s, Encoding.UTF8);
-		}
-
-		public void Dispose()
-		{
 		}
 
 		private static string Redirect(string url)

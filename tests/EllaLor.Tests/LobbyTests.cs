@@ -11,19 +11,32 @@ namespace EllaLor.Tests
 	public class LobbyTests
 	{
 		[Fact]
-		public void TutorialOffersItselfOnTheFirstLobbyAndItsFirstStepsAdvanceFromTheirButtons()
+		public void TutorialOffersItselfOnTheFirstLobbyAndEachStepAdvancesFromItsButton()
 		{
 			using Game game = new Game();
 			game.NewPlayerInLobby();
 			Assert.Equal("1", game.Show("MessagePanel.canvasGroup.alpha"));
-			game.Run("press MessagePanel.button_a");
-			Assert.Equal("active", game.Show("TutorialManager.overlay_lobbyhire"));
-			game.Run("press LobbyUIManager.button_hirepanel");
-			Assert.Equal("active", game.Show("TutorialManager.overlay_hire"));
-			game.Run("call HirePanel.ProcessHireUnit");
-			Assert.Equal("active", game.Show("TutorialManager.overlay_unitinfo_1"));
-			game.Run("press LobbyUIManager.button_unitinfo", "press UnitListItem#1.button_use");
-			Assert.Equal("active", game.Show("TutorialManager.overlay_unitinfo_2"));
+			// Each step's buttons, then the overlay of the step they lead to. Both units wear their start swords, so the item
+			// steps list worn items too.
+			foreach ((string presses, string overlay) in new[]
+			{
+				("press MessagePanel.button_a", "lobbyhire"), ("press LobbyUIManager.button_hirepanel", "hire"),
+				("call HirePanel.ProcessHireUnit", "unitinfo_1"), ("press LobbyUIManager.button_unitinfo|press UnitListItem#1.button_use", "unitinfo_2"),
+				("press LobbyDockSlotListItem#8.button", "unitinfo_3"), ("press TutorialManager.button_unitinfo_3", "unitinfo_4"),
+				("press UnitInfoPanel.buttons_unitinfo.2.button", "unitinfo_5"),
+				("press UnitInfoPanel.button_showequippeditemtoggle|press ItemTypeTab#0.button", "unitinfo_6"),
+				("press UnitInfoPanel.itemListItems.0.button", "unitinfo_7"), ("press UnitInfoPanel.button_equipitem", "unitinfo_8"),
+				("press TutorialManager.button_unitinfo_8", "unitinfo_9"), ("press UnitInfoPanel.button_close", "lobbybuff"),
+				("press LobbyUIManager.button_spboost", "shop_1"), ("press TutorialManager.button_overlay_shop_1", "shop_2"),
+				("press ShopPanel.button_close", "lobbybattle"), ("press LobbyUIManager.button_campaign", "battle_1"),
+			})
+			{
+				game.Run(presses.Split('|'));
+				Assert.Equal(overlay + ": active", overlay + ": " + game.Show("TutorialManager.overlay_" + overlay));
+			}
+			TutorialManager tutorial = UnityEngine.Object.FindObjectOfType<TutorialManager>();
+			game.Run("press StageListItem.button");
+			Assert.False(tutorial.isTutorialRunning);
 			Assert.Equal("", game.Errors);
 		}
 

@@ -57,8 +57,9 @@ namespace EllaLor.Tests
 			game.Run("press PlayUIManager.button_autospawn", "press PlayUIManager.button_pause", "press PausePanel.button_restart", "wait 2");
 			Assert.Empty(game.Play.um.spawnedPlayerUnitIdList);
 			int sp = game.Play.currentSp;
+			game.Run("press PlayDockPanel.dockUnits.0.button");
 			MapNode zone = Room(game).greenZones.First(z => z.camp == Camp.camp_a && Room(game).roomData.GetStandStatus(z.mapNode)).mapNode;
-			game.Run("press PlayDockPanel.dockUnits.0.button", TapOn(zone));
+			game.Run(TapOn(zone));
 			Assert.Contains("u2", game.Play.um.spawnedPlayerUnitIdList);
 			Assert.True(game.Play.currentSp < sp);
 			Assert.Equal("", game.Errors);
