@@ -54,7 +54,7 @@ namespace UnityEngine
 		private static readonly List<Invocation> invokes = new List<Invocation>();
 		private static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
 		private static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
-		private static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
+		private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 		private static readonly Dictionary<Component, int> placeholderDepth = new Dictionary<Component, int>();
 		private static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
 		private static readonly MainScheduler scheduler = new MainScheduler();
@@ -214,7 +214,7 @@ namespace UnityEngine
 				if (c is MonoBehaviour mb && !mb.started && mb.awoken && IsRunning(mb))
 				{
 					mb.started = true;
-					if (CallMessage(mb, "Start", null) is IEnumerator routine && IsRunning(mb))
+					if (CallMessage(mb, "Start") is IEnumerator routine && IsRunning(mb))
 					{
 						StartCoroutine(mb, routine);
 					}
@@ -270,9 +270,9 @@ namespace UnityEngine
 		{
 			foreach (Component c in components.ToArray())
 			{
-				if (c is MonoBehaviour mb && mb.started && IsRunning(mb) && FindMethod(mb.GetType(), message, 0) != null)
+				if (c is MonoBehaviour mb && mb.started && IsRunning(mb) && FindMethod(mb.GetType(), message) != null)
 				{
-					CallMessage(mb, message, null);
+					CallMessage(mb, message);
 				}
 			}
 		}
@@ -301,9 +301,9 @@ namespace UnityEngine
 		#endregion
 
 		#region messages
-		private static MethodInfo FindMethod(Type type, string name, int maxParams)
+		private static MethodInfo FindMethod(Type type, string name)
 		{
-			(Type, string, int) key = (type, name, maxParams);
+			(Type, string) key = (type, name);
 			if (methods.TryGetValue(key, out MethodInfo found))
 			{
 				return found;
@@ -312,13 +312,10 @@ namespace UnityEngine
 			{
 				foreach (MethodInfo m in t.GetMethods(AllInstance))
 				{
-					if (m.Name == name && m.GetParameters().Length <= maxParams && !m.IsGenericMethodDefinition)
+					if (m.Name == name && m.GetParameters().Length == 0 && !m.IsGenericMethodDefinition)
 					{
 						found = m;
-						if (m.GetParameters().Length == maxParams)
-						{
-							break;
-						}
+						break;
 					}
 				}
 			}
@@ -327,22 +324,18 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// Calls a message by name (any access level, inherited) with an optional argument; exceptions are logged.
+		/// Calls a parameterless message by name (any access level, inherited); exceptions are logged.
 		/// </summary>
-		internal static object CallMessage(object target, string name, object arg = null)
+		internal static object CallMessage(object target, string name)
 		{
-			MethodInfo m = FindMethod(target.GetType(), name, arg == null ? 0 : 1);
-			if (m == null && arg != null)
-			{
-				m = FindMethod(target.GetType(), name, 0);
-			}
+			MethodInfo m = FindMethod(target.GetType(), name);
 			if (m == null)
 			{
 				return null;
 			}
 			try
 			{
-				return m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { arg });
+				return m.Invoke(target, null);
 			}
 			catch (Exception e)
 			{
@@ -351,14 +344,14 @@ namespace UnityEngine
 			}
 		}
 
-		internal static object CallMethod(MonoBehaviour target, string name, object arg)
+		internal static object CallMethod(MonoBehaviour target, string name)
 		{
-			if (FindMethod(target.GetType(), name, arg == null ? 0 : 1) == null)
+			if (FindMethod(target.GetType(), name) == null)
 			{
 				Debug.LogError("Trying to call method " + target.GetType().Name + "." + name + " that couldn't be found.");
 				return null;
 			}
-			return CallMessage(target, name, arg);
+			return CallMessage(target, name);
 		}
 		#endregion
 
@@ -1221,7 +1214,7 @@ namespace UnityEngine
 					continue;
 				}
 				i.cancelled = true;
-				CallMethod(i.owner, i.name, null);
+				CallMethod(i.owner, i.name);
 			}
 		}
 		#endregion

@@ -344,11 +344,9 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-
-		public Coroutine StartCoroutine(string methodName, object value)
+		public Coroutine StartCoroutine(string methodName)
 		{
-			IEnumerator routine = Engine.CallMethod(this, methodName, value) as IEnumerator;
+			IEnumerator routine = Engine.CallMethod(this, methodName) as IEnumerator;
 			return routine == null ? null : Engine.StartCoroutine(this, routine);
 		}
 

@@ -62,6 +62,9 @@ namespace EllaLor.Tests
 			game.Run(TapOn(zone));
 			Assert.Contains("u2", game.Play.um.spawnedPlayerUnitIdList);
 			Assert.True(game.Play.currentSp < sp);
+			// The retreat order sends it back to the own nexus.
+			game.Run("press ControlPanel.button_retreat");
+			Assert.Equal(Room(game).alphaNexusTower.mapNode, game.Play.um.playerUnitComponentDictionary["u2"].targetMapNode);
 			Assert.Equal("", game.Errors);
 		}
 
@@ -89,9 +92,15 @@ namespace EllaLor.Tests
 		{
 			using Game game = EnterStage();
 			string pid = PlayerManager.Instance.playerData.PlayerId;
+			// A stone lies on each tile beside the enemy nexus, where the unit's path ends.
+			RoomComponent room = Room(game);
+			foreach (MapNode side in new[] { new MapNode(-1, 0), new MapNode(1, 0), new MapNode(0, -1), new MapNode(0, 1) })
+			{
+				room.AddFieldItemDynamically("ore_stone", new SYNONEX.ObjectProperty { objectType = "material", quantity = 1 }, room.bravoNexusTower.mapNode + side);
+			}
 			Assert.True(RunUntil(() => game.Play.playSceneState == PlaySceneState.stageresult, 60));
-			Assert.True(Room(game).bravoNexusTower.dead);
-			Assert.NotEmpty(game.Play.pum.panel_spoil.expDictionary);
+			Assert.True(room.bravoNexusTower.dead);
+			Assert.True(game.Play.pum.panel_spoil.spoilDictionary.ContainsKey("ore_stone"));
 			game.Run("wait 1");
 			Assert.Equal("inactive", game.Show("StageResultPanel.panel_waiting"));
 			Assert.Contains(1, game.Server.Player(pid)["StageClearRecord"][0]["ClearedStage"].Select(s => (int)s));
