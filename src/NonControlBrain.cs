@@ -46,17 +46,18 @@ namespace EllaLor
 					return;
 				}
 
-				TowerComponent tower = unitThinker.FindNearestEnemyTower(sight);
-				if (tower != null)
-				{
-					unitThinker.MoveToward(tower.mapNode);
-					return;
-				}
-
+				// A worker (axe or pickaxe, no weapon) does no harm to towers: it goes for trees or rocks first.
 				ThingComponent workThing = unitThinker.FindNearestWorkThing(sight);
 				if (workThing != null)
 				{
 					unitThinker.MoveToward(workThing.mapNode);
+					return;
+				}
+
+				TowerComponent tower = unitThinker.FindNearestEnemyTower(sight);
+				if (tower != null)
+				{
+					unitThinker.MoveToward(tower.mapNode);
 					return;
 				}
 

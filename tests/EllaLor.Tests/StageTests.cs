@@ -9,10 +9,12 @@ namespace EllaLor.Tests
 	public class StageTests
 	{
 		/// <summary>Signs a new player in, puts the hired unit (u2) in the deck's first slot and enters campaign stage 1.</summary>
-		static Game EnterStage()
+		static Game EnterStage(string startItem = "sword_shortsword")
 		{
-			Game game = new Game().NewPlayerInLobby();
-			game.Run("press MessagePanel.button_b",
+			Game game = new Game();
+			game.NewPlayer();
+			game.Run("call HirePanel.SelectStartItem " + startItem + " true", "call HirePanel.ProcessHireUnit", "press MainUIManager.button_start", "wait 3",
+				"press MessagePanel.button_b",
 				"press LobbyUIManager.button_unitinfo", "press UnitListItem.button_use", "press LobbyDockSlotListItem#8.button", "press UnitInfoPanel.button_close",
 				"press LobbyUIManager.button_campaign", "press StageListItem.button", "wait 2");
 			Assert.Equal("play", Engine.ActiveScene);
@@ -65,6 +67,16 @@ namespace EllaLor.Tests
 			// The retreat order sends it back to the own nexus.
 			game.Run("press ControlPanel.button_retreat");
 			Assert.Equal(Room(game).alphaNexusTower.mapNode, game.Play.um.playerUnitComponentDictionary["u2"].targetMapNode);
+			Assert.Equal("", game.Errors);
+		}
+
+		[Fact]
+		public void AWorkerFellsATree()
+		{
+			using Game game = EnterStage("axe_iron");
+			int Trees() => Room(game).thingGameObjectList.Count(t => t.GetComponent<ThingComponent>().thingType == ThingType.tree);
+			int trees = Trees();
+			Assert.True(RunUntil(() => Trees() < trees, 60));
 			Assert.Equal("", game.Errors);
 		}
 
