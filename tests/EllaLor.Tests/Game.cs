@@ -65,6 +65,14 @@ namespace EllaLor.Tests
 			return this;
 		}
 
+		/// <summary>Logs out from the lobby and signs in again, so the game loads the player from the server anew.</summary>
+		public void Relogin()
+		{
+			Run("press LobbyUIManager.button_playerpanel", "press PlayerPanel.button_logout", "wait 2",
+				"press MainUIManager.button_googlelogin", "wait 2", "press MainUIManager.button_start", "wait 3");
+			Assert.Equal("lobby", Engine.ActiveScene);
+		}
+
 		public void NewPlayer(string name = "Ella")
 		{
 			Run("press MainUIManager.button_googlelogin",

@@ -13,14 +13,6 @@ namespace EllaLor.Tests
 
 		static string LastOverlayTrigger(Game game) => game.LobbyUI.processingOverUI.animator.triggers.Last();
 
-		/// <summary>Logs out and in again, so the client reloads what the server keeps.</summary>
-		static void Relogin(Game game)
-		{
-			game.Run("press LobbyUIManager.button_playerpanel", "press PlayerPanel.button_logout", "wait 2",
-				"press MainUIManager.button_googlelogin", "wait 2", "press MainUIManager.button_start", "wait 3");
-			Assert.Equal("lobby", Engine.ActiveScene);
-		}
-
 		/// <summary>Sends the player a gift chest holding quantity of itemId and opens it in the shop.</summary>
 		static void Gift(Game game, string itemId, int quantity)
 		{
@@ -66,13 +58,13 @@ namespace EllaLor.Tests
 			string unitId = RepositoryManager.Instance.playerUnitList[0].unitId;
 			game.Run("press LobbyUIManager.button_unitinfo", "press UnitInfoPanel.equippedItems.0.button", "press UnitInfoPanel.button_unequipitem");
 			Assert.Null(Item("sword_shortsword").ownerId);
-			Relogin(game);
+			game.Relogin();
 			Assert.Null(Item("sword_shortsword").ownerId);
 
 			game.Run("press LobbyUIManager.button_iteminfo", "press ItemTypeTab#0.button", "press UnitInfoPanel.button_equipitem");
 			Assert.Equal(unitId, Item("sword_shortsword").ownerId);
 			Assert.Equal("1 entries", game.Show("UnitInfoPanel.equippedItems"));
-			Relogin(game);
+			game.Relogin();
 			Assert.Equal(unitId, Item("sword_shortsword").ownerId);
 			Assert.Equal(0, Item("sword_shortsword").slotIndex);
 			Assert.Equal("", game.Errors);
@@ -105,7 +97,7 @@ namespace EllaLor.Tests
 				"press LobbyUIManager.button_iteminfo", "press ItemTypeTab#0.button", "press UnitInfoPanel.button_salvage");
 			Assert.Null(Item("sword_shortsword"));
 			Assert.Equal("0 entries", game.Show("UnitInfoPanel.equippedItems"));
-			Relogin(game);
+			game.Relogin();
 			Assert.Empty(RepositoryManager.Instance.playerItemList);
 			Assert.Equal("", game.Errors);
 		}

@@ -65,8 +65,8 @@ namespace EllaLor.Tests
 			JToken progress = game.Server.Player(PlayerManager.Instance.playerData.PlayerId)["ChestProgress"][0];
 			progress["Point"] = 70;
 			// Sign in again to load the points.
-			game.Run("press MessagePanel.button_b", "press LobbyUIManager.button_playerpanel", "press PlayerPanel.button_logout", "wait 2",
-				"press MainUIManager.button_googlelogin", "wait 2", "press MainUIManager.button_start", "wait 3");
+			game.Run("press MessagePanel.button_b");
+			game.Relogin();
 			game.Run("press LobbyUIManager.button_chestpanel", "press ChestPanel.button_addrewardchest");
 			Assert.Equal("40/100", game.Show("ChestPanel.text_rewardpoint"));
 			Assert.Equal("1", game.Show("RewardChestInfoPanel.canvasGroup.alpha"));

@@ -130,20 +130,13 @@ namespace EllaLor.Tests
 			Assert.Equal("", game.Errors);
 		}
 
-		/// <summary>Logs out and in again: the lobby fetches the player's gift chests on the way.</summary>
-		static void SignInAgain(Game game)
-		{
-			game.Run("press LobbyUIManager.button_playerpanel", "press PlayerPanel.button_logout", "wait 2",
-				"press MainUIManager.button_googlelogin", "press MainUIManager.button_start", "wait 3");
-		}
-
 		[Fact]
 		public void OpensAndDeletesAGiftChest()
 		{
 			using Game game = new Game().NewPlayerInLobby();
 			int coin = Player.coin;
 			game.Server.AddGiftChest(Player.playerData.PlayerId, "lumber", 3, 100, 0);
-			SignInAgain(game);
+			game.Relogin();
 			Assert.Equal("1", game.Show("LobbyUIManager.text_giftcounter1"));
 			game.Run("press LobbyUIManager.button_shoppanel", "press ShopPanel.button_gift", "press GiftChestListItem#0.button_open");
 			Assert.Equal("1", game.Show("ChestResultPanel.canvasGroup.alpha"));
@@ -151,7 +144,7 @@ namespace EllaLor.Tests
 			Assert.Equal(3, RepositoryManager.Instance.GetPlayerMaterialQuantity("lumber"));
 
 			// An opened gift stays listed, to be deleted.
-			SignInAgain(game);
+			game.Relogin();
 			game.Run("press LobbyUIManager.button_shoppanel", "press ShopPanel.button_gift");
 			Assert.Equal("active", game.Show("GiftChestListItem#0.button_delete.gameObject"));
 			game.Run("press GiftChestListItem#0.button_delete");

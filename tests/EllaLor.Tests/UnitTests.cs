@@ -8,14 +8,6 @@ namespace EllaLor.Tests
 	{
 		static string Pid => PlayerManager.Instance.playerData.PlayerId;
 
-		/// <summary>Logs out and in again, so the client reloads what a test changed on the server.</summary>
-		static void Relogin(Game game)
-		{
-			game.Run("press LobbyUIManager.button_playerpanel", "press PlayerPanel.button_logout", "wait 2",
-				"press MainUIManager.button_googlelogin", "wait 2", "press MainUIManager.button_start", "wait 3");
-			Assert.Equal("lobby", Engine.ActiveScene);
-		}
-
 		[Fact]
 		public void HireChargesTheGradePriceAndFailsWhenShort()
 		{
@@ -78,7 +70,7 @@ namespace EllaLor.Tests
 		{
 			using Game game = new Game().NewPlayerInLobby();
 			game.Server.Player(Pid)["Level"] = 21;
-			Relogin(game);
+			game.Relogin();
 			game.Run("press LobbyUIManager.button_unitinfo");
 			Assert.Equal("3 entries", game.Show("UnitInfoPanel.buyLockSlots"));
 			game.Run("press UnitInfoPanel.buyLockSlots.0.button");
@@ -99,7 +91,7 @@ namespace EllaLor.Tests
 			using Game game = new Game().NewPlayerInLobby();
 			string unitId = RepositoryManager.Instance.playerUnitList[0].unitId;
 			game.Server.Unit(unitId)["UnitMeta"]["Exp"] = 120;
-			Relogin(game);
+			game.Relogin();
 			game.Run("press LobbyUIManager.button_unitinfo", "press UnitInfoPanel.button_upgradeunit");
 			Assert.Equal("enabled", game.Show("UpgradeUnitPanel.button_upgrade"));
 			game.Run("press UpgradeUnitPanel.button_upgrade");
@@ -119,7 +111,7 @@ namespace EllaLor.Tests
 			using Game game = new Game().NewPlayerInLobby();
 			string unitId = RepositoryManager.Instance.playerUnitList[0].unitId;
 			game.Server.Unit(unitId)["UnitMeta"]["Level"] = 10;
-			Relogin(game);
+			game.Relogin();
 			game.Run("press LobbyUIManager.button_unitinfo", "press UnitInfoPanel.button_unitinfo");
 			Assert.Equal("enabled", game.Show("UpgradeUnitPanel.button_rebirth"));
 			game.Run("press UpgradeUnitPanel.button_rebirth");
