@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace EllaLor
@@ -71,43 +70,12 @@ namespace EllaLor
 			}
 
 			float groundHeight = -3f + roomData.metaNode[mapNode.x, mapNode.y].walkHeight / 3f;
-			if (transform.position.y <= groundHeight || (mapNode != startMapNode && HasTargetUnit(mapNode)))
+			if (transform.position.y <= groundHeight || (mapNode != startMapNode && HighAngleProjectile.HasTargetUnit(sm, mapNode, targetMask, null)))
 			{
-				Hit(roomData, mapNode);
+				isFlying = false;
+				HighAngleProjectile.Hit(sm, roomData, mapNode, AttackType.magic, damage_magic, damage_physical, damage_magic, targetMask, fromUnit);
+				Destroy(gameObject);
 			}
-		}
-
-		bool HasTargetUnit(MapNode mapNode)
-		{
-			foreach (GameObject unitGameObject in sm.currentRoomComponent.unitGameObjectList)
-			{
-				UnitThinker unitThinker = unitGameObject.GetComponent<UnitThinker>();
-				if (!unitThinker.unitHealth.dead && UnitThinker.GetCampMaskStatus(targetMask, unitThinker.myCamp) && unitThinker.unitMovement.mapNode == mapNode)
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-
-		/// <summary>
-		/// Towers take damage only from a unit's shot: the tower attack needs the attacker's camp.
-		/// </summary>
-		void Hit(RoomModel roomData, MapNode mapNode)
-		{
-			isFlying = false;
-
-			List<MapNode> range = new List<MapNode>();
-			range.Add(mapNode);
-
-			sm.um.AttackUnitOnGrids(roomData, range, targetMask, damage_physical, damage_magic, mapNode, false, fromUnit);
-			sm.um.AttackThingOnGrids(roomData, AttackType.magic, range, damage_magic, false, false, fromUnit);
-			if (fromUnit != null)
-			{
-				sm.um.AttackTowerOnGrids(roomData, AttackType.magic, range, targetMask, damage_physical + damage_magic, fromUnit);
-			}
-
-			Destroy(gameObject);
 		}
 	}
 }

@@ -90,16 +90,19 @@ namespace EllaLor
 			{
 				if (velocity.y < 0f && transform.position.y <= groundHeight)
 				{
-					Hit(roomData, mapNode);
+					Hit(sm, roomData, mapNode, AttackType.missile, damage_physical, damage_physical, damage_magic, targetMask, fromUnit);
+					Destroy(gameObject);
 				}
 			}
-			else if (transform.position.y <= groundHeight || (mapNode != startMapNode && HasTargetUnit(mapNode)))
+			else if (transform.position.y <= groundHeight || (mapNode != startMapNode && HasTargetUnit(sm, mapNode, targetMask, ignore)))
 			{
-				Hit(roomData, mapNode);
+				Hit(sm, roomData, mapNode, AttackType.missile, damage_physical, damage_physical, damage_magic, targetMask, fromUnit);
+				Destroy(gameObject);
 			}
 		}
 
-		bool HasTargetUnit(MapNode mapNode)
+		/// <summary>Whether a living unit of the target camps, not in ignore, stands on the tile.</summary>
+		public static bool HasTargetUnit(StageManager sm, MapNode mapNode, Camp targetMask, List<GameObject> ignore)
 		{
 			foreach (GameObject unitGameObject in sm.currentRoomComponent.unitGameObjectList)
 			{
@@ -118,21 +121,20 @@ namespace EllaLor
 		}
 
 		/// <summary>
-		/// Towers take damage only from a unit's shot: the tower attack needs the attacker's camp.
+		/// A shot landing on a tile hits its units, things (with thingDamage) and towers. Towers take damage only from a
+		/// unit's shot: the tower attack needs the attacker's camp.
 		/// </summary>
-		void Hit(RoomModel roomData, MapNode mapNode)
+		public static void Hit(StageManager sm, RoomModel roomData, MapNode mapNode, AttackType attackType, int thingDamage, int physical, int magic, Camp targetMask, UnitThinker fromUnit)
 		{
 			List<MapNode> range = new List<MapNode>();
 			range.Add(mapNode);
 
-			sm.um.AttackUnitOnGrids(roomData, range, targetMask, damage_physical, damage_magic, mapNode, false, fromUnit);
-			sm.um.AttackThingOnGrids(roomData, AttackType.missile, range, damage_physical, false, false, fromUnit);
+			sm.um.AttackUnitOnGrids(roomData, range, targetMask, physical, magic, mapNode, false, fromUnit);
+			sm.um.AttackThingOnGrids(roomData, attackType, range, thingDamage, false, false, fromUnit);
 			if (fromUnit != null)
 			{
-				sm.um.AttackTowerOnGrids(roomData, AttackType.missile, range, targetMask, damage_physical + damage_magic, fromUnit);
+				sm.um.AttackTowerOnGrids(roomData, attackType, range, targetMask, physical + magic, fromUnit);
 			}
-
-			Destroy(gameObject);
 		}
 
 		/// <summary>

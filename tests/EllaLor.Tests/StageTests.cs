@@ -118,6 +118,14 @@ namespace EllaLor.Tests
 			Assert.Contains(1, game.Server.Player(pid)["StageClearRecord"][0]["ClearedStage"].Select(s => (int)s));
 			game.Run("press StageResultPanel.button_gonow", "wait 3");
 			Assert.Equal(2, game.Play.sm.currentStage.stageId);
+			// Stage 2's attack tower shells the deck unit: its fire clip's event launches the shell, which lands on the unit.
+			UnitThinker unit = game.Play.um.playerUnitComponentDictionary["u2"];
+			Room(game).SetRoomUnitThink(false);
+			game.Run("wait 1");
+			int life = unit.unitHealth.life;
+			Object.FindObjectOfType<AttackTower>().Fire(unit.transform.position);
+			game.Run("wait 2");
+			Assert.True(unit.unitHealth.life < life);
 			Assert.Equal("", game.Errors);
 		}
 
