@@ -51,7 +51,10 @@ namespace EllaLor.Host
 				Root(t.Name, null, t);
 			}
 			Root("MainManager", "MainManager", typeof(MainManager), typeof(Consolation.Console));
-			Root("MainUIManager", "MainUIManager", typeof(MainUIManager));
+			MainUIManager mum = Root("MainUIManager", "MainUIManager", typeof(MainUIManager)).GetComponent<MainUIManager>();
+			// The start button waits, disabled, until the player is loaded (src/SyncManager.cs:863).
+			mum.button_start = new GameObject("button_start").AddComponent<UnityEngine.UI.Button>();
+			mum.button_start.interactable = false;
 			BuildStage();
 		}
 

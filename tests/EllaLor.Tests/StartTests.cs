@@ -10,6 +10,8 @@ namespace EllaLor.Tests
 		public void NewPlayerSignsInHiresAndEntersTheLobby()
 		{
 			using Game game = new Game();
+			// No way into the lobby before a player is loaded.
+			Assert.Equal("disabled", game.Show("MainUIManager.button_start"));
 			game.NewPlayer("Ella");
 			Assert.Equal("active", game.Show("HirePanel.gameObject"));
 			game.Run("call HirePanel.ProcessHireUnit");
