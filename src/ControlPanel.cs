@@ -19,8 +19,6 @@ namespace EllaLor
 		public ControlState controlState;
 		public MapNode gatherMapNode;
 
-		bool isListenerAdded;
-
 		private PlayManager _pm;
 		public PlayManager pm
 		{
@@ -34,38 +32,21 @@ namespace EllaLor
 			}
 		}
 
+		private void Awake()
+		{
+			button_advance.onClick.AddListener(() => SetControlState(ControlState.advance));
+			button_hold.onClick.AddListener(() => SetControlState(ControlState.hold));
+			button_retreat.onClick.AddListener(() => SetControlState(ControlState.retreat));
+			button_gather.onClick.AddListener(SelectGather);
+		}
+
 		/// <summary>
 		/// Each stage starts on advance.
 		/// </summary>
 		public void Init()
 		{
-			if (!isListenerAdded)
-			{
-				button_advance.onClick.AddListener(SelectAdvance);
-				button_hold.onClick.AddListener(SelectHold);
-				button_retreat.onClick.AddListener(SelectRetreat);
-				button_gather.onClick.AddListener(SelectGather);
-				isListenerAdded = true;
-			}
-
 			controlState = ControlState.advance;
-			gatherMapNode = new MapNode(0, 0);
 			UpdateButtonState();
-		}
-
-		public void SelectAdvance()
-		{
-			SetControlState(ControlState.advance);
-		}
-
-		public void SelectHold()
-		{
-			SetControlState(ControlState.hold);
-		}
-
-		public void SelectRetreat()
-		{
-			SetControlState(ControlState.retreat);
 		}
 
 		/// <summary>
@@ -85,8 +66,8 @@ namespace EllaLor
 		}
 
 		/// <summary>
-		/// Applies the order to every spawned player unit as UnitManager does for a new one (hold
-		/// keeps each on its own tile) and moves the flag to an order's goal.
+		/// Applies the order to every spawned player unit as UnitManager does for a new one (hold,
+		/// or a missing nexus, keeps each on its own tile) and moves the flag to an order's goal.
 		/// </summary>
 		void SetControlState(ControlState controlState)
 		{
@@ -94,44 +75,26 @@ namespace EllaLor
 			UpdateButtonState();
 
 			RoomComponent roomComponent = pm.sm.currentRoomComponent;
-			RoomModel roomData = pm.sm.currentRoomData;
+			NexusTower nexusTower = null;
+			if (controlState == ControlState.advance)
+			{
+				nexusTower = roomComponent.bravoNexusTower;
+			}
+			else if (controlState == ControlState.retreat)
+			{
+				nexusTower = roomComponent.alphaNexusTower;
+			}
+			bool hasGoal = nexusTower != null || controlState == ControlState.gather;
+			MapNode goal = nexusTower != null ? nexusTower.mapNode : gatherMapNode;
 
 			foreach (UnitThinker unitThinker in pm.um.playerUnitComponents)
 			{
-				MapNode targetMapNode = unitThinker.unitMovement.mapNode;
-				bool isForceMove = true;
-
-				if (controlState == ControlState.advance)
-				{
-					isForceMove = false;
-					if (roomComponent.bravoNexusTower != null)
-					{
-						targetMapNode = roomComponent.bravoNexusTower.mapNode;
-					}
-				}
-				else if (controlState == ControlState.retreat && roomComponent.alphaNexusTower != null)
-				{
-					targetMapNode = roomComponent.alphaNexusTower.mapNode;
-				}
-				else if (controlState == ControlState.gather)
-				{
-					targetMapNode = gatherMapNode;
-				}
-
-				unitThinker.SetTargetMapNode(targetMapNode, isForceMove);
+				unitThinker.SetTargetMapNode(hasGoal ? goal : unitThinker.unitMovement.mapNode, controlState != ControlState.advance);
 			}
 
-			if (controlState == ControlState.advance && roomComponent.bravoNexusTower != null)
+			if (hasGoal)
 			{
-				pm.pum.flag.SetFlagPosition(roomData, roomComponent.bravoNexusTower.mapNode);
-			}
-			else if (controlState == ControlState.retreat && roomComponent.alphaNexusTower != null)
-			{
-				pm.pum.flag.SetFlagPosition(roomData, roomComponent.alphaNexusTower.mapNode);
-			}
-			else if (controlState == ControlState.gather)
-			{
-				pm.pum.flag.SetFlagPosition(roomData, gatherMapNode);
+				pm.pum.flag.SetFlagPosition(pm.sm.currentRoomData, goal);
 			}
 		}
 

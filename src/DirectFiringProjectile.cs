@@ -15,11 +15,7 @@ namespace EllaLor
 		int damage_physical;
 		int damage_magic;
 		Camp targetMask;
-		UnitThinker fromUnit;
-		TowerComponent fromTower;
-		TrapComponent fromTrap;
 
-		bool isFlying;
 		float flightTime;
 		MapNode startMapNode;
 
@@ -41,22 +37,12 @@ namespace EllaLor
 			this.damage_physical = physical;
 			this.damage_magic = magic;
 			this.targetMask = targetMask;
-			this.fromUnit = fromUnit;
-			this.fromTower = fromTower;
-			this.fromTrap = fromTrap;
 
-			isFlying = true;
-			flightTime = 0f;
 			startMapNode = HighAngleProjectile.GetMapNode(sm.currentRoomData, transform.position);
 		}
 
 		void Update()
 		{
-			if (!isFlying)
-			{
-				return;
-			}
-
 			transform.position = transform.position + transform.forward * (speed * Time.deltaTime);
 			flightTime += Time.deltaTime;
 
@@ -69,11 +55,10 @@ namespace EllaLor
 				return;
 			}
 
-			float groundHeight = -3f + roomData.metaNode[mapNode.x, mapNode.y].walkHeight / 3f;
+			float groundHeight = sm.GetPositionFromMapNode(roomData, mapNode).y;
 			if (transform.position.y <= groundHeight || (mapNode != startMapNode && HighAngleProjectile.HasTargetUnit(sm, mapNode, targetMask, null)))
 			{
-				isFlying = false;
-				HighAngleProjectile.Hit(sm, roomData, mapNode, AttackType.magic, damage_magic, damage_physical, damage_magic, targetMask, fromUnit);
+				HighAngleProjectile.Hit(sm, roomData, mapNode, AttackType.magic, damage_magic, damage_physical, damage_magic, targetMask);
 				Destroy(gameObject);
 			}
 		}

@@ -12,14 +12,9 @@ namespace EllaLor
 
 			if (life == 0 && !dead && fromCamp != camp)
 			{
-				camp = fromCamp;
-				towerOp.camp = camp.ToString();
-				SetTowerColor(camp);
-
-				life = startingLife;
+				towerOp.camp = fromCamp.ToString();
+				InitTower(sm.currentRoomData, towerData, mapNode, towerOp);
 				towerOp.life = life;
-				healthUI.UpdateHpSlider(life);
-				healthUI.SetHeartColor(RepositoryManager.Instance.GetColor(camp == Camp.camp_a ? "heart_red" : "heart_blue", 1f));
 			}
 		}
 	}

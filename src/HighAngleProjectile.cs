@@ -18,9 +18,6 @@ namespace EllaLor
 		int damage_physical;
 		int damage_magic;
 		Camp targetMask;
-		UnitThinker fromUnit;
-		TowerComponent fromTower;
-		TrapComponent fromTrap;
 		List<GameObject> ignore;
 
 		Rigidbody body;
@@ -40,31 +37,19 @@ namespace EllaLor
 			}
 		}
 
-		/// <summary>
-		/// Only one of fromUnit, fromTower and fromTrap is set. The colour is the shot's tint.
-		/// </summary>
 		public void Init(int physical, int magic, Camp targetMask, UnitThinker fromUnit, TowerComponent fromTower, TrapComponent fromTrap, List<GameObject> ignore, Color color)
 		{
 			this.damage_physical = physical;
 			this.damage_magic = magic;
 			this.targetMask = targetMask;
-			this.fromUnit = fromUnit;
-			this.fromTower = fromTower;
-			this.fromTrap = fromTrap;
 			this.ignore = ignore;
 
 			body = GetComponent<Rigidbody>();
-			flightTime = 0f;
 			startMapNode = GetMapNode(sm.currentRoomData, transform.position);
 		}
 
 		void Update()
 		{
-			if (body == null)
-			{
-				return;
-			}
-
 			float deltaTime = Time.deltaTime;
 			Vector3 velocity = body.velocity;
 			if (body.useGravity)
@@ -84,19 +69,19 @@ namespace EllaLor
 				return;
 			}
 
-			float groundHeight = -3f + roomData.metaNode[mapNode.x, mapNode.y].walkHeight / 3f;
+			float groundHeight = sm.GetPositionFromMapNode(roomData, mapNode).y;
 
 			if (body.useGravity)
 			{
 				if (velocity.y < 0f && transform.position.y <= groundHeight)
 				{
-					Hit(sm, roomData, mapNode, AttackType.missile, damage_physical, damage_physical, damage_magic, targetMask, fromUnit);
+					Hit(sm, roomData, mapNode, AttackType.missile, damage_physical, damage_physical, damage_magic, targetMask);
 					Destroy(gameObject);
 				}
 			}
 			else if (transform.position.y <= groundHeight || (mapNode != startMapNode && HasTargetUnit(sm, mapNode, targetMask, ignore)))
 			{
-				Hit(sm, roomData, mapNode, AttackType.missile, damage_physical, damage_physical, damage_magic, targetMask, fromUnit);
+				Hit(sm, roomData, mapNode, AttackType.missile, damage_physical, damage_physical, damage_magic, targetMask);
 				Destroy(gameObject);
 			}
 		}
@@ -121,20 +106,16 @@ namespace EllaLor
 		}
 
 		/// <summary>
-		/// A shot landing on a tile hits its units, things (with thingDamage) and towers. Towers take damage only from a
-		/// unit's shot: the tower attack needs the attacker's camp.
+		/// A shot landing on a tile hits its units and things (with thingDamage). Towers are left
+		/// alone: the tower attack needs an attacking unit, and towers and traps fire these shots.
 		/// </summary>
-		public static void Hit(StageManager sm, RoomModel roomData, MapNode mapNode, AttackType attackType, int thingDamage, int physical, int magic, Camp targetMask, UnitThinker fromUnit)
+		public static void Hit(StageManager sm, RoomModel roomData, MapNode mapNode, AttackType attackType, int thingDamage, int physical, int magic, Camp targetMask)
 		{
 			List<MapNode> range = new List<MapNode>();
 			range.Add(mapNode);
 
-			sm.um.AttackUnitOnGrids(roomData, range, targetMask, physical, magic, mapNode, false, fromUnit);
-			sm.um.AttackThingOnGrids(roomData, attackType, range, thingDamage, false, false, fromUnit);
-			if (fromUnit != null)
-			{
-				sm.um.AttackTowerOnGrids(roomData, attackType, range, targetMask, physical + magic, fromUnit);
-			}
+			sm.um.AttackUnitOnGrids(roomData, range, targetMask, physical, magic, mapNode, false, null);
+			sm.um.AttackThingOnGrids(roomData, attackType, range, thingDamage, false, false, null);
 		}
 
 		/// <summary>

@@ -9,7 +9,6 @@ namespace EllaLor
 	public class Node : IHeapItem<Node>
 	{
 		public bool isStandable;
-		public Vector3 worldPoint;
 		public int gridX;
 		public int gridY;
 
@@ -17,12 +16,9 @@ namespace EllaLor
 		public int hCost;
 		public Node parent;
 
-		int heapIndex;
-
 		public Node(bool walkable, Vector3 worldPoint, int gridX, int gridY)
 		{
 			this.isStandable = walkable;
-			this.worldPoint = worldPoint;
 			this.gridX = gridX;
 			this.gridY = gridY;
 		}
@@ -43,17 +39,7 @@ namespace EllaLor
 			}
 		}
 
-		public int HeapIndex
-		{
-			get
-			{
-				return heapIndex;
-			}
-			set
-			{
-				heapIndex = value;
-			}
-		}
+		public int HeapIndex { get; set; }
 
 		public int CompareTo(Node nodeToCompare)
 		{

@@ -90,37 +90,10 @@ namespace EllaLor
 		}
 
 		/// <summary>
-		/// A swipe sends the unit one tile that way and holds it there; a tap lets it act on its own
-		/// again, heading for its tile.
+		/// These units are not steered by touch; nothing sends them input.
 		/// </summary>
 		public override void PlayerInput(UnitThinker unitThinker, TouchInput input)
 		{
-			Direction direction = Direction.none;
-			if (input == TouchInput.swipeup)
-			{
-				direction = Direction.up;
-			}
-			else if (input == TouchInput.swiperight)
-			{
-				direction = Direction.right;
-			}
-			else if (input == TouchInput.swipedown)
-			{
-				direction = Direction.down;
-			}
-			else if (input == TouchInput.swipeleft)
-			{
-				direction = Direction.left;
-			}
-
-			if (direction != Direction.none)
-			{
-				unitThinker.SetTargetMapNode(UnitMovement.GetNeighbour(unitThinker.unitMovement.mapNode, direction), true);
-			}
-			else if (input == TouchInput.tap)
-			{
-				unitThinker.SetTargetMapNode(unitThinker.unitMovement.mapNode, false);
-			}
 		}
 	}
 }

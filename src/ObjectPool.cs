@@ -21,12 +21,11 @@ namespace EllaLor
 		}
 
 		/// <summary>
-		/// Nothing is created ahead of time; this only makes this component the parent for
+		/// Nothing is created ahead of time; Awake already made this component the parent for
 		/// recycled objects.
 		/// </summary>
 		public void InitStartupPools()
 		{
-			instance = this;
 		}
 
 		/// <summary>

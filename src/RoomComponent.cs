@@ -51,31 +51,20 @@ namespace EllaLor
 		}
 
 		/// <summary>
-		/// The play scene's manager, or null in a scene without one (the lobby).
+		/// Trees, rocks and towers fall only in the play scene.
 		/// </summary>
 		PlayManager pm
 		{
 			get
 			{
-				GameObject playManagerObject = GameObject.FindGameObjectWithTag("PlayManager");
-				return playManagerObject != null ? playManagerObject.GetComponent<PlayManager>() : null;
+				return GameObject.FindGameObjectWithTag("PlayManager").GetComponent<PlayManager>();
 			}
 		}
 
-		/// <summary>
-		/// Starts an empty room: the nexus slots are filled only by RenderRoom.
-		/// </summary>
 		public void Init(RoomModel roomData)
 		{
 			this.roomData = roomData;
 			this.topLeftPosition = roomData.topLeft;
-			this.alphaNexusTower = null;
-			this.bravoNexusTower = null;
-
-			if (thingContainer == null)
-			{
-				thingContainer = transform;
-			}
 		}
 
 		#region Render
@@ -305,12 +294,6 @@ namespace EllaLor
 				}
 				towerComponent = nexusTower;
 			}
-			else if (towerType == TowerType.domain)
-			{
-				DomainTower domainTower = towerGameObject.GetComponent<DomainTower>();
-				domainTower.InitTower(roomData, towerData, mapNode, towerOp);
-				towerComponent = domainTower;
-			}
 			else
 			{
 				towerComponent = towerGameObject.GetComponent<TowerComponent>();
@@ -511,23 +494,14 @@ namespace EllaLor
 		void AddSpAndUpdateGoal(int sp)
 		{
 			PlayManager playManager = pm;
-			if (playManager == null)
-			{
-				return;
-			}
-
 			playManager.AddSp(sp);
 			playManager.uim.UpdateSpUI(playManager.maxSp, playManager.currentSp);
-			playManager.pum.goalStatus.UpdateGoalStatus(roomData);
+			UpdateGoalStatus();
 		}
 
 		void UpdateGoalStatus()
 		{
-			PlayManager playManager = pm;
-			if (playManager != null)
-			{
-				playManager.pum.goalStatus.UpdateGoalStatus(roomData);
-			}
+			pm.pum.goalStatus.UpdateGoalStatus(roomData);
 		}
 
 		#endregion
@@ -557,21 +531,15 @@ namespace EllaLor
 		/// </summary>
 		public void OnTowerDead(TowerComponent towerComponent, UnitThinker fromUnitThinker)
 		{
-			PlayManager playManager = pm;
-			if (playManager == null)
-			{
-				return;
-			}
-
 			UpdateGoalStatus();
 
 			if (towerComponent == bravoNexusTower)
 			{
-				playManager.StageClearSuccess();
+				pm.StageClearSuccess();
 			}
 			else if (towerComponent == alphaNexusTower)
 			{
-				playManager.StageClearFailure();
+				pm.StageClearFailure();
 			}
 		}
 

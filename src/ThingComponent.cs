@@ -32,26 +32,7 @@ namespace EllaLor
 		/// </summary>
 		public MapNode GetFrontMapNode()
 		{
-			MapNode frontMapNode = mapNode;
-
-			if (direction == Direction.up)
-			{
-				frontMapNode.y--;
-			}
-			else if (direction == Direction.right)
-			{
-				frontMapNode.x++;
-			}
-			else if (direction == Direction.down)
-			{
-				frontMapNode.y++;
-			}
-			else if (direction == Direction.left)
-			{
-				frontMapNode.x--;
-			}
-
-			return frontMapNode;
+			return UnitMovement.GetNeighbour(mapNode, direction);
 		}
 	}
 }

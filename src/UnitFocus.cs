@@ -16,19 +16,13 @@ namespace EllaLor
 		/// </summary>
 		public void InitUnitFocus(Color color)
 		{
-			if (focusRenderer != null)
-			{
-				focusRenderer.material.color = color;
-			}
+			focusRenderer.material.color = color;
 			SetDeadRingActive(false);
 		}
 
 		public void SetDeadRingActive(bool value)
 		{
-			if (deadRing != null)
-			{
-				deadRing.SetActive(value);
-			}
+			deadRing.SetActive(value);
 		}
 	}
 }

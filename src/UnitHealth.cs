@@ -64,14 +64,13 @@ namespace EllaLor
 		}
 
 		/// <summary>
-		/// The play scene's manager, or null in a scene without one (the lobby).
+		/// Only units in the play scene take damage.
 		/// </summary>
 		PlayManager pm
 		{
 			get
 			{
-				GameObject playManagerObject = GameObject.FindGameObjectWithTag("PlayManager");
-				return playManagerObject != null ? playManagerObject.GetComponent<PlayManager>() : null;
+				return GameObject.FindGameObjectWithTag("PlayManager").GetComponent<PlayManager>();
 			}
 		}
 
@@ -90,10 +89,6 @@ namespace EllaLor
 			if (animator == null)
 			{
 				animator = GetComponentInChildren<Animator>();
-			}
-			if (animator == null)
-			{
-				animator = GetComponent<Animator>();
 			}
 
 			dead = false;
@@ -119,12 +114,12 @@ namespace EllaLor
 		}
 
 		/// <summary>
-		/// Stats from the unit's level (the object property's level for a stage unit), its upgrade
-		/// and, for a player unit, its equipped items.
+		/// Stats from the unit's level (a stage unit's meta has the object property's level), its
+		/// upgrade and, for a player unit, its equipped items.
 		/// </summary>
 		public void UpdateStat(UnitModel unitData, SYNONEX.ObjectProperty unitOp)
 		{
-			int level = Mathf.Clamp(unitData.unitMeta != null ? unitData.unitMeta.level : unitOp.level, 1, RepositoryManager.unitUpgradeMaxLevel);
+			int level = Mathf.Clamp(unitData.unitMeta.level, 1, RepositoryManager.unitUpgradeMaxLevel);
 			UnitUpgrade unitUpgrade = RepositoryManager.Instance.GetUnitUpgrade(unitData.unitType, level);
 
 			List<UnitItem> unitItems;
@@ -228,10 +223,9 @@ namespace EllaLor
 			healthUI.SetLifeSliderActive(true);
 			healthUI.UpdateHpSlider(life);
 
-			PlayManager playManager = pm;
-			if (playManager != null && unitThinker.isPlayerUnit)
+			if (unitThinker.isPlayerUnit)
 			{
-				playManager.pum.dockPanel.UpdateUnitLife(unitThinker.unitData.unitId, life);
+				pm.pum.dockPanel.UpdateUnitLife(unitThinker.unitData.unitId, life);
 			}
 
 			if (life == 0)
@@ -248,9 +242,9 @@ namespace EllaLor
 
 		/// <summary>
 		/// Frees the tile and stops thinking. A player unit leaves the spawned lists, is shown dead
-		/// in the dock and leaves a tombstone; an enemy gives the killing player unit its exp and
-		/// drops its reward. The goal bars are updated and the unit goes back to the pool after
-		/// recycleDelay; it stays in the room's unit list until then, as callers may be walking it.
+		/// in the dock and leaves a tombstone; an enemy gives the killing player unit its exp. The
+		/// goal bars are updated and the unit goes back to the pool after recycleDelay; it stays in
+		/// the room's unit list until then, as callers may be walking it.
 		/// </summary>
 		void Die(UnitThinker from)
 		{
@@ -274,63 +268,34 @@ namespace EllaLor
 			SetAnimationTrigger("die", false, 1f);
 
 			PlayManager playManager = pm;
-			if (playManager != null)
+			if (unitThinker.isPlayerUnit)
 			{
-				if (unitThinker.isPlayerUnit)
-				{
-					string unitId = unitThinker.unitData.unitId;
-					UnitManager um = playManager.um;
-					um.spawnedPlayerUnitIdList.Remove(unitId);
-					um.playerUnitComponents.Remove(unitThinker);
-					um.playerUnitComponentDictionary.Remove(unitId);
-					roomData.unitOpList.Remove(unitOp);
+				string unitId = unitThinker.unitData.unitId;
+				UnitManager um = playManager.um;
+				um.spawnedPlayerUnitIdList.Remove(unitId);
+				um.playerUnitComponents.Remove(unitThinker);
+				um.playerUnitComponentDictionary.Remove(unitId);
+				roomData.unitOpList.Remove(unitOp);
 
-					PlayDockPanel dockPanel = playManager.pum.dockPanel;
-					dockPanel.UpdateUnitLife(unitId, 0);
-					dockPanel.UpdateUnitStatus(unitId, UnitStatus.dead);
-					if (dockPanel.dockUnitWrapperDictionary.ContainsKey(unitId))
-					{
-						dockPanel.dockUnitWrapperDictionary[unitId].SetSpellActive(false);
-						dockPanel.dockUnitWrapperDictionary[unitId].SetReviveButtonActive(!unitOp.isRevived);
-					}
-
-					um.SpawnTombstone(unitThinker);
-				}
-				else
+				PlayDockPanel dockPanel = playManager.pum.dockPanel;
+				dockPanel.UpdateUnitLife(unitId, 0);
+				dockPanel.UpdateUnitStatus(unitId, UnitStatus.dead);
+				if (dockPanel.dockUnitWrapperDictionary.ContainsKey(unitId))
 				{
-					if (from != null && from.isPlayerUnit)
-					{
-						playManager.pum.panel_spoil.AddExp(from.unitData.unitId, unitOp.exp);
-					}
-					DropReward(unitOp, mapNode);
+					dockPanel.dockUnitWrapperDictionary[unitId].SetSpellActive(false);
+					dockPanel.dockUnitWrapperDictionary[unitId].SetReviveButtonActive(!unitOp.isRevived);
 				}
 
-				playManager.pum.goalStatus.UpdateGoalStatus(roomData);
+				um.SpawnTombstone(unitThinker);
 			}
+			else if (from != null && from.isPlayerUnit)
+			{
+				playManager.pum.panel_spoil.AddExp(from.unitData.unitId, unitOp.exp);
+			}
+
+			playManager.pum.goalStatus.UpdateGoalStatus(roomData);
 
 			Invoke("RecycleUnit", recycleDelay);
-		}
-
-		void DropReward(SYNONEX.ObjectProperty unitOp, MapNode mapNode)
-		{
-			if (string.IsNullOrEmpty(unitOp.contents))
-			{
-				return;
-			}
-
-			ItemModel itemData = RepositoryManager.Instance.GetItemData(unitOp.contents);
-			if (itemData == null)
-			{
-				return;
-			}
-
-			SYNONEX.ObjectProperty itemOp = new SYNONEX.ObjectProperty();
-			itemOp.objectId = itemData.itemId;
-			itemOp.objectType = itemData.itemType.ToString();
-			itemOp.direction = Direction.down;
-			itemOp.quantity = Mathf.Max(1, unitOp.quantity);
-
-			unitThinker.roomComponent.AddFieldItemDynamically(itemData.itemId, itemOp, mapNode);
 		}
 
 		void RecycleUnit()

@@ -28,15 +28,10 @@ namespace EllaLor
 			SetDirection(direction);
 		}
 
-		private void OnDisable()
-		{
-			isMoving = false;
-		}
-
 		/// <summary>
-		/// Steps to a neighbouring tile, facing it when turn is set, and calls onArrive once there.
+		/// Steps to a neighbouring tile, facing it when turn is set, and picks up the items there.
 		/// </summary>
-		public void MoveTo(MapNode nextMapNode, bool turn, System.Action onArrive)
+		public void MoveTo(MapNode nextMapNode, bool turn)
 		{
 			RoomModel roomData = unitThinker.roomData;
 
@@ -53,10 +48,10 @@ namespace EllaLor
 			mapNode = nextMapNode;
 
 			Vector3 targetPosition = sm.GetPositionFromMapNode(roomData, nextMapNode, "unit", isFloating);
-			StartCoroutine(MoveCo(targetPosition, turn ? moveDuration : knockBackDuration, onArrive));
+			StartCoroutine(MoveCo(targetPosition, turn ? moveDuration : knockBackDuration));
 		}
 
-		IEnumerator MoveCo(Vector3 targetPosition, float duration, System.Action onArrive)
+		IEnumerator MoveCo(Vector3 targetPosition, float duration)
 		{
 			isMoving = true;
 			Vector3 initialPosition = transform.position;
@@ -70,10 +65,7 @@ namespace EllaLor
 			}
 
 			isMoving = false;
-			if (onArrive != null)
-			{
-				onArrive();
-			}
+			unitThinker.PickUpFieldItems();
 		}
 
 		/// <summary>
@@ -95,14 +87,12 @@ namespace EllaLor
 				return;
 			}
 
-			int beforeHeight = roomData.metaNode[mapNode.x, mapNode.y].walkHeight;
-			int afterHeight = roomData.metaNode[afterMapNode.x, afterMapNode.y].walkHeight;
-			if (!roomData.GetStandStatus(afterMapNode) || (!isFloating && Mathf.Abs(afterHeight - beforeHeight) >= 2))
+			if (!unitThinker.CanStepOn(afterMapNode))
 			{
 				return;
 			}
 
-			MoveTo(afterMapNode, false, unitThinker.PickUpFieldItems);
+			MoveTo(afterMapNode, false);
 		}
 
 		/// <summary>
@@ -125,10 +115,6 @@ namespace EllaLor
 			if (Mathf.Abs(dx) > Mathf.Abs(dy))
 			{
 				return dx > 0 ? Direction.right : Direction.left;
-			}
-			if (dy == 0)
-			{
-				return direction;
 			}
 			return dy > 0 ? Direction.down : Direction.up;
 		}

@@ -16,11 +16,9 @@ namespace EllaLor
 	{
 		[Header("Data")]
 		public UnitModel unitData;
-		public UnitStyle unitStyle;
 		public RoomModel roomData;
 		public RoomComponent roomComponent;
 		public ObjectProperty unitOp;
-		public List<EquipmentSlot> equipmentSlots;
 		public bool isPlayerUnit;
 
 		[Header("Brain")]
@@ -30,7 +28,6 @@ namespace EllaLor
 
 		[Header("Camp")]
 		public Camp myCamp;
-		public Camp allyMask;
 		public Camp enemyMask;
 
 		[Header("Component")]
@@ -52,7 +49,6 @@ namespace EllaLor
 		public int pathIndex;
 		public MapNode pathGoal;
 		public bool isWaitingPath;
-		public float pathRequestTime;
 		public float nextPathRequestTime;
 		public float nextAttackTime;
 		/// <summary>
@@ -63,7 +59,6 @@ namespace EllaLor
 
 		Coroutine periodicalThinkCoroutine;
 		Transform shieldEffect;
-		MapNode requestedGoal;
 
 		StageManager _sm;
 		public StageManager sm
@@ -97,19 +92,16 @@ namespace EllaLor
 		public void Setup(UnitModel unitData, UnitStyle unitStyle, RoomModel roomData, MapNode mapNode, MapNode targetMapNode, bool isForceMove, Direction direction, UnitBrain unitBrain, ObjectProperty unitOp, List<EquipmentSlot> equipmentSlots, Camp myTeam, Camp allyMask, Camp enemyMask, RoomComponent roomComponent)
 		{
 			this.unitData = unitData;
-			this.unitStyle = unitStyle;
 			this.roomData = roomData;
 			this.targetMapNode = targetMapNode;
 			this.isForceMove = isForceMove;
 			this.brain = unitBrain != null ? unitBrain : GetDefaultBrain(unitData);
 			this.unitOp = unitOp;
-			this.equipmentSlots = equipmentSlots;
 			this.myCamp = myTeam;
-			this.allyMask = allyMask;
 			this.enemyMask = enemyMask;
 			this.roomComponent = roomComponent;
 
-			SetupUnit(mapNode, direction);
+			SetupUnit(mapNode, direction, equipmentSlots);
 		}
 
 		/// <summary>
@@ -160,7 +152,7 @@ namespace EllaLor
 		/// data has no meta, so it gets a copy with the level of its object property (the hit roll
 		/// reads the level).
 		/// </summary>
-		void SetupUnit(MapNode mapNode, Direction direction)
+		void SetupUnit(MapNode mapNode, Direction direction, List<EquipmentSlot> equipmentSlots)
 		{
 			if (unitData.unitMeta == null)
 			{
@@ -184,14 +176,9 @@ namespace EllaLor
 
 			SetWeapon();
 
-			unitMovement.InitMovement(this, roomData, mapNode, direction, brain != null && brain.isFloating);
+			unitMovement.InitMovement(this, roomData, mapNode, direction, brain.isFloating);
 			unitHealth.InitHealth(this);
 			SetShieldActive(false);
-
-			if (brain != null)
-			{
-				brain.Initialize(this);
-			}
 		}
 
 		/// <summary>
@@ -200,6 +187,7 @@ namespace EllaLor
 		/// </summary>
 		void SetWeapon()
 		{
+			List<EquipmentSlot> equipmentSlots = unitEquipment.equipmentSlots;
 			weaponRange = null;
 			isTreeWorker = false;
 			isRockWorker = false;
@@ -247,7 +235,7 @@ namespace EllaLor
 				periodicalThinkCoroutine = null;
 			}
 
-			if (value && brain != null && !unitHealth.dead)
+			if (value && !unitHealth.dead)
 			{
 				periodicalThinkCoroutine = brain.PeriodicalThink(this);
 			}
@@ -265,23 +253,13 @@ namespace EllaLor
 
 		/// <summary>
 		/// False while the unit is dead, stepping, waiting for a path, or before the room's
-		/// pathfinding grid exists. A path answer lost to a cleared request queue is given up
-		/// after 3 seconds.
+		/// pathfinding grid exists.
 		/// </summary>
 		public bool IsReadyToThink()
 		{
-			if (unitHealth.dead || unitMovement.isMoving || roomData.grid == null)
+			if (unitHealth.dead || unitMovement.isMoving || isWaitingPath || roomData.grid == null)
 			{
 				return false;
-			}
-
-			if (isWaitingPath)
-			{
-				if (Time.time - pathRequestTime < 3f)
-				{
-					return false;
-				}
-				isWaitingPath = false;
 			}
 
 			if (Time.time > unreachableResetTime)
@@ -338,14 +316,6 @@ namespace EllaLor
 			}
 
 			return false;
-		}
-
-		/// <summary>
-		/// The weapon's reach for the current facing, as map tiles inside the room.
-		/// </summary>
-		public List<MapNode> GetAttackRange()
-		{
-			return GetAttackRange(unitMovement.direction);
 		}
 
 		/// <summary>
@@ -542,16 +512,9 @@ namespace EllaLor
 				return;
 			}
 
-			GameObject playUIManagerObject = GameObject.FindGameObjectWithTag("PlayUIManager");
-			if (playUIManagerObject == null)
-			{
-				return;
-			}
-			SpoilPanel spoilPanel = playUIManagerObject.GetComponent<PlayUIManager>().panel_spoil;
-
 			foreach (ObjectProperty itemOp in roomComponent.TakeFieldItems(unitMovement.mapNode))
 			{
-				spoilPanel.AddSpoil(itemOp.objectId, itemOp.quantity);
+				sm.um.pum.panel_spoil.AddSpoil(itemOp.objectId, itemOp.quantity);
 			}
 		}
 
@@ -721,7 +684,7 @@ namespace EllaLor
 
 				if (GetDistance(goal) == 1 && CanStepOn(goal))
 				{
-					unitMovement.MoveTo(goal, true, PickUpFieldItems);
+					unitMovement.MoveTo(goal, true);
 					return;
 				}
 			}
@@ -749,7 +712,7 @@ namespace EllaLor
 			if (CanStepOn(nextMapNode))
 			{
 				pathIndex++;
-				unitMovement.MoveTo(nextMapNode, true, PickUpFieldItems);
+				unitMovement.MoveTo(nextMapNode, true);
 				return;
 			}
 
@@ -773,7 +736,7 @@ namespace EllaLor
 			nextPathRequestTime = Time.time + 0.5f;
 		}
 
-		bool CanStepOn(MapNode mapNode)
+		public bool CanStepOn(MapNode mapNode)
 		{
 			if (!roomData.GetStandStatus(mapNode))
 			{
@@ -792,11 +755,9 @@ namespace EllaLor
 				return;
 			}
 
-			requestedGoal = goal;
 			pathGoal = goal;
 			path = null;
 			isWaitingPath = true;
-			pathRequestTime = Time.time;
 			nextPathRequestTime = Time.time + 0.5f;
 
 			PathRequestManager.RequestPath(this, unitMovement.mapNode, goal, OnPathFound, brain.isFloating);
@@ -813,7 +774,6 @@ namespace EllaLor
 				return;
 			}
 
-			pathGoal = requestedGoal;
 			pathIndex = 0;
 
 			if (isSuccess)
@@ -823,9 +783,9 @@ namespace EllaLor
 			else
 			{
 				path = null;
-				if (!unreachableGoals.Contains(requestedGoal))
+				if (!unreachableGoals.Contains(pathGoal))
 				{
-					unreachableGoals.Add(requestedGoal);
+					unreachableGoals.Add(pathGoal);
 				}
 				nextPathRequestTime = Time.time + 1f;
 			}
