@@ -72,15 +72,15 @@ namespace EllaLor.Host
 			Root("LobbyDockPanel", null, typeof(LobbyDockPanel)).GetComponent<LobbyDockPanel>().listItemWrappers = DockSlots<LobbyDockListItemWrapper>();
 			// The hire panel calls the lobby "play" (src/HirePanel.cs:18-19).
 			Root("HirePanel", null, typeof(HirePanel)).GetComponent<HirePanel>().sceneType = SceneType.play;
-			// The item list's type tabs, in the order their counts are kept (src/UnitInfoPanel.cs:808-857).
+			// The unit info panel's deck, unit and item tabs.
 			UnitInfoPanel unitInfoPanel = Root("UnitInfoPanel", null, typeof(UnitInfoPanel)).GetComponent<UnitInfoPanel>();
-			// Its deck, unit and item tabs.
 			unitInfoPanel.buttons_unitinfo = new[] { UnitInfoPanelState.deck, UnitInfoPanelState.unit, UnitInfoPanelState.item }.Select(state =>
 			{
 				UnitInfoTabButton tab = new GameObject("unitinfotab_" + state).AddComponent<UnitInfoTabButton>();
 				tab.unitInfoPanelState = state;
 				return tab;
 			}).ToArray();
+			// Its item list's type tabs, in the order their counts are kept (src/UnitInfoPanel.cs:808-857).
 			unitInfoPanel.buttons_itemtypetab = new[]
 			{
 				(ItemType.equipment, EquipmentType.weapon), (ItemType.equipment, EquipmentType.tool), (ItemType.equipment, EquipmentType.armor),
@@ -126,7 +126,7 @@ namespace EllaLor.Host
 			cc.mainCamera.gameObject.tag = "MainCamera";
 			cc.mainCamera.transform.SetParent(cc.cameraPivot, false);
 			cc.mainCamera.transform.localPosition = new Vector3(0, 0, -50);
-			UnitManager um = (UnitManager)Root("UnitManager", "UnitManager", typeof(UnitManager)).GetComponent(typeof(UnitManager));
+			UnitManager um = Root("UnitManager", "UnitManager", typeof(UnitManager)).GetComponent<UnitManager>();
 			// Animal, beast, monster and etc units use a brain named after their unitId.
 			var named = brainNames.AsEnumerable();
 			RepositoryManager rm = UnityEngine.Object.FindObjectOfType<RepositoryManager>();
