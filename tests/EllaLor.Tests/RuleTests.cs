@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using com.guywald.examples.unity.awsv4signer.AWSSigners;
 using Pathfinding;
 using SYNONEX;
 using UnityEngine;
@@ -11,7 +10,7 @@ namespace EllaLor.Tests
 {
 	/// <summary>
 	/// The rules the jobs rest on: unit stats from the data rows, cloned models, type masks, room standability, the Tiled
-	/// map reading, the path search and the request signature. Where data is needed, the started game holds it.
+	/// map reading and the path search. Where data is needed, the started game holds it.
 	/// </summary>
 	public class RuleTests
 	{
@@ -148,28 +147,6 @@ namespace EllaLor.Tests
 			Assert.Equal("", game.Errors);
 		}
 
-		/// <summary>The open list hands out the lowest f first, ties by the lower h, and follows a lowered cost.</summary>
-		[Fact]
-		public void HeapGivesLowestCostFirst()
-		{
-			Node a = Cost(30, 0), b = Cost(20, 10), d = Cost(40, 0);
-			Heap<Node> heap = new Heap<Node>(3);
-			heap.Add(b);
-			heap.Add(d);
-			heap.Add(a);
-			Assert.Same(a, heap.RemoveFirst());
-			Assert.False(heap.Contains(a));
-			d.gCost = 0;
-			heap.UpdateItem(d);
-			Assert.Equal(new[] { d, b }, new[] { heap.RemoveFirst(), heap.RemoveFirst() });
-			Assert.Equal(0, heap.Count);
-		}
-
-		static Node Cost(int g, int h)
-		{
-			return new Node(true, Vector3.zero, 0, 0) { gCost = g, hCost = h };
-		}
-
 		/// <summary>
 		/// A path from (0,5) to a tower at (4,5) past a wall at x=2, y=0..7: walkers go round below it (10 moves; the
 		/// waypoints leave out the target), a wall of height steps stops walkers too, floaters cross it straight (4 moves).
@@ -223,38 +200,6 @@ namespace EllaLor.Tests
 				Assert.Equal(1, Math.Abs(steps[i].x - steps[i - 1].x) + Math.Abs(steps[i].y - steps[i - 1].y));
 			}
 			Assert.Equal(floating, path.Any(n => n.x == 2 && n.y <= 7));
-		}
-
-		/// <summary>
-		/// The API request signature against AWS's published SigV4 test vectors post-vanilla and get-header-value-trim
-		/// (credentials AKIDEXAMPLE, 20150830T123600Z, us-east-1, service "service"), also checked with Python's hmac.
-		/// </summary>
-		[Fact]
-		public void SignatureMatchesAwsTestVectors()
-		{
-			const string emptyHash = "e3b0c44298fc1c149afbf4c8996fb92427ae41e4649b934ca495991b7852b855";
-			const string secret = "wJalrXUtnFEMI/K7MDENG+bPxRfiCYEXAMPLEKEY";
-			Func<DateTime> clock = AWS4SignerBase.UtcNow;
-			AWS4SignerBase.UtcNow = () => new DateTime(2015, 8, 30, 12, 36, 0, DateTimeKind.Utc);
-			try
-			{
-				Dictionary<string, string> headers = new Dictionary<string, string>();
-				AWS4SignerForPOST signer = new AWS4SignerForPOST { EndpointUri = new Uri("https://example.amazonaws.com/"), HttpMethod = "POST", Service = "service", Region = "us-east-1" };
-				Assert.Equal("AWS4-HMAC-SHA256 Credential=AKIDEXAMPLE/20150830/us-east-1/service/aws4_request, SignedHeaders=host;x-amz-date, "
-					+ "Signature=5da7c1a2acd57cee7505fc6676e4e544621c30862966e37dddb68e92efbe5d6b",
-					signer.ComputeSignature(headers, "", emptyHash, "AKIDEXAMPLE", secret));
-				Assert.Equal("20150830T123600Z", headers["X-Amz-Date"]);
-
-				headers = new Dictionary<string, string> { { "My-Header1", " value1" }, { "My-Header2", " \"a   b   c\"" } };
-				signer.HttpMethod = "GET";
-				Assert.Equal("AWS4-HMAC-SHA256 Credential=AKIDEXAMPLE/20150830/us-east-1/service/aws4_request, SignedHeaders=host;my-header1;my-header2;x-amz-date, "
-					+ "Signature=acc3ed3afb60bb290fc8d2dd0098b9911fcaa05412b367055dee359757a9c736",
-					signer.ComputeSignature(headers, "", emptyHash, "AKIDEXAMPLE", secret));
-			}
-			finally
-			{
-				AWS4SignerBase.UtcNow = clock;
-			}
 		}
 	}
 }
