@@ -17,7 +17,7 @@ namespace EllaLor.Host
 		const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
 
 		public const string Help = @"commands:
-  press Type[#N].field[.field]   invoke a Button's onClick (a field path may index a list: .list.0)
+  press Type[#N].field[.field]   invoke a Button's onClick, if a player could (a field path may index a list: .list.0)
   call Type[#N].Method [args]    call a public method (a coroutine is started on its component)
   type Type[#N].field text       set an input field's text
   toggle Type[#N].field on|off   set a Toggle
@@ -61,10 +61,15 @@ namespace EllaLor.Host
 						return true;
 					case "press":
 						Button button = (Button)Resolve(words[1]);
+						// A player can't press a disabled button either, nor one hidden or under a CanvasGroup that takes no taps.
 						if (!button.interactable)
 						{
-							// A player can't press a disabled button either.
 							output.WriteLine("disabled: " + words[1]);
+							return true;
+						}
+						if (!Reachable(button))
+						{
+							output.WriteLine("hidden: " + words[1]);
 							return true;
 						}
 						button.onClick.Invoke();
@@ -130,7 +135,8 @@ namespace EllaLor.Host
 			int dot = path.LastIndexOf('.');
 			object target = Resolve(path.Substring(0, dot));
 			string name = path.Substring(dot + 1);
-			MethodInfo method = target.GetType().GetMethods(Members).First(m => m.Name == name && m.GetParameters().Length == args.Length);
+			MethodInfo method = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length)
+				?? throw new ArgumentException(target.GetType().Name + " has no public " + name + " of " + args.Length + " arguments");
 			object[] values = method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
 			object result = method.Invoke(target, values);
 			if (result is IEnumerator routine)
@@ -141,6 +147,22 @@ namespace EllaLor.Host
 			{
 				output.WriteLine(Describe(result));
 			}
+		}
+
+		static bool Reachable(Button button)
+		{
+			if (!button.gameObject.activeInHierarchy)
+			{
+				return false;
+			}
+			for (Transform t = button.transform; t != null; t = t.parent)
+			{
+				if (t.gameObject.GetComponents<CanvasGroup>().Any(g => !g.blocksRaycasts || !g.interactable))
+				{
+					return false;
+				}
+			}
+			return true;
 		}
 
 		static object Convert(string value, Type type)

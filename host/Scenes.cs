@@ -1,10 +1,13 @@
 // The host's scene builders: what Unity's scene files would hold. Each creates the scene's root objects (the ones the game
-// finds by tag or FindObjectOfType, shared/GAPS.md "Scenes"); the engine stand-in fills their other references with blank
-// placeholders. Art (animation clips, prefabs, sprites) is not here.
+// finds by tag or FindObjectOfType), the tabs and buttons their panels hold, and what the scene holds hidden; the engine
+// stand-in fills their other references with blank placeholders. Art (animation clips, prefabs, sprites) is not here.
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using EllaLor;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace EllaLor.Host
 {
@@ -52,15 +55,30 @@ namespace EllaLor.Host
 			}
 			Root("MainManager", "MainManager", typeof(MainManager), typeof(Consolation.Console));
 			MainUIManager mum = Root("MainUIManager", "MainUIManager", typeof(MainUIManager)).GetComponent<MainUIManager>();
-			// The start button waits, disabled, until the player is loaded (src/SyncManager.cs:863).
-			mum.button_start = new GameObject("button_start").AddComponent<UnityEngine.UI.Button>();
-			mum.button_start.interactable = false;
+			// The start button waits, disabled, until the player is loaded (src/SyncManager.cs:863); the sign-in buttons until the
+			// silent sign-in has been tried (src/SyncManager.cs:291-299).
+			mum.button_start = Child<Button>(mum, "button_start");
+			mum.button_facebooklogin = Child<Button>(mum, "button_facebooklogin");
+			mum.button_googlelogin = Child<Button>(mum, "button_googlelogin");
+			mum.button_start.interactable = mum.button_facebooklogin.interactable = mum.button_googlelogin.interactable = false;
+			BuildHirePanel(SceneType.main);
 			BuildStage();
 		}
 
 		static void BuildLobby()
 		{
-			Root("LobbyManager", "LobbyManager", typeof(LobbyManager), typeof(ObjectPool), typeof(TutorialManager), typeof(Consolation.Console));
+			TutorialManager tm = Root("LobbyManager", "LobbyManager", typeof(LobbyManager), typeof(ObjectPool), typeof(TutorialManager), typeof(Consolation.Console))
+				.GetComponent<TutorialManager>();
+			// The tutorial's overlays start hidden; three hold their step's button.
+			foreach (FieldInfo overlay in typeof(TutorialManager).GetFields().Where(f => f.Name.StartsWith("overlay_")))
+			{
+				GameObject hidden = Child<Transform>(tm, overlay.Name).gameObject;
+				hidden.SetActive(false);
+				overlay.SetValue(tm, hidden);
+			}
+			tm.button_unitinfo_3 = Child<Button>(tm.overlay_unitinfo_3.transform, "button");
+			tm.button_unitinfo_8 = Child<Button>(tm.overlay_unitinfo_8.transform, "button");
+			tm.button_overlay_shop_1 = Child<Button>(tm.overlay_shop_1.transform, "button");
 			Root("LobbyUIManager", "LobbyUIManager", typeof(LobbyUIManager));
 			UIManager uim = Root("UIManager", "UIManager", typeof(UIManager)).GetComponent<UIManager>();
 			// The HUD's play dock is hidden in the lobby.
@@ -71,27 +89,39 @@ namespace EllaLor.Host
 			uim.attackRange = playOnly.AddComponent<AttackRange>();
 			Root("LobbyDockPanel", null, typeof(LobbyDockPanel)).GetComponent<LobbyDockPanel>().listItemWrappers = DockSlots<LobbyDockListItemWrapper>();
 			// The hire panel calls the lobby "play" (src/HirePanel.cs:18-19).
-			Root("HirePanel", null, typeof(HirePanel)).GetComponent<HirePanel>().sceneType = SceneType.play;
+			BuildHirePanel(SceneType.play);
 			// The unit info panel's deck, unit and item tabs.
 			UnitInfoPanel unitInfoPanel = Root("UnitInfoPanel", null, typeof(UnitInfoPanel)).GetComponent<UnitInfoPanel>();
-			unitInfoPanel.buttons_unitinfo = new[] { UnitInfoPanelState.deck, UnitInfoPanelState.unit, UnitInfoPanelState.item }.Select(state =>
-			{
-				UnitInfoTabButton tab = new GameObject("unitinfotab_" + state).AddComponent<UnitInfoTabButton>();
-				tab.unitInfoPanelState = state;
-				return tab;
-			}).ToArray();
+			unitInfoPanel.buttons_unitinfo = Tabs<UnitInfoTabButton, UnitInfoPanelState>(unitInfoPanel,
+				new[] { UnitInfoPanelState.deck, UnitInfoPanelState.unit, UnitInfoPanelState.item }, (tab, state) => tab.unitInfoPanelState = state);
 			// Its item list's type tabs, in the order their counts are kept (src/UnitInfoPanel.cs:808-857).
-			unitInfoPanel.buttons_itemtypetab = new[]
+			unitInfoPanel.buttons_itemtypetab = Tabs<ItemTypeTab, (ItemType, EquipmentType)>(unitInfoPanel, new[]
 			{
 				(ItemType.equipment, EquipmentType.weapon), (ItemType.equipment, EquipmentType.tool), (ItemType.equipment, EquipmentType.armor),
 				(ItemType.equipment, EquipmentType.accessory), (ItemType.material, EquipmentType.none), (ItemType.consumable, EquipmentType.none),
-			}.Select(t =>
-			{
-				ItemTypeTab tab = new GameObject("itemtypetab_" + t.Item1 + "_" + t.Item2).AddComponent<ItemTypeTab>();
-				tab.itemType = t.Item1;
-				tab.equipmentType = t.Item2;
-				return tab;
-			}).ToArray();
+			}, (tab, t) => (tab.itemType, tab.equipmentType) = t);
+			// Its consumable stats hold the consumable's buttons.
+			unitInfoPanel.panel_consumablestats = Child<Transform>(unitInfoPanel, "panel_consumablestats").gameObject;
+			unitInfoPanel.button_useconsumableitem = Child<Button>(unitInfoPanel.panel_consumablestats.transform, "button_useconsumableitem");
+			unitInfoPanel.button_sellconsumableitem = Child<Button>(unitInfoPanel.panel_consumablestats.transform, "button_sellconsumableitem");
+			unitInfoPanel.button_salvageconsumableitem = Child<Button>(unitInfoPanel.panel_consumablestats.transform, "button_salvageconsumableitem");
+			// The craft panel's type tabs, in the order their counts are kept (src/CraftPanel.cs:332-368).
+			CraftPanel craftPanel = Root("CraftPanel", null, typeof(CraftPanel)).GetComponent<CraftPanel>();
+			craftPanel.buttons_craftitemtypetab = Tabs<CraftItemTypeTab, EquipmentType>(craftPanel,
+				new[] { EquipmentType.weapon, EquipmentType.tool, EquipmentType.armor, EquipmentType.accessory }, (tab, type) => tab.equipmentType = type);
+			// The arena's grade tabs.
+			ArenaPanel arenaPanel = Root("ArenaPanel", null, typeof(ArenaPanel)).GetComponent<ArenaPanel>();
+			arenaPanel.buttons_arenagrade = Tabs<ArenaGradeTabButton, ArenaGrade>(arenaPanel, Enum.GetValues<ArenaGrade>(), (tab, grade) => tab.arenaGrade = grade);
+			// Sub-panels the scene holds hidden until their panel opens them.
+			ShopPanel shopPanel = Root("ShopPanel", null, typeof(ShopPanel)).GetComponent<ShopPanel>();
+			shopPanel.panel_giftresult = Hidden<ChestResultPanel>();
+			shopPanel.panel_packageresult = Hidden<PackageResultPanel>();
+			ChestPanel chestPanel = Root("ChestPanel", null, typeof(ChestPanel)).GetComponent<ChestPanel>();
+			chestPanel.panel_chestresult = Hidden<ChestResultPanel>();
+			chestPanel.panel_rewardchestinfo = Hidden<RewardChestInfoPanel>();
+			unitInfoPanel.panel_upgradeunit = Hidden<UpgradeUnitPanel>();
+			unitInfoPanel.panel_upgradeitem = Hidden<UpgradeItemPanel>();
+			unitInfoPanel.panel_useitemresult = Hidden<UseItemResultPanel>();
 			BuildStage();
 		}
 
@@ -105,6 +135,48 @@ namespace EllaLor.Host
 			Root("StageResultPanel", null, typeof(StageResultPanel)).GetComponent<StageResultPanel>().button_stageresultrewardTab =
 				new[] { new GameObject("tab_exp").AddComponent<StageResultRewardTab>(), new GameObject("tab_spoil").AddComponent<StageResultRewardTab>() };
 			BuildStage();
+		}
+
+		/// <summary>The hire panel's grade buttons (the grades it prices, src/HirePanel.cs:456-506) and its hire button, which the
+		/// scene wires to ProcessHireUnit.</summary>
+		static void BuildHirePanel(SceneType sceneType)
+		{
+			HirePanel hirePanel = Root("HirePanel", null, typeof(HirePanel)).GetComponent<HirePanel>();
+			hirePanel.sceneType = sceneType;
+			hirePanel.buttons_unitgrade = Tabs<UnitGradeButton, UnitGrade>(hirePanel,
+				new[] { UnitGrade.trainee, UnitGrade.normal, UnitGrade.master }, (button, grade) => button.unitGrade = grade);
+			hirePanel.button_hire = Child<Button>(hirePanel, "button_hire");
+			hirePanel.button_hire.onClick.AddListener(hirePanel.ProcessHireUnit);
+		}
+
+		/// <summary>An object under parent carrying a T, as a panel holds its buttons and tabs.</summary>
+		static T Child<T>(Component parent, string name) where T : Component
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			return go.AddComponent<T>();
+		}
+
+		/// <summary>A panel's tabs, one per value, in order.</summary>
+		static T[] Tabs<T, V>(Component panel, IEnumerable<V> values, Action<T, V> set) where T : Component
+		{
+			return values.Select(value =>
+			{
+				T tab = Child<T>(panel, typeof(T).Name + "_" + value);
+				set(tab, value);
+				return tab;
+			}).ToArray();
+		}
+
+		/// <summary>A sub-panel as the scene holds it: its CanvasGroup at alpha 0, blocking no raycasts.</summary>
+		static T Hidden<T>() where T : Component
+		{
+			T panel = Root(typeof(T).Name, null, typeof(T)).GetComponent<T>();
+			CanvasGroup group = panel.gameObject.AddComponent<CanvasGroup>();
+			group.alpha = 0;
+			group.blocksRaycasts = false;
+			typeof(T).GetField("canvasGroup").SetValue(panel, group);
+			return panel;
 		}
 
 		/// <summary>The dock's slot wrappers, one per formation slot the server gives (8).</summary>

@@ -1,5 +1,7 @@
-// Stand-in for the Facebook SDK (Facebook.Unity): signs in the one local user, with no network.
+// Stand-in for the Facebook SDK (Facebook.Unity): signs in the one local user, with no network, and keeps the login in the data
+// folder until logout.
 using System.Collections.Generic;
+using System.IO;
 using Newtonsoft.Json;
 using StandIns;
 
@@ -49,7 +51,33 @@ namespace Facebook.Unity
 
 	public class AccessToken
 	{
-		public static AccessToken CurrentAccessToken { get; internal set; }
+		/// <summary>Kept on the device (the data folder), as the SDK keeps it, until logout: the login's user name.</summary>
+		static string TokenFile { get { return Path.Combine(UnityEngine.Application.persistentDataPath, "facebook_login"); } }
+
+		public static AccessToken CurrentAccessToken
+		{
+			get
+			{
+				if (!File.Exists(TokenFile))
+				{
+					return null;
+				}
+				string user = File.ReadAllText(TokenFile);
+				return new AccessToken { TokenString = "fb-token-" + user, UserId = "fb-" + user };
+			}
+		}
+
+		internal static void Keep(string user)
+		{
+			if (user == null)
+			{
+				File.Delete(TokenFile);
+			}
+			else
+			{
+				File.WriteAllText(TokenFile, user);
+			}
+		}
 
 		public string TokenString { get; internal set; }
 		public string UserId { get; internal set; }
@@ -80,8 +108,7 @@ namespace Facebook.Unity
 
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
 		{
-			string user = LocalUser.Name;
-			AccessToken.CurrentAccessToken = new AccessToken { TokenString = "fb-token-" + user, UserId = "fb-" + user };
+			AccessToken.Keep(LocalUser.Name);
 			callback?.Invoke(new Result(new Dictionary<string, object>
 			{
 				{ "access_token", AccessToken.CurrentAccessToken.TokenString },
@@ -105,7 +132,7 @@ namespace Facebook.Unity
 
 		public static void LogOut()
 		{
-			AccessToken.CurrentAccessToken = null;
+			AccessToken.Keep(null);
 		}
 	}
 

@@ -741,9 +741,9 @@ namespace UnityEngine
 		/// <summary>
 		/// Fills each unassigned serialized reference of c (public or [SerializeField] fields of a UnityEngine.Object type):
 		/// a GameObject field gets a child placeholder; a game component type gets the scene's one instance of it (made on a
-		/// new root placeholder if absent); an engine component type gets a child placeholder carrying one; other asset types
-		/// get a blank instance when they have a parameterless constructor; abstract types are left alone. Unset lists, arrays
-		/// and [Serializable] class fields are filled as the comments below say.
+		/// new root placeholder if absent); an engine component type gets a child placeholder carrying one (a CanvasGroup goes on
+		/// c's own object); other asset types get a blank instance when they have a parameterless constructor; abstract types are
+		/// left alone. Unset lists, arrays and [Serializable] class fields are filled as the comments below say.
 		/// </summary>
 		public static void FillReferences(Component c)
 		{
@@ -823,7 +823,8 @@ namespace UnityEngine
 					}
 					return AddComponent(NewPlaceholder(type.Name), type, true);
 				}
-				GameObject child = NewChildPlaceholder(owner, name);
+				// A panel's CanvasGroup sits on the panel itself, over the buttons it holds.
+				GameObject child = type == typeof(CanvasGroup) ? owner.gameObjectValue : NewChildPlaceholder(owner, name);
 				if (typeof(Transform).IsAssignableFrom(type))
 				{
 					return child.transform;

@@ -292,5 +292,6 @@ namespace UnityEngine
 	{
 		public float alpha = 1f;
 		public bool blocksRaycasts = true;
+		public bool interactable = true;
 	}
 }

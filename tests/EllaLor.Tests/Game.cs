@@ -26,7 +26,6 @@ namespace EllaLor.Tests
 			if (earlier == null)
 			{
 				Environment.SetEnvironmentVariable("ELLALOR_DATA_PATH", Directory.CreateTempSubdirectory("ellalor-test").FullName);
-				Facebook.Unity.FB.LogOut();
 			}
 			Engine.LogToConsole = false;
 			Engine.Reset();
@@ -60,7 +59,7 @@ namespace EllaLor.Tests
 		public Game NewPlayerInLobby(string name = "Ella")
 		{
 			NewPlayer(name);
-			Run("call HirePanel.ProcessHireUnit", "press MainUIManager.button_start", "wait 3");
+			Run("press HirePanel.button_hire", "press MainUIManager.button_start", "wait 3");
 			Assert.Equal("lobby", Engine.ActiveScene);
 			return this;
 		}

@@ -17,7 +17,8 @@ namespace EllaLor.Tests
 		static void Gift(Game game, string itemId, int quantity)
 		{
 			game.Server.AddGiftChest(Pid, itemId, quantity, 0, 0);
-			game.Run("call SyncManager.InitPlayerChest " + Pid, "press LobbyUIManager.button_shoppanel", "press ShopPanel.button_gift",
+			game.Relogin();
+			game.Run("press LobbyUIManager.button_shoppanel", "press ShopPanel.button_gift",
 				"press GiftChestListItem#0.button_open", "press ShopPanel.button_close");
 			Assert.Equal(quantity, Item(itemId).quantity);
 		}
@@ -26,10 +27,10 @@ namespace EllaLor.Tests
 		public void CraftNeedsMaterialsAndCoinThenMakesTheItem()
 		{
 			using Game game = new Game().NewPlayerInLobby();
-			// Short of materials the craft button is off; the handler itself also stops and hides its overlay.
-			game.Run("press LobbyUIManager.button_craftpanel", "call CraftPanel.ProcessCraft sword_shortsword");
+			// Short of materials the craft button is off.
+			game.Run("press LobbyUIManager.button_craftpanel");
 			Assert.Equal("sword_shortsword", game.Show("CraftPanel.itemId"));
-			Assert.Equal("fadeout", LastOverlayTrigger(game));
+			Assert.Equal("disabled: CraftPanel.button_processcraft", game.Run("press CraftPanel.button_processcraft"));
 			Assert.Single(RepositoryManager.Instance.playerItemList);
 
 			// The shop button fills the basket with the missing materials; its craft button comes back.
@@ -48,6 +49,14 @@ namespace EllaLor.Tests
 			Assert.Null(crafted.ownerId);
 			Assert.Equal(0, RepositoryManager.Instance.GetPlayerMaterialQuantity("ore_iron"));
 			Assert.Equal(450, PlayerManager.Instance.coin);
+
+			// Tools and armour are crafted from their tabs.
+			foreach ((string tab, string itemId) in new[] { ("1", "pickaxe_iron"), ("2", "bodyarmor_leather") })
+			{
+				game.Run("press CraftPanel.button_resultclose", "press CraftPanel.buttons_craftitemtypetab." + tab + ".button", "press CraftPanel.button_shop",
+					"press ShopPanel.button_buymaterial", "press ShopPanel.button_craft", "press CraftPanel.button_processcraft");
+				Assert.Equal(itemId, RepositoryManager.Instance.GetPlayerItemByHaveId(game.Show("CraftPanel.craftedItemHaveId")).itemId);
+			}
 			Assert.Equal("", game.Errors);
 		}
 
@@ -112,6 +121,8 @@ namespace EllaLor.Tests
 			game.Run("press LobbyUIManager.button_iteminfo", "press UnitInfoPanel.button_sellitem");
 			Assert.Equal(2, Item("lumber").quantity);
 			Assert.Equal(coin + 5, PlayerManager.Instance.coin);
+			// The consumable's buttons are hidden while a material is shown.
+			Assert.Equal("hidden: UnitInfoPanel.button_useconsumableitem", game.Run("press UnitInfoPanel.button_useconsumableitem"));
 
 			game.Run("press ItemTypeTab#5.button", "press UnitInfoPanel.button_sellconsumableitem");
 			Assert.Equal(1, Item("scroll_exp").quantity);

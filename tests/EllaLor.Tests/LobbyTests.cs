@@ -15,17 +15,20 @@ namespace EllaLor.Tests
 		{
 			using Game game = new Game();
 			game.NewPlayerInLobby();
+			// A fresh lobby shows the offer alone: every other panel and every overlay is hidden.
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<CanvasGroup>(), g => g.alpha > 0);
 			Assert.Equal("1", game.Show("MessagePanel.canvasGroup.alpha"));
+			Assert.DoesNotContain(typeof(TutorialManager).GetFields(), f => f.Name.StartsWith("overlay_") && game.Show("TutorialManager." + f.Name) == "active");
 			// Each step's buttons, then the overlay of the step they lead to. Both units wear their start swords, so the item
 			// steps list worn items too.
 			foreach ((string presses, string overlay) in new[]
 			{
 				("press MessagePanel.button_a", "lobbyhire"), ("press LobbyUIManager.button_hirepanel", "hire"),
-				("call HirePanel.ProcessHireUnit", "unitinfo_1"), ("press LobbyUIManager.button_unitinfo|press UnitListItem#1.button_use", "unitinfo_2"),
+				("press HirePanel.button_hire", "unitinfo_1"), ("press LobbyUIManager.button_unitinfo|press UnitListItem#0.button_use", "unitinfo_2"),
 				("press LobbyDockSlotListItem#8.button", "unitinfo_3"), ("press TutorialManager.button_unitinfo_3", "unitinfo_4"),
 				("press UnitInfoPanel.buttons_unitinfo.2.button", "unitinfo_5"),
 				("press UnitInfoPanel.button_showequippeditemtoggle|press ItemTypeTab#0.button", "unitinfo_6"),
-				("press UnitInfoPanel.itemListItems.0.button", "unitinfo_7"), ("press UnitInfoPanel.button_equipitem", "unitinfo_8"),
+				("press UnitInfoPanel.itemListItems.1.button", "unitinfo_7"), ("press UnitInfoPanel.button_equipitem", "unitinfo_8"),
 				("press TutorialManager.button_unitinfo_8", "unitinfo_9"), ("press UnitInfoPanel.button_close", "lobbybuff"),
 				("press LobbyUIManager.button_spboost", "shop_1"), ("press TutorialManager.button_overlay_shop_1", "shop_2"),
 				("press ShopPanel.button_close", "lobbybattle"), ("press LobbyUIManager.button_campaign", "battle_1"),
@@ -73,11 +76,11 @@ namespace EllaLor.Tests
 			int items = RepositoryManager.Instance.playerItemList.Count;
 			game.Run("press RewardChestInfoPanel.button_confirm", "press RewardChestListItem.button");
 			Assert.Empty(RepositoryManager.Instance.rewardChestList);
-			Assert.Equal("1", game.Show("ChestResultPanel.canvasGroup.alpha"));
+			Assert.Equal("1", game.Show("ChestPanel.panel_chestresult.canvasGroup.alpha"));
 			Assert.Equal(items + 1, RepositoryManager.Instance.playerItemList.Count);
 
 			progress["Point"] = 0;
-			game.Run("press ChestResultPanel.button_confirm", "press ChestPanel.button_addrewardchest");
+			game.Run("press ChestPanel.panel_chestresult.button_confirm", "press ChestPanel.button_addrewardchest");
 			Assert.Equal("1", game.Show("ErrorPanel.canvasGroup.alpha"));
 			Assert.Equal("", game.Errors);
 		}

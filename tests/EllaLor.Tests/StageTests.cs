@@ -13,7 +13,7 @@ namespace EllaLor.Tests
 		{
 			Game game = new Game();
 			game.NewPlayer();
-			game.Run("call HirePanel.SelectStartItem " + startItem + " true", "call HirePanel.ProcessHireUnit", "press MainUIManager.button_start", "wait 3",
+			game.Run("call HirePanel.SelectStartItem " + startItem + " true", "press HirePanel.button_hire", "press MainUIManager.button_start", "wait 3",
 				"press MessagePanel.button_b",
 				"press LobbyUIManager.button_unitinfo", "press UnitListItem.button_use", "press LobbyDockSlotListItem#8.button", "press UnitInfoPanel.button_close",
 				"press LobbyUIManager.button_campaign", "press StageListItem.button", "wait 2");

@@ -14,7 +14,7 @@ namespace EllaLor.Tests
 			Assert.Equal("disabled", game.Show("MainUIManager.button_start"));
 			game.NewPlayer("Ella");
 			Assert.Equal("active", game.Show("HirePanel.gameObject"));
-			game.Run("call HirePanel.ProcessHireUnit");
+			game.Run("press HirePanel.button_hire");
 			Assert.Single(RepositoryManager.Instance.playerUnitList);
 			Assert.True(game.MainUI.button_start.interactable);
 			game.Run("press MainUIManager.button_start", "wait 3");
@@ -50,8 +50,13 @@ namespace EllaLor.Tests
 			Assert.Equal("2", game.Show("ToastPanel.container_toast.childCount"));
 			game.Run("type MainUIManager.input_playername Fella", "press MainUIManager.button_playerconfirm");
 			Assert.Equal("fb-player", PlayerManager.Instance.playerData.FacebookId);
-			Assert.Equal("active", game.Show("HirePanel.gameObject"));
-			Assert.Equal("", game.Errors);
+			game.Run("press HirePanel.button_hire");
+			// The device keeps the Facebook login: a later start signs in with it by itself.
+			string playerId = PlayerManager.Instance.playerData.PlayerId;
+			using Game later = new Game(game);
+			Assert.Equal(playerId, PlayerManager.Instance.playerData.PlayerId);
+			Assert.Equal("enabled", later.Show("MainUIManager.button_start"));
+			Assert.Equal("", later.Errors);
 		}
 
 		[Fact]
@@ -59,10 +64,12 @@ namespace EllaLor.Tests
 		{
 			using Game first = new Game();
 			first.NewPlayer("Ella");
-			first.Run("call HirePanel.ProcessHireUnit");
+			first.Run("press HirePanel.button_hire");
 			string playerId = PlayerManager.Instance.playerData.PlayerId;
 			using Game second = new Game(first);
 			Assert.Equal(playerId, PlayerManager.Instance.playerData.PlayerId);
+			// Its sign-in buttons stay off while it signs in by itself.
+			Assert.Equal("disabled", second.Show("MainUIManager.button_googlelogin"));
 			Assert.Single(RepositoryManager.Instance.playerUnitList);
 			Assert.Equal("enabled", second.Show("MainUIManager.button_start"));
 			Assert.Equal("", second.Errors);

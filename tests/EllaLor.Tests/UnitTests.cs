@@ -12,15 +12,18 @@ namespace EllaLor.Tests
 		public void HireChargesTheGradePriceAndFailsWhenShort()
 		{
 			using Game game = new Game().NewPlayerInLobby();
-			game.Run("press LobbyUIManager.button_hirepanel", "call HirePanel.ProcessHireUnit");
+			game.Run("press LobbyUIManager.button_hirepanel", "press HirePanel.button_hire");
 			Assert.Equal(2, RepositoryManager.Instance.playerUnitList.Count);
 			Assert.Equal(800, PlayerManager.Instance.playerData.Coin);
 			Assert.Equal("1", game.Show("UnitInfoPanel.canvasGroup.alpha"));
+			game.Run("press UnitInfoPanel.button_hire", "press HirePanel.buttons_unitgrade.1.button", "press HirePanel.button_hire");
+			Assert.Equal(UnitGrade.normal, RepositoryManager.Instance.playerUnitList[2].unitGrade);
+			Assert.Equal(90, PlayerManager.Instance.totalGemValue);
 
 			game.Server.Player(Pid)["Coin"] = 0;
-			game.Run("press UnitInfoPanel.button_hire", "call HirePanel.ProcessHireUnit");
+			game.Run("press UnitInfoPanel.button_hire", "press HirePanel.button_hire");
 			Assert.Equal("NOTENOUGHTCURRENCY", game.Show("ErrorPanel.text_code"));
-			Assert.Equal(2, RepositoryManager.Instance.playerUnitList.Count);
+			Assert.Equal(3, RepositoryManager.Instance.playerUnitList.Count);
 			Assert.Equal("", game.Errors);
 		}
 
@@ -28,7 +31,7 @@ namespace EllaLor.Tests
 		public void BrowseUnitsAndTheirItems()
 		{
 			using Game game = new Game().NewPlayerInLobby();
-			game.Run("press LobbyUIManager.button_hirepanel", "call HirePanel.ProcessHireUnit", "press UnitInfoPanel.button_close");
+			game.Run("press LobbyUIManager.button_hirepanel", "press HirePanel.button_hire", "press UnitInfoPanel.button_close");
 			game.Run("press LobbyUIManager.button_unitinfo");
 			string first = RepositoryManager.Instance.playerUnitList[0].unitId;
 			Assert.Equal(first, game.Show("UnitInfoPanel.unitId"));
