@@ -141,6 +141,10 @@ namespace EllaLor.Tests
 			Assert.Equal("1", game.Show("ArenaPlayerPanel.canvasGroup.alpha"));
 			Assert.Equal(ella, game.Show("ArenaPlayerPanel.text_playername"));
 			Assert.Equal(unit, game.Show("ArenaPlayerPanel.text_unitname"));
+			// Another grade's tab lists its own players: none.
+			game.Run("press ArenaPanel.buttons_arenagrade.1.button");
+			Assert.Equal("arena_b", game.Show("ArenaPanel.arenaGrade"));
+			Assert.Equal("0", game.Show("ArenaPanel.container_rankerlist.childCount"));
 			Assert.Equal("", game.Errors);
 		}
 
