@@ -9,7 +9,8 @@ namespace EllaLor.Host
 {
 	public static class Program
 	{
-		/// <summary>Starts the server stand-in unless a base address is set; returns it (null when not started here).</summary>
+		/// <summary>Starts the server stand-in unless a base address is set, asking for the client version ELLALOR_REQUIRED_CLIENT_VERSION
+		/// names (if set); returns it (null when not started here).</summary>
 		public static Server.GameServer StartServer()
 		{
 			if (!string.IsNullOrEmpty(WWW.baseAddress))
@@ -17,6 +18,7 @@ namespace EllaLor.Host
 				return null;
 			}
 			Server.GameServer server = Server.GameServer.Start(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "zentabex.sql"));
+			server.RequiredClientVersion = Environment.GetEnvironmentVariable("ELLALOR_REQUIRED_CLIENT_VERSION");
 			WWW.baseAddress = server.BaseAddress;
 			return server;
 		}

@@ -40,8 +40,8 @@ namespace EllaLor.Server
 		public string BaseAddress { get; private set; }
 
 		/// <summary>
-		/// Test hook: when set, identity answers NEEDCLIENTUPDATE (message = this version) to any
-		/// other ApplicationVersion.
+		/// When set (the host takes it from ELLALOR_REQUIRED_CLIENT_VERSION), identity answers
+		/// NEEDCLIENTUPDATE (message = this version) to any other ApplicationVersion.
 		/// </summary>
 		public string RequiredClientVersion { get; set; }
 
@@ -139,19 +139,7 @@ namespace EllaLor.Server
 		{
 			lock (state)
 			{
-				JArray content = new JArray();
-				if (itemId != null)
-				{
-					content.Add(new JObject { ["ItemId"] = itemId, ["ItemType"] = (string)ItemRow(itemId)?["itemType"], ["Quantity"] = quantity });
-				}
-				JObject text = new JObject { ["English"] = "gift", ["Korean"] = "", ["Japanese"] = "", ["Chinese"] = "" };
-				JObject payload = new JObject
-				{
-					["ChestId"] = "gift", ["ChestType"] = "gift", ["Icon"] = "chest_normal", ["IsActivated"] = true, ["Quantity"] = 1,
-					["StartDateTime"] = GameState.Now(), ["EndDateTime"] = GameState.Now(7 * 86400), ["Title"] = text, ["Description"] = text.DeepClone(),
-					["Content"] = new JObject { ["Currency"] = new JObject { ["coin"] = coin, ["gem"] = gem }, ["Item"] = content },
-				};
-				return NewChest(playerId, "gift", -1, GameState.Now(7 * 86400), payload);
+				return NewGiftChest(playerId, "gift", itemId == null ? new (string, int)[0] : new[] { (itemId, quantity) }, coin, gem);
 			}
 		}
 
@@ -275,6 +263,14 @@ namespace EllaLor.Server
 			return c.Args.GetValueOrDefault("pid") ?? S(c.Body, "PlayerId");
 		}
 
+		/// <summary>
+		/// Names come as Base64 of their UTF-8 bytes (the protocol's encoding) and are kept decoded.
+		/// </summary>
+		private static string Decoded(string base64)
+		{
+			return base64 == null ? null : Encoding.UTF8.GetString(Convert.FromBase64String(base64));
+		}
+
 		private JObject ItemRow(string itemId)
 		{
 			return data.Row("select * from item where itemId = @p0", itemId);
@@ -299,6 +295,14 @@ namespace EllaLor.Server
 		private static JObject Log(string logType, int value, string target)
 		{
 			return new JObject { ["LogType"] = logType, ["Value"] = value, ["Target"] = target };
+		}
+
+		/// <summary>
+		/// True while the player's buff of this id runs.
+		/// </summary>
+		private static bool Buffed(JObject player, string buffId)
+		{
+			return Each(player["Buff"]).Any(b => S(b, "BuffId") == buffId && DateTime.Parse(S(b, "ExpireDateTime")).ToUniversalTime() > DateTime.UtcNow);
 		}
 
 		private static JObject Meta(int level, int exp, int rebirth)
@@ -370,15 +374,15 @@ namespace EllaLor.Server
 		}
 
 		/// <summary>
-		/// Applies the Currency and Exp a reward request names; returns the changed units and
-		/// fills log.
+		/// Applies the Currency and Exp a reward request names, coin times coinTimes and exp times
+		/// expTimes; returns the changed units and fills log.
 		/// </summary>
-		private JArray Reward(Call c, JArray log, out bool isLevelUp)
+		private JArray Reward(Call c, JArray log, out bool isLevelUp, int coinTimes = 1, int expTimes = 1)
 		{
 			JObject player = c.Player;
-			int coin = I(c.Body["Currency"], "Coin");
+			int coin = I(c.Body["Currency"], "Coin") * coinTimes;
 			int gem = I(c.Body["Currency"], "Gem");
-			int exp = I(c.Body["Exp"], "Player");
+			int exp = I(c.Body["Exp"], "Player") * expTimes;
 			state.Credit(player, coin, gem);
 			isLevelUp = AddPlayerExp(player, exp);
 			log.Add(Log("CURRENCY_COIN", coin, null));
@@ -390,8 +394,8 @@ namespace EllaLor.Server
 				JObject unit = state.Get(state.Units, S(set, "UnitId"), Pid(c));
 				if (unit != null)
 				{
-					unit["UnitMeta"]["Exp"] = (int)unit["UnitMeta"]["Exp"] + I(set, "Quantity");
-					gained[(string)unit["UnitId"]] = gained.GetValueOrDefault((string)unit["UnitId"]) + I(set, "Quantity");
+					unit["UnitMeta"]["Exp"] = (int)unit["UnitMeta"]["Exp"] + I(set, "Quantity") * expTimes;
+					gained[(string)unit["UnitId"]] = gained.GetValueOrDefault((string)unit["UnitId"]) + I(set, "Quantity") * expTimes;
 				}
 			}
 			foreach (KeyValuePair<string, int> g in gained)
@@ -422,6 +426,34 @@ namespace EllaLor.Server
 				["SlotIndex"] = slotIndex, ["CreationDateTime"] = GameState.Now(), ["ExpireDateTime"] = expire, ["OpenDateTime"] = GameState.Now(), ["Payload"] = payload,
 			};
 			return haveId;
+		}
+
+		/// <summary>
+		/// The gift chest for the first clear of a milestone stage: what the stage's enemies carry
+		/// (unit_reward of its unit set, summed by item), coin and gem as currency.
+		/// </summary>
+		private string ClearGift(string playerId, JObject stage)
+		{
+			List<JObject> carried = data.Rows("select r.itemId, sum(r.quantity) as quantity from unitset_unit u join unit_reward r on r.unitId = u.unitId where u.unitSetId = @p0 group by r.itemId", I(stage, "unitSetId"));
+			int Currency(string id) => carried.Where(r => S(r, "itemId") == id).Sum(r => I(r, "quantity"));
+			IEnumerable<(string, int)> items = carried.Where(r => S(r, "itemId") != "coin" && S(r, "itemId") != "gem").Select(r => (S(r, "itemId"), I(r, "quantity")));
+			return NewGiftChest(playerId, S(stage, "stageName"), items, Currency("coin"), Currency("gem"));
+		}
+
+		/// <summary>
+		/// A waiting gift chest titled title, holding the items and coin and gem; returns its HaveId.
+		/// </summary>
+		private string NewGiftChest(string playerId, string title, IEnumerable<(string itemId, int quantity)> items, int coin, int gem)
+		{
+			JArray content = new JArray(items.Select(i => new JObject { ["ItemId"] = i.itemId, ["ItemType"] = (string)ItemRow(i.itemId)?["itemType"], ["Quantity"] = i.quantity }));
+			JObject text = new JObject { ["English"] = title, ["Korean"] = "", ["Japanese"] = "", ["Chinese"] = "" };
+			JObject payload = new JObject
+			{
+				["ChestId"] = "gift", ["ChestType"] = "gift", ["Icon"] = "chest_normal", ["IsActivated"] = true, ["Quantity"] = 1,
+				["StartDateTime"] = GameState.Now(), ["EndDateTime"] = GameState.Now(7 * 86400), ["Title"] = text, ["Description"] = text.DeepClone(),
+				["Content"] = new JObject { ["Currency"] = new JObject { ["coin"] = coin, ["gem"] = gem }, ["Item"] = content },
+			};
+			return NewChest(playerId, "gift", -1, GameState.Now(7 * 86400), payload);
 		}
 
 		private JObject TakeChest(Call c, string chestType, string status)
@@ -476,7 +508,7 @@ namespace EllaLor.Server
 			{
 				["IdentityId"] = identityId, ["PlayerId"] = pid, ["FacebookId"] = request["FacebookId"], ["GoogleId"] = request["GoogleId"],
 				["Exp"] = 0, ["Level"] = 1, ["Coin"] = 1000, ["PurpleGem"] = 100, ["OrangeGem"] = 0,
-				["Name"] = request["Name"], ["Locale"] = request["Locale"], ["LastPlayCampaign"] = campaignId, ["ArenaGrade"] = "arena_a", ["ArenaPoint"] = "0",
+				["Name"] = Decoded(S(request, "Name")), ["Locale"] = request["Locale"], ["LastPlayCampaign"] = campaignId, ["ArenaGrade"] = "arena_a", ["ArenaPoint"] = "0",
 				["StageClearRecord"] = new JArray(),
 				["ChestProgress"] = new JArray(new JObject { ["ChestType"] = "reward", ["Point"] = 0, ["Count"] = 0 }),
 				["CampaignProgress"] = new JArray(new JObject { ["CampaignId"] = campaignId, ["LastPlayStageId"] = Math.Max(1, firstStage), ["MaxPlayStageId"] = Math.Max(1, firstStage) }),
@@ -515,6 +547,7 @@ namespace EllaLor.Server
 			unit["UnitId"] = state.NewId("u");
 			unit["PlayerId"] = Pid(c);
 			unit["CreationDateTime"] = GameState.Now();
+			unit["Name"] = Decoded(S(unit, "Name"));
 			if (!(unit["UnitMeta"] is JObject))
 			{
 				unit["UnitMeta"] = Meta(1, 0, 0);
@@ -524,6 +557,11 @@ namespace EllaLor.Server
 			return new Answer("PUTUNITSUCCESS", new JObject { ["Player"] = c.Player, ["Unit"] = unit, ["Item"] = (JToken)item ?? JValue.CreateNull() });
 		}
 
+		/// <summary>
+		/// A running buff_expboost doubles the exp, buff_coinboost the coin. The player exp given
+		/// is also added as reward points, up to 100. The first clear of a milestone stage brings a
+		/// gift chest of what the stage's enemies carry (unit_reward).
+		/// </summary>
 		private Answer StageReward(Call c)
 		{
 			if (c.Player == null)
@@ -541,7 +579,12 @@ namespace EllaLor.Server
 				return new Answer("GETMATERIALLISTFAIL");
 			}
 			JArray log = new JArray();
-			JArray units = Reward(c, log, out bool isLevelUp);
+			bool expBoost = Buffed(c.Player, "buff_expboost"), coinBoost = Buffed(c.Player, "buff_coinboost");
+			JArray units = Reward(c, log, out bool isLevelUp, coinBoost ? 2 : 1, expBoost ? 2 : 1);
+			int points = I(c.Body["Exp"], "Player") * (expBoost ? 2 : 1);
+			JObject chestProgress = Each(c.Player["ChestProgress"]).First(p => S(p, "ChestType") == "reward");
+			chestProgress["Point"] = Math.Min(100, I(chestProgress, "Point") + points);
+			log.Add(Log("POINT_REWARD", points, null));
 			Dictionary<string, JObject> items = new Dictionary<string, JObject>();
 			Dictionary<string, int> gained = new Dictionary<string, int>();
 			foreach (JObject set in Each(c.Body["Items"]))
@@ -554,6 +597,7 @@ namespace EllaLor.Server
 				log.Add(Log("ITEM_MATERIAL", g.Value, g.Key));
 			}
 			int stageId = I(c.Body, "StageId");
+			JArray gifts = new JArray();
 			c.Player["LastPlayCampaign"] = campaignId;
 			progress["LastPlayStageId"] = stageId;
 			if (S(c.Body, "Result") == "clear")
@@ -564,9 +608,14 @@ namespace EllaLor.Server
 				{
 					((JArray)c.Player["StageClearRecord"]).Add(record = new JObject { ["CampaignId"] = campaignId, ["ClearedStage"] = new JArray() });
 				}
+				JObject stage = data.Row("select * from stage where campaignId = @p0 and stageId = @p1 and stageType = 'campaign'", campaignId, stageId);
 				if (!record["ClearedStage"].Values<int>().Contains(stageId))
 				{
 					((JArray)record["ClearedStage"]).Add(stageId);
+					if (I(stage, "isMilestone") == 1)
+					{
+						gifts.Add(state.Chests[ClearGift(Pid(c), stage)]);
+					}
 				}
 			}
 			if (state.Transactions.TryGetValue(S(c.Body, "TransactionId") ?? "", out JObject transaction))
@@ -576,7 +625,7 @@ namespace EllaLor.Server
 			return new Answer("PROGRESSREWARDSUCCESS", new JObject
 			{
 				["Player"] = c.Player, ["Items"] = new JArray(items.Values), ["Units"] = units, ["Log"] = log,
-				["IsExpBoost"] = false, ["IsCoinBoost"] = false, ["IsLevelUp"] = isLevelUp, ["IsClearGift"] = false, ["Chest"] = null,
+				["IsExpBoost"] = expBoost, ["IsCoinBoost"] = coinBoost, ["IsLevelUp"] = isLevelUp, ["IsClearGift"] = gifts.Count > 0, ["Chest"] = gifts,
 			});
 		}
 
@@ -692,7 +741,8 @@ namespace EllaLor.Server
 		}
 
 		/// <summary>
-		/// salvage drops Quantity (no materials back), use gives the unit the consumable's mainProp
+		/// salvage drops Quantity and gives back half (rounded up) of each material of the item's
+		/// material set, coin and gem aside; use gives the unit the consumable's mainProp
 		/// as exp, sell pays the item's currencyValue per piece in its currencyType.
 		/// </summary>
 		private Answer UseUp(Call c, string action)
@@ -709,8 +759,15 @@ namespace EllaLor.Server
 			}
 			if (action == "salvage")
 			{
-				state.Reduce(item, Math.Max(1, I(c.Body, "Quantity")));
-				return new Answer("SALVAGEITEMSUCCESS", new JObject { ["Item"] = item, ["Material"] = new JArray() });
+				int salvaged = Math.Max(1, I(c.Body, "Quantity"));
+				JArray materials = new JArray();
+				foreach (JObject m in data.Rows("select materialId, quantity from materialset_material where materialSetId = @p0 and materialId not in ('coin', 'gem')", S(row, "materialSetId")))
+				{
+					int back = (I(m, "quantity") * salvaged + 1) / 2;
+					materials.Add(new JObject { ["HaveId"] = Give(c.Player, S(m, "materialId"), back)["HaveId"], ["MaterialId"] = m["materialId"], ["Quantity"] = back });
+				}
+				state.Reduce(item, salvaged);
+				return new Answer("SALVAGEITEMSUCCESS", new JObject { ["Item"] = item, ["Material"] = materials });
 			}
 			if (action == "use")
 			{
@@ -769,8 +826,9 @@ namespace EllaLor.Server
 		}
 
 		/// <summary>
-		/// Upgrade: Level + 1 for the unit_upgrade price of that level. Rebirth: Rebirth + 1 for the
-		/// unit_rebirth price, back to level 1 with no exp.
+		/// Upgrade: Level + 1 for the unit_upgrade price of that level, once the unit has its exp.
+		/// Rebirth: Rebirth + 1 for the unit_rebirth price, back to level 1 with no exp, from the
+		/// level the upgrade panel checks (src/UpgradeUnitPanel.cs:364, minUnitLevelToRebirth = 10).
 		/// </summary>
 		private Answer UpgradeUnit(Call c, bool rebirth)
 		{
@@ -782,10 +840,14 @@ namespace EllaLor.Server
 			JObject meta = (JObject)unit["UnitMeta"];
 			JObject price = rebirth
 				? data.Row("select currencyType, currencyValue from unit_rebirth where level = @p0", I(meta, "Rebirth") + 1)
-				: data.Row("select currencyType, currencyValue from unit_upgrade where unitType = @p0 and level = @p1", S(unit, "UnitType"), I(meta, "Level") + 1);
-			if (price == null)
+				: data.Row("select exp, currencyType, currencyValue from unit_upgrade where unitType = @p0 and level = @p1", S(unit, "UnitType"), I(meta, "Level") + 1);
+			if (price == null || (!rebirth && I(meta, "Exp") < I(price, "exp")))
 			{
 				return new Answer(rebirth ? "MAXREBIRTHLEVEL" : "UPGRADEIMPOSSIBLE");
+			}
+			if (rebirth && I(meta, "Level") < 10)
+			{
+				return new Answer("NOTENOUGHUNITLEVEL");
 			}
 			if (!state.Spend(c.Player, S(price, "currencyType"), I(price, "currencyValue")))
 			{
@@ -820,7 +882,7 @@ namespace EllaLor.Server
 		/// <summary>
 		/// Gem and package buys are paid in the store: with a receipt and an unused transaction of
 		/// the player's, the shop item's shopItemValue is credited as gems (a package also gives
-		/// the unit its itemId names).
+		/// the item its itemId names).
 		/// </summary>
 		private Answer BuyCash(Call c, string shopItemType)
 		{
@@ -841,27 +903,8 @@ namespace EllaLor.Server
 			}
 			transaction["Result"] = "DONE";
 			state.Credit(c.Player, 0, I(row, "shopItemValue"));
-			JArray units = new JArray();
-			JObject unitRow = shopItemType == "package" ? data.Row("select * from unit where unitId = @p0", S(row, "itemId")) : null;
-			if (unitRow != null)
-			{
-				JObject style = data.Row("select * from style_unit where unitId = @p0", S(unitRow, "unitId"));
-				JObject unit = new JObject
-				{
-					["UnitId"] = state.NewId("u"), ["PlayerId"] = Pid(c), ["UnitType"] = unitRow["unitType"], ["UnitGrade"] = unitRow["unitGrade"], ["Name"] = unitRow["name"],
-					["BaseAttack"] = I(unitRow, "baseAttack"), ["BaseEfficiency"] = I(unitRow, "baseEfficiency"), ["BaseDefense"] = I(unitRow, "baseDefense"),
-					["BaseLife"] = I(unitRow, "baseLife"), ["BaseMagicAttack"] = I(unitRow, "baseMagicAttack"), ["BaseMagicResist"] = I(unitRow, "baseMagicResist"),
-					["UnitMeta"] = Meta(1, 0, 0), ["CreationDateTime"] = GameState.Now(), ["Icon"] = row["icon"],
-					["UnitStyle"] = new JObject
-					{
-						["HairColor"] = S(style, "hairColor") ?? "white", ["SkinColor"] = S(style, "skinColor") ?? "white", ["ClothColor"] = S(style, "clothColor") ?? "white",
-						["HairStyle"] = I(style, "hairStyle"), ["MustacheStyle"] = I(style, "mustacheStyle"), ["ClothStyle"] = I(style, "clothStyle"),
-					},
-				};
-				state.Units[(string)unit["UnitId"]] = unit;
-				units.Add(unit);
-			}
-			return new Answer(code, ShopReply(c.Player, new JArray(), units, 0, I(row, "shopItemValue"), S(c.Body, "ShopItemId"), S(c.Body, "ShopItemId")));
+			JObject item = shopItemType == "package" ? Give(c.Player, S(row, "itemId"), 1) : null;
+			return new Answer(code, ShopReply(c.Player, item == null ? new JArray() : new JArray(item), new JArray(), 0, I(row, "shopItemValue"), S(c.Body, "ShopItemId"), S(c.Body, "ShopItemId")));
 		}
 
 		/// <summary>
@@ -958,17 +1001,20 @@ namespace EllaLor.Server
 		}
 
 		/// <summary>
-		/// A reward chest holds one of the first consumable in the game data.
+		/// A reward chest holds one item: the game data's consumables, then its materials (coin and
+		/// gem aside), each in turn; the reward ChestProgress Count counts the chests opened.
 		/// </summary>
 		private Answer OpenRewardChest(Call c)
 		{
-			string consumableId = S(data.Row("select itemId from item where itemType = 'consumable' order by odr, itemId"), "itemId");
-			JObject chest = c.Player == null || consumableId == null ? null : TakeChest(c, "reward", "opened");
+			List<JObject> rows = data.Rows("select itemId from item where itemType in ('consumable', 'material') and itemId not in ('coin', 'gem') order by itemType, odr, itemId");
+			JObject progress = Each(c.Player?["ChestProgress"]).FirstOrDefault(p => S(p, "ChestType") == "reward");
+			JObject chest = progress == null || rows.Count == 0 ? null : TakeChest(c, "reward", "opened");
 			if (chest == null)
 			{
 				return new Answer("FAIL");
 			}
-			JObject consumable = Give(c.Player, consumableId, 1);
+			JObject consumable = Give(c.Player, S(rows[I(progress, "Count") % rows.Count], "itemId"), 1);
+			progress["Count"] = I(progress, "Count") + 1;
 			return new Answer("OPENREWARDCHESTSUCCESS", new JObject { ["Player"] = c.Player, ["Chest"] = chest, ["Consumable"] = consumable, ["AddCoin"] = 0, ["AddGem"] = 0 });
 		}
 

@@ -30,8 +30,8 @@ namespace EllaLor.Tests
 			}
 			Engine.LogToConsole = false;
 			Engine.Reset();
-			Server = earlier?.Server ?? EllaLor.Server.GameServer.Start(Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "zentabex.sql"));
-			WWW.baseAddress = Server.BaseAddress;
+			WWW.baseAddress = earlier?.Server.BaseAddress;
+			Server = earlier?.Server ?? Program.StartServer();
 			Scenes.Register();
 			commands = new Commands(output);
 			Engine.LoadScene("main");

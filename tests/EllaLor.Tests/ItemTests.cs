@@ -97,8 +97,9 @@ namespace EllaLor.Tests
 				"press LobbyUIManager.button_iteminfo", "press ItemTypeTab#0.button", "press UnitInfoPanel.button_salvage");
 			Assert.Null(Item("sword_shortsword"));
 			Assert.Equal("0 entries", game.Show("UnitInfoPanel.equippedItems"));
+			// Half its craft materials (2 iron, 1 lumber) come back, rounded up.
 			game.Relogin();
-			Assert.Empty(RepositoryManager.Instance.playerItemList);
+			Assert.Equal(new[] { ("lumber", 1), ("ore_iron", 1) }, RepositoryManager.Instance.playerItemList.Select(i => (i.itemId, i.quantity)).OrderBy(i => i.itemId));
 			Assert.Equal("", game.Errors);
 		}
 

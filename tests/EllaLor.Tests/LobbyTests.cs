@@ -63,22 +63,31 @@ namespace EllaLor.Tests
 			using Game game = new Game();
 			game.NewPlayerInLobby();
 			JToken progress = game.Server.Player(PlayerManager.Instance.playerData.PlayerId)["ChestProgress"][0];
-			progress["Point"] = 70;
+			progress["Point"] = 100;
 			// Sign in again to load the points.
 			game.Run("press MessagePanel.button_b");
 			game.Relogin();
 			game.Run("press LobbyUIManager.button_chestpanel", "press ChestPanel.button_addrewardchest");
-			Assert.Equal("40/100", game.Show("ChestPanel.text_rewardpoint"));
+			Assert.Equal("70/100", game.Show("ChestPanel.text_rewardpoint"));
 			Assert.Equal("1", game.Show("RewardChestInfoPanel.canvasGroup.alpha"));
 			int items = RepositoryManager.Instance.playerItemList.Count;
 			game.Run("press RewardChestInfoPanel.button_confirm", "press RewardChestListItem.button");
 			Assert.Empty(RepositoryManager.Instance.rewardChestList);
 			Assert.Equal("1", game.Show("ChestResultPanel.canvasGroup.alpha"));
 			Assert.Equal(items + 1, RepositoryManager.Instance.playerItemList.Count);
-
+			// The next chest holds another item.
+			game.Run("press ChestResultPanel.button_confirm", "press ChestPanel.button_addrewardchest", "press RewardChestInfoPanel.button_confirm",
+				"press RewardChestListItem.button");
+			Assert.Equal(items + 2, RepositoryManager.Instance.playerItemList.Count);
 			progress["Point"] = 0;
 			game.Run("press ChestResultPanel.button_confirm", "press ChestPanel.button_addrewardchest");
 			Assert.Equal("1", game.Show("ErrorPanel.canvasGroup.alpha"));
+
+			// The first chest gave a consumable, used on the unit.
+			string unitId = RepositoryManager.Instance.playerUnitList[0].unitId;
+			game.Run("press ErrorPanel.button_close", "press ChestPanel.button_close", "press LobbyUIManager.button_iteminfo", "press ItemTypeTab#5.button",
+				"press UnitInfoPanel.button_useconsumableitem");
+			Assert.True(RepositoryManager.Instance.GetPlayerUnitDataFromUnitId(unitId).unitMeta.exp > 0);
 			Assert.Equal("", game.Errors);
 		}
 

@@ -62,6 +62,7 @@ namespace EllaLor.Tests
 			StandInStore.PayNextPurchaseForTest();
 			game.Run("press LobbyUIManager.button_shoppanel", "press PackageShopItemListItem#0.button_buypackage");
 			Assert.Equal(gems + 500, Player.totalGemValue);
+			Assert.Contains(RepositoryManager.Instance.playerItemList, i => i.itemId == "sword_longsword");
 			Assert.Equal("1", game.Show("PackageResultPanel.canvasGroup.alpha"));
 			Assert.Equal("disabled", game.Show("PackageShopItemListItem#0.button_buypackage"));
 			Assert.Equal("", game.Errors);

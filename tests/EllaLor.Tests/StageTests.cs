@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -116,6 +117,9 @@ namespace EllaLor.Tests
 			game.Run("wait 1");
 			Assert.Equal("inactive", game.Show("StageResultPanel.panel_waiting"));
 			Assert.Contains(1, game.Server.Player(pid)["StageClearRecord"][0]["ClearedStage"].Select(s => (int)s));
+			// The player exp is also given as reward points, toward a reward chest.
+			int exp = game.Play.pum.panel_spoil.expDictionary.Values.Sum();
+			Assert.Equal(("+" + exp, exp + "/100"), (game.Show("StageResultPanel.text_addrewardpoint"), game.Show("StageResultPanel.text_rewardpoint")));
 			game.Run("press StageResultPanel.button_gonow", "wait 3");
 			Assert.Equal(2, game.Play.sm.currentStage.stageId);
 			// Stage 2's attack tower shells the deck unit: its fire clip's event launches the shell, which lands on the unit.
@@ -133,9 +137,22 @@ namespace EllaLor.Tests
 		public void TimerOrAllUnitsFallingIsDefeatAndGoesToTheLobby()
 		{
 			using Game game = EnterStage();
+			// With exp and coin boosts running, the server doubles the exp (and so the reward points) and the coin.
+			JArray buffs = (JArray)game.Server.Player(PlayerManager.Instance.playerData.PlayerId)["Buff"];
+			foreach (string buff in new[] { "buff_expboost", "buff_coinboost" })
+			{
+				buffs.Add(new JObject { ["BuffId"] = buff, ["ExpireDateTime"] = System.DateTime.UtcNow.AddHours(1).ToString("o") });
+			}
+			game.Play.pum.panel_spoil.expDictionary["u2"] = 3;
+			game.Play.pum.panel_spoil.spoilDictionary["coin"] = 5;
+			int coin = PlayerManager.Instance.coin;
 			game.Run("call PlayManager.SetTimer 1", "wait 3");
 			Assert.Equal(PlaySceneState.stageresult, game.Play.playSceneState);
 			Assert.Equal(LanguageManager.Instance.GetTranslate("ui_defeat"), game.Show("StageResultPanel.text_title"));
+			Assert.Equal(("active", "active"), (game.Show("StageResultPanel.wrapper_buffedtext1"), game.Show("StageResultPanel.wrapper_coinboosttext")));
+			string exp = "+" + 2 * game.Play.pum.panel_spoil.expDictionary.Values.Sum();
+			Assert.Equal((exp, exp, "+10"), (game.Show("StageResultPanel.text_addexp"), game.Show("StageResultPanel.text_addrewardpoint"), game.Show("StageResultPanel.text_addcoin")));
+			Assert.Equal(coin + 10, PlayerManager.Instance.coin);
 			game.Run("press StageResultPanel.button_gonow", "wait 3");
 			Assert.Equal("lobby", Engine.ActiveScene);
 
@@ -147,6 +164,27 @@ namespace EllaLor.Tests
 			Assert.True(RunUntil(() => game.Play.playSceneState == PlaySceneState.stageresult, 20));
 			Assert.Equal(LanguageManager.Instance.GetTranslate("ui_defeat"), game.Show("StageResultPanel.text_title"));
 			Assert.True(RunUntil(() => Engine.ActiveScene == "lobby", 12));
+			Assert.Equal("", game.Errors);
+		}
+
+		[Fact]
+		public void TheFirstClearOfAMilestoneStageBringsAGiftChest()
+		{
+			using Game game = EnterStage();
+			// The enemy nexus falls on stages 1, 2 and 3; stage 3 is the data's milestone, the last, so the lobby follows.
+			for (int stage = 1; stage <= 3; stage++)
+			{
+				Room(game).bravoNexusTower.NexusTowerTakeDamage(100000, null, Camp.camp_a);
+				Assert.True(RunUntil(() => game.Play.playSceneState == PlaySceneState.stageresult, 20));
+				game.Run("wait 1", "press StageResultPanel.button_gonow", "wait 3");
+			}
+			Assert.Equal("lobby", Engine.ActiveScene);
+			// It holds what the stage's enemies carry.
+			game.Run("press LobbyUIManager.button_shoppanel", "press ShopPanel.button_gift", "press GiftChestListItem#0.button_open");
+			Assert.Equal("1", game.Show("ChestResultPanel.canvasGroup.alpha"));
+			Assert.Equal(1, RepositoryManager.Instance.GetPlayerMaterialQuantity("ore_iron"));
+			game.Run("press ChestResultPanel.button_confirm", "press GiftChestListItem#0.button_delete");
+			Assert.Empty(RepositoryManager.Instance.giftChestList);
 			Assert.Equal("", game.Errors);
 		}
 

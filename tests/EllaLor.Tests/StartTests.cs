@@ -19,7 +19,9 @@ namespace EllaLor.Tests
 			Assert.True(game.MainUI.button_start.interactable);
 			game.Run("press MainUIManager.button_start", "wait 3");
 			Assert.Equal("lobby", Engine.ActiveScene);
-			Assert.Equal(System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("Ella")), PlayerManager.Instance.playerData.Name);
+			// Names travel as Base64 and show as typed; the first unit's suggested name is built from the player's.
+			Assert.Equal("Ella", game.Show("LobbyUIManager.text_playername"));
+			Assert.Equal("Ella01", RepositoryManager.Instance.playerUnitList[0].name);
 			Assert.Equal("", game.Errors);
 		}
 
@@ -71,8 +73,9 @@ namespace EllaLor.Tests
 		[Fact]
 		public void OldClientIsSentToTheStore()
 		{
+			System.Environment.SetEnvironmentVariable("ELLALOR_REQUIRED_CLIENT_VERSION", "9.9.9");
 			using Game game = new Game();
-			game.Server.RequiredClientVersion = "9.9.9";
+			System.Environment.SetEnvironmentVariable("ELLALOR_REQUIRED_CLIENT_VERSION", null);
 			game.Run("press MainUIManager.button_googlelogin");
 			Assert.Equal("1", game.Show("ClientUpdatePanel.canvasGroup.alpha"));
 			Assert.Equal("9.9.9", game.Show("ClientUpdatePanel.text_latestclientversion"));

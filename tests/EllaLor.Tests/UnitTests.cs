@@ -90,6 +90,9 @@ namespace EllaLor.Tests
 		{
 			using Game game = new Game().NewPlayerInLobby();
 			string unitId = RepositoryManager.Instance.playerUnitList[0].unitId;
+			// The server too refuses an upgrade before the exp bar is full.
+			game.Run("call UpgradeUnitPanel.ProcessUnitUpgrade " + unitId);
+			Assert.Equal("UPGRADEIMPOSSIBLE", game.Show("ErrorPanel.text_code"));
 			game.Server.Unit(unitId)["UnitMeta"]["Exp"] = 120;
 			game.Relogin();
 			game.Run("press LobbyUIManager.button_unitinfo", "press UnitInfoPanel.button_upgradeunit");
@@ -110,6 +113,8 @@ namespace EllaLor.Tests
 		{
 			using Game game = new Game().NewPlayerInLobby();
 			string unitId = RepositoryManager.Instance.playerUnitList[0].unitId;
+			game.Run("call UpgradeUnitPanel.ProcessUnitRebirth " + unitId);
+			Assert.Equal("NOTENOUGHUNITLEVEL", game.Show("ErrorPanel.text_code"));
 			game.Server.Unit(unitId)["UnitMeta"]["Level"] = 10;
 			game.Relogin();
 			game.Run("press LobbyUIManager.button_unitinfo", "press UnitInfoPanel.button_unitinfo");
