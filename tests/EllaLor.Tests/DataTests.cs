@@ -69,7 +69,9 @@ namespace EllaLor.Tests
 
 			ItemUpgrade ring = repo.GetItemUpgrade("ring", 3);
 			Assert.Equal((2, 4.0f), (ring.mainProp, ring.subProp));
-			Assert.Equal(5, repo.GetUnitUpgrade(UnitType.human, 2).life);
+			Assert.Equal(204, repo.GetUnitUpgrade(UnitType.human, 2).life);
+			// The main scene's import buttons take items by odr: materials 1-25, equipment 101-200, consumables 301-325.
+			Assert.Equal("0", Scalar(Application.persistentDataPath + "/zentabex.db", "select count(*) as v from item where not (itemType = 'material' and odr between 1 and 25 or itemType = 'equipment' and odr between 101 and 200 or itemType = 'consumable' and odr between 301 and 325)"));
 
 			Assert.Equal("Meadow", LanguageManager.Instance.GetTranslate("campaign_meadow_title", LanguageType.english));
 			Assert.Equal(new[] { "Hello", "Good day", "Ready" }, LanguageManager.Instance.translateDictionary["msg_lobby"]["english"]);

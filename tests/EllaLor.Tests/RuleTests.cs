@@ -24,8 +24,8 @@ namespace EllaLor.Tests
 		/// A staff moves the weapon's damage from physical to magic.
 		/// </summary>
 		[Theory]
-		[InlineData("sword_longsword", 41, 23, 11, 19, 14, 2.1)]
-		[InlineData("staff_oak", 41, 13, 17, 19, 14, 1.9)]
+		[InlineData("sword_longsword", 300, 137, 90, 19, 14, 2.1)]
+		[InlineData("staff_oak", 300, 127, 96, 19, 14, 1.9)]
 		public void StatsAddBaseUpgradeItemsItemUpgradesAndOptions(string weaponId, int life, int physical, int magic, int defense, int efficiency, double attackSpeed)
 		{
 			using Game game = new Game();
@@ -141,6 +141,8 @@ namespace EllaLor.Tests
 			Assert.Equal(5, room.GetItemOpListFromMapNode(new MapNode(7, 5)).Single().quantity);
 			Assert.Equal(2, room.GetItemOpListFromMapNode(new MapNode(3, 5)).Single().quantity);
 			Assert.Equal(Direction.down, room.GetThingOpListFromMapNode(new MapNode(3, 9)).Single().direction);
+			// The chest holds a material, as the stage result takes every spoil for one.
+			Assert.IsType<MaterialModel>(Repo.GetItemData(room.GetThingOpListFromMapNode(new MapNode(9, 1)).Single().contents));
 
 			Assert.False(room.GetStandStatus(new MapNode(0, 0)));
 			Assert.False(room.GetStandStatus(new MapNode(5, 1)));

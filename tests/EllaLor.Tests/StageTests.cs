@@ -49,11 +49,19 @@ namespace EllaLor.Tests
 			Assert.Contains(room.thingGameObjectList, t => t.GetComponent<ThingComponent>().thingType == ThingType.tree);
 			Assert.True(room.alphaNexusTower != null && room.bravoNexusTower != null);
 			Assert.Contains(room.unitGameObjectList, u => u.GetComponent<UnitThinker>().myCamp == Camp.camp_b);
-			// Auto-spawn put the deck unit on the field; its potion spell is cast, then cools down.
+			// Auto-spawn put the deck unit on the field; wounded, its potion spell is cast and cools down, and heals 40% of
+			// its 150 life at level 1 in ten ticks of 6.
 			Assert.Contains("u2", game.Play.um.spawnedPlayerUnitIdList);
+			UnitHealth health = game.Play.um.playerUnitComponentDictionary["u2"].unitHealth;
+			Assert.Equal(150, health.startingLife);
+			room.SetRoomUnitThink(false);
+			health.TakeDamage(100, 0, Direction.down, false, null);
+			int wounded = health.life;
 			Assert.Equal("enabled", game.Show("PlayDockListItemWrapper#0.button_itemspell"));
 			game.Run("press PlayDockListItemWrapper#0.button_itemspell");
 			Assert.Equal("disabled", game.Show("PlayDockListItemWrapper#0.button_itemspell"));
+			game.Run("wait 5");
+			Assert.Equal(wounded + 60, health.life);
 
 			// Without auto-spawn the restarted stage waits for the player: pick the dock unit, tap a green zone.
 			game.Run("press PlayUIManager.button_autospawn", "press PlayUIManager.button_pause", "press PausePanel.button_restart", "wait 2");
@@ -104,6 +112,9 @@ namespace EllaLor.Tests
 		{
 			using Game game = EnterStage();
 			string pid = PlayerManager.Instance.playerData.PlayerId;
+			// One exp short of level 13, where the first slot to buy opens: the clear brings the player there.
+			game.Server.Player(pid)["Level"] = 12;
+			game.Server.Player(pid)["Exp"] = RepositoryManager.Instance.GetPlayerUpgrade(13).exp - 1;
 			// A stone lies on each tile beside the enemy nexus, where the unit's path ends.
 			RoomComponent room = Room(game);
 			foreach (MapNode side in new[] { new MapNode(-1, 0), new MapNode(1, 0), new MapNode(0, -1), new MapNode(0, 1) })
@@ -116,6 +127,7 @@ namespace EllaLor.Tests
 			game.Run("wait 1");
 			Assert.Equal("inactive", game.Show("StageResultPanel.panel_waiting"));
 			Assert.Contains(1, game.Server.Player(pid)["StageClearRecord"][0]["ClearedStage"].Select(s => (int)s));
+			Assert.Equal((13, 5), (PlayerManager.Instance.playerData.Level, PlayerManager.Instance.unitCountPerDeck));
 			game.Run("press StageResultPanel.button_gonow", "wait 3");
 			Assert.Equal(2, game.Play.sm.currentStage.stageId);
 			// Stage 2's attack tower shells the deck unit: its fire clip's event launches the shell, which lands on the unit.

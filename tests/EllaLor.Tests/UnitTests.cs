@@ -52,14 +52,14 @@ namespace EllaLor.Tests
 			string unitId = RepositoryManager.Instance.playerUnitList[0].unitId;
 			game.Run("press LobbyUIManager.button_unitinfo", "press UnitInfoPanel.unitListItems.0.button_use");
 			Assert.Equal("True", game.Show("UnitInfoPanel.isWaitUnitChange"));
-			game.Run("press UnitInfoPanel.emptySlots.1.button");
-			Assert.Equal(unitId, (string)game.Server.Player(Pid)["Formation"][1]["UnitId"]);
+			game.Run("press UnitInfoPanel.emptySlots.0.button");
+			Assert.Equal(unitId, (string)game.Server.Player(Pid)["Formation"][0]["UnitId"]);
 			Assert.Equal("1 entries", game.Show("UnitInfoPanel.dockUnits"));
 
 			game.Run("press UnitInfoPanel.unitListItems.0.button");
 			Assert.Equal("active", game.Show("UnitInfoPanel.unitListItems.0.button_unuse.gameObject"));
 			game.Run("press UnitInfoPanel.unitListItems.0.button_unuse");
-			Assert.Equal("", (string)game.Server.Player(Pid)["Formation"][1]["UnitId"]);
+			Assert.Equal("", (string)game.Server.Player(Pid)["Formation"][0]["UnitId"]);
 			Assert.Equal("0 entries", game.Show("UnitInfoPanel.dockUnits"));
 			Assert.Null(RepositoryManager.Instance.GetFormation(unitId));
 			Assert.Equal("", game.Errors);
@@ -69,7 +69,14 @@ namespace EllaLor.Tests
 		public void BuyADeckSlotForGemsAndFailWhenShort()
 		{
 			using Game game = new Game().NewPlayerInLobby();
+			// Slots open at the levels their labels give: at level 12 the first slot to buy still reads "Lv. 13".
+			game.Server.Player(Pid)["Level"] = 12;
+			game.Relogin();
+			game.Run("press LobbyUIManager.button_unitinfo");
+			Assert.Equal("0 entries", game.Show("UnitInfoPanel.buyLockSlots"));
+			Assert.Equal("Lv. 13", game.Show("UnitInfoPanel.levelLockSlots.0.text_message"));
 			game.Server.Player(Pid)["Level"] = 21;
+			game.Run("press UnitInfoPanel.button_close");
 			game.Relogin();
 			game.Run("press LobbyUIManager.button_unitinfo");
 			Assert.Equal("3 entries", game.Show("UnitInfoPanel.buyLockSlots"));
