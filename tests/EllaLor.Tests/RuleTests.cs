@@ -137,8 +137,8 @@ namespace EllaLor.Tests
 			Assert.Equal("tower_attack", room.GetTowerOpFromMapNode(new MapNode(8, 2)).objectId);
 			Assert.Equal(new MapNode(5, 9), room.GetMarker("alpha"));
 			Assert.Equal(("skeleton_a", -1), (room.GetUnitOpFromMapNode(new MapNode(3, 3)).objectId, room.GetUnitOpFromMapNode(new MapNode(3, 3)).life));
-			// A coin on the map takes the coin row's quantity (5); other materials keep the map's own (2).
-			Assert.Equal(5, room.GetItemOpListFromMapNode(new MapNode(7, 5)).Single().quantity);
+			// The map's coin is worth the coin row's quantity (1); other materials keep the map's own (2).
+			Assert.Equal(1, room.GetItemOpListFromMapNode(new MapNode(3, 4)).Single().quantity);
 			Assert.Equal(2, room.GetItemOpListFromMapNode(new MapNode(3, 5)).Single().quantity);
 			Assert.Equal(Direction.down, room.GetThingOpListFromMapNode(new MapNode(3, 9)).Single().direction);
 			// The chest holds a material, as the stage result takes every spoil for one.
