@@ -1,3 +1,10 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -126,6 +133,11 @@ namespace EllaLor.Tests
 			Assert.Equal("", game.Errors);
 		}
 
+		/// <summary>
+		/// The main scene's test buttons: get player asks for its fixed id (unknown here: name entry shows); equip sends its
+		/// fixed item to slot have_1; the import buttons upload the data's items of their odr range; the ad test shows an ad;
+		/// five copyright taps open the console. The requests are caught by a listener that answers every call with an empty code.
+		/// </summary>
 		[Fact]
 		public void DevButtonsInMain()
 		{
@@ -133,7 +145,40 @@ namespace EllaLor.Tests
 			game.NewPlayer("Ella");
 			game.Run("press MainUIManager.button_getplayer");
 			Assert.Equal("active", game.Show("MainUIManager.wrapper_newplayer"));
-			Assert.Equal("", game.Run("press MainUIManager.button_equipitem", "press MainUIManager.button_importmaterial", "press MainUIManager.button_rewardad"));
+
+			List<(string path, string body)> calls = new List<(string, string)>();
+			using HttpListener listener = new HttpListener();
+			System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			listener.Prefixes.Add("http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/");
+			probe.Stop();
+			listener.Start();
+			System.Threading.Tasks.Task.Run(() =>
+			{
+				while (listener.IsListening)
+				{
+					HttpListenerContext context = listener.GetContext();
+					lock (calls)
+					{
+						calls.Add((context.Request.Url.AbsolutePath, new StreamReader(context.Request.InputStream).ReadToEnd()));
+					}
+					byte[] answer = Encoding.UTF8.GetBytes("{\"code\":\"\"}");
+					context.Response.OutputStream.Write(answer);
+					context.Response.Close();
+				}
+			});
+			WWW.baseAddress = listener.Prefixes.First();
+			game.Run("press MainUIManager.button_equipitem", "press MainUIManager.button_importmaterial", "press MainUIManager.button_importconsumable");
+			WWW.baseAddress = game.Server.BaseAddress;
+			Assert.Equal(3, calls.Count);
+			Assert.EndsWith("/player/" + PlayerManager.Instance.playerData.PlayerId + "/unit/6b5c1a40-dff1-11e7-b224-75aa8a6c0788/item/have_1/equip", calls[0].path);
+			string[] Kinds(string body) => JArray.Parse(body).Select(i => (string)i["ItemType"]).Distinct().ToArray();
+			Assert.Equal(new[] { "material" }, Kinds(calls[1].body));
+			Assert.Equal(new[] { "consumable" }, Kinds(calls[2].body));
+
+			// The reward ad test shows an ad (the stand-in ends it a frame later; the callback only logs).
+			game.MainUI.button_rewardad.onClick.Invoke();
+			Assert.True(UnityEngine.Advertisements.Advertisement.isShowing);
 			for (int i = 0; i < 5; i++)
 			{
 				game.Run("press MainUIManager.button_copyright");
