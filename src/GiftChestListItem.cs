@@ -79,7 +79,7 @@ namespace EllaLor
                 StartCoroutine(SyncManager.Instance.DeleteGiftChest(PlayerManager.Instance.playerData.PlayerId, this.chestData.haveId));
             });
 
-            // Statuses other than notOpened and opened leave the buttons and timer as they are in
+            // Statuses other than waiting and opened leave the buttons and timer as they are in
             // the prefab.
             if (chestData.chestStatus == ChestStatus.waiting)
             {

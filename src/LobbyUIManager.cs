@@ -696,7 +696,7 @@ namespace EllaLor
       int giftableChestCount = 0;
       foreach(ChestModel data in RepositoryManager.Instance.giftChestList)
       {
-        // Only gift chests in the beforeProc status count toward the gift badge. At zero, both
+        // Only gift chests in the waiting status count toward the gift badge. At zero, both
         // badges are hidden.
         if(data.chestStatus == ChestStatus.waiting)
         {

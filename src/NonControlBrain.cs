@@ -12,11 +12,6 @@ namespace EllaLor
 	/// </summary>
 	public class NonControlBrain : UnitBrain
 	{
-		/// <summary>
-		/// Seconds between thinks.
-		/// </summary>
-		public float thinkStep = 0.2f;
-
 		public override void Think(UnitThinker unitThinker)
 		{
 			if (!unitThinker.IsReadyToThink())
@@ -73,7 +68,8 @@ namespace EllaLor
 		}
 
 		/// <summary>
-		/// Runs Think every thinkStep seconds on the unit itself, so the loop stops with the unit.
+		/// Runs Think every thinkStep seconds of the unit's upgrade, on the unit itself, so the loop
+		/// stops with the unit.
 		/// </summary>
 		public override Coroutine PeriodicalThink(UnitThinker unitThinker)
 		{
@@ -85,7 +81,7 @@ namespace EllaLor
 			while (true)
 			{
 				Think(unitThinker);
-				yield return new WaitForSeconds(thinkStep);
+				yield return new WaitForSeconds(RepositoryManager.Instance.GetUnitUpgrade(unitThinker.unitData.unitType, unitThinker.unitData.unitMeta.level).thinkStep);
 			}
 		}
 

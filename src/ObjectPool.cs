@@ -30,16 +30,10 @@ namespace EllaLor
 
 		/// <summary>
 		/// Returns an active, unparented copy of the prefab, reusing a recycled one when there is
-		/// one. Copies destroyed while pooled (with their scene) are skipped. A null prefab gives
-		/// null.
+		/// one. Copies destroyed while pooled (with their scene) are skipped.
 		/// </summary>
 		public static GameObject Spawn(GameObject prefab)
 		{
-			if (prefab == null)
-			{
-				return null;
-			}
-
 			GameObject obj = null;
 			List<GameObject> list;
 			if (pooledObjects.TryGetValue(prefab, out list))

@@ -145,15 +145,10 @@ namespace EllaLor
 
 		/// <summary>
 		/// True when every material of the set is held. Coin and gem entries count only with
-		/// withCurrency. A null set (no recipe) is never enough.
+		/// withCurrency.
 		/// </summary>
 		public bool HasEnoughMaterialSet(List<MaterialSet> materials, bool withCurrency)
 		{
-			if (materials == null)
-			{
-				return false;
-			}
-
 			foreach (MaterialSet materialSet in materials)
 			{
 				if (!withCurrency && IsCurrency(materialSet.materialId))

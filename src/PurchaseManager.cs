@@ -24,15 +24,6 @@ namespace EllaLor
             }
         }
 
-        /// <summary>
-        /// Shop item ids sold through the store; the store product id is the shop item id.
-        /// </summary>
-        private static readonly string[] productIds =
-        {
-            "gem_a", "gem_b", "gem_c", "gem_d", "gem_e", "gem_f",
-            "package_a", "package_b", "package_c", "package_test_a",
-        };
-
         private IStoreController storeController;
 
         /// <summary>
@@ -69,13 +60,20 @@ namespace EllaLor
             }
         }
 
+        /// <summary>
+        /// The gem and package shop items are sold through the store; the store product id is the
+        /// shop item id.
+        /// </summary>
         public void Init()
         {
             Debug.Log("PurchaseManager.Init()");
             ConfigurationBuilder builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
-            foreach (string productId in productIds)
+            foreach (ShopItemType shopItemType in new[] { ShopItemType.gem, ShopItemType.package })
             {
-                builder.AddProduct(productId, ProductType.Consumable);
+                foreach (ShopItemModel shopItem in RepositoryManager.Instance.GetShopItemList(shopItemType))
+                {
+                    builder.AddProduct(shopItem.shopItemId, ProductType.Consumable);
+                }
             }
             UnityPurchasing.Initialize(this, builder);
         }

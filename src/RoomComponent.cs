@@ -133,11 +133,6 @@ namespace EllaLor
 					}
 
 					GameObject blockGameObject = ObjectPool.Spawn(PrefabManager.Instance.GetBlockPrefab(theme, terrainType));
-					if (blockGameObject == null)
-					{
-						continue;
-					}
-
 					blockGameObject.transform.SetParent(transform);
 					BlockComponent blockComponent = blockGameObject.GetComponent<BlockComponent>();
 					// A tap finds its tile by a trigger on the block itself, on the "Terrain" layer (PlayInputManager).
@@ -156,10 +151,6 @@ namespace EllaLor
 		void RenderThing(MapNode mapNode, ObjectProperty thingOp)
 		{
 			GameObject thingGameObject = ObjectPool.Spawn(PrefabManager.Instance.GetThingPrefab(thingOp.objectId));
-			if (thingGameObject == null)
-			{
-				return;
-			}
 			thingGameObject.transform.SetParent(thingContainer);
 
 			ThingType thingType = string.IsNullOrEmpty(thingOp.objectType) ? ThingType.none : (ThingType)Enum.Parse(typeof(ThingType), thingOp.objectType);
@@ -264,10 +255,6 @@ namespace EllaLor
 		void RenderTower(MapNode mapNode, ObjectProperty towerOp)
 		{
 			GameObject towerGameObject = ObjectPool.Spawn(PrefabManager.Instance.GetTowerPrefab(towerOp.objectId));
-			if (towerGameObject == null)
-			{
-				return;
-			}
 			towerGameObject.transform.SetParent(transform);
 
 			TowerModel towerData = RepositoryManager.Instance.GetTowerData(towerOp.objectId);
@@ -306,10 +293,6 @@ namespace EllaLor
 		void RenderUnit(MapNode mapNode, ObjectProperty unitOp)
 		{
 			UnitModel unitData = RepositoryManager.Instance.GetStageUnit(unitOp.objectId);
-			if (unitData == null)
-			{
-				return;
-			}
 
 			// Direction 0 means unset in the map data.
 			Direction direction = (int)unitOp.direction == 0 ? Direction.down : unitOp.direction;
@@ -321,10 +304,6 @@ namespace EllaLor
 		void SpawnFieldItem(MapNode mapNode, ObjectProperty itemOp)
 		{
 			GameObject itemGameObject = ObjectPool.Spawn(PrefabManager.Instance.GetFieldItemPrefab(itemOp.objectId));
-			if (itemGameObject == null)
-			{
-				return;
-			}
 			itemGameObject.transform.SetParent(transform);
 
 			FieldItem fieldItem = itemGameObject.GetComponent<FieldItem>();

@@ -4,8 +4,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-#if UNITY_ANDROID && !UNITY_EDITOR
-#endif
 namespace EllaLor
 {
     public class SettingPanel : MonoBehaviour

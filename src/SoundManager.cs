@@ -3,11 +3,13 @@ using UnityEngine;
 namespace EllaLor
 {
 	/// <summary>
-	/// Persistent singleton for sound effects. There is no audio here: it keeps the on/off setting
-	/// in PlayerPrefs.
+	/// Persistent singleton for sound effects: plays the clip of a sound id on its AudioSource and
+	/// keeps the on/off setting in PlayerPrefs.
 	/// </summary>
 	public class SoundManager : MonoBehaviour
 	{
+		public AudioSource audioSource;
+
 		private static SoundManager _instance;
 
 		public static SoundManager Instance
@@ -37,8 +39,16 @@ namespace EllaLor
 			}
 		}
 
+		/// <summary>
+		/// Plays the clip Resources/sound/&lt;id&gt; while sound effects are on.
+		/// </summary>
 		public void Play(string id)
 		{
+			if (GetSFXState())
+			{
+				audioSource.clip = Resources.Load("sound/" + id, typeof(AudioClip)) as AudioClip;
+				audioSource.Play();
+			}
 		}
 
 		public bool GetSFXState()

@@ -8,7 +8,7 @@ namespace EllaLor
     /// <summary>
     /// Scene HUD found by the tag "UIManager" in the lobby and in play: toasts, the scene
     /// transition, the SP gauge, the play dock and spell dock, the attack range and floating
-    /// message huds. There is no unit render here: the lobby unit preview draws nothing.
+    /// message huds, and the lobby unit preview.
     /// </summary>
     public class UIManager : MonoBehaviour
     {
@@ -27,6 +27,10 @@ namespace EllaLor
         public PlayDockPanel dockPanel;
         public PlaySpellDock playSpellDock;
         public AttackRange attackRange;
+
+        [Header("Unit Preview")]
+        public Image image_unitpreview;
+        public Image image_unitpreviewitem;
 
         [Header("Canvas Hud")]
         public CanvasHud prefab_canvashud;
@@ -94,12 +98,25 @@ namespace EllaLor
             canvasHud.Init(target, message, offset, fontColor, outlineColor);
         }
 
+        /// <summary>
+        /// Shows the unit's portrait and its weapon's item mask, as the hire panel does: a unit
+        /// without a weapon, and a giant, show the fist.
+        /// </summary>
         public void UpdateUnitPreview(UnitModel unitData, UnitStyle unitStyle, List<EquipmentSlot> equipmentSlots)
         {
+            string weaponTypeStr = "fist";
+            WeaponModel weapon = equipmentSlots[UnitEquipment.weaponSlotIndex].itemData as WeaponModel;
+            if (weapon != null && unitData.unitType != UnitType.giant) weaponTypeStr = weapon.weaponType.ToString();
+            image_unitpreviewitem.sprite = SpriteManager.Instance.GetSprite("itemmask_" + weaponTypeStr);
+            image_unitpreview.sprite = SpriteManager.Instance.GetPortrait(unitData, unitStyle);
+            image_unitpreview.enabled = true;
+            image_unitpreviewitem.enabled = true;
         }
 
         public void ClearUnitPreview()
         {
+            image_unitpreview.enabled = false;
+            image_unitpreviewitem.enabled = false;
         }
     }
 }

@@ -189,9 +189,9 @@ namespace EllaLor
 		}
 
 		/// <summary>
-		/// A shield point absorbs a whole hit. Otherwise defense and magic resist take half their
-		/// value off each part (a part that hits does at least 1), then a surviving unit may be
-		/// knocked one tile in the given direction.
+		/// A shield point absorbs a whole hit. Otherwise the unit takes the damage as it comes (the
+		/// attacker's hit roll already counts defense), then a surviving unit may be knocked one
+		/// tile in the given direction.
 		/// </summary>
 		public void TakeDamage(int physical, int magic, Direction direction, bool isKnockBack, UnitThinker from)
 		{
@@ -213,9 +213,7 @@ namespace EllaLor
 				return;
 			}
 
-			int physicalTaken = physical > 0 ? Mathf.Max(1, physical - defense / 2) : 0;
-			int magicTaken = magic > 0 ? Mathf.Max(1, magic - magicResist / 2) : 0;
-			int damage = physicalTaken + magicTaken;
+			int damage = physical + magic;
 
 			life = Mathf.Max(0, life - damage);
 			unitThinker.unitOp.life = life;
@@ -242,9 +240,10 @@ namespace EllaLor
 
 		/// <summary>
 		/// Frees the tile and stops thinking. A player unit leaves the spawned lists, is shown dead
-		/// in the dock and leaves a tombstone; an enemy gives the killing player unit its exp. The
-		/// goal bars are updated and the unit goes back to the pool after recycleDelay; it stays in
-		/// the room's unit list until then, as callers may be walking it.
+		/// in the dock and leaves a tombstone; an enemy gives the killing player unit its exp. A unit
+		/// with a reward drops it on its tile, as a felled tree does. The goal bars are updated and
+		/// the unit goes back to the pool after recycleDelay; it stays in the room's unit list until
+		/// then, as callers may be walking it.
 		/// </summary>
 		void Die(UnitThinker from)
 		{
@@ -291,6 +290,16 @@ namespace EllaLor
 			else if (from != null && from.isPlayerUnit)
 			{
 				playManager.pum.panel_spoil.AddExp(from.unitData.unitId, unitOp.exp);
+			}
+
+			if (unitOp.contents != null && !unitOp.contents.Equals(string.Empty))
+			{
+				ItemModel itemData = RepositoryManager.Instance.GetItemData(unitOp.contents);
+				SYNONEX.ObjectProperty quantityOp = new SYNONEX.ObjectProperty();
+				quantityOp.objectType = itemData.itemType.ToString();
+				quantityOp.direction = Direction.down;
+				quantityOp.quantity = unitOp.quantity;
+				unitThinker.roomComponent.AddFieldItemDynamically(itemData.itemId, quantityOp, mapNode);
 			}
 
 			playManager.pum.goalStatus.UpdateGoalStatus(roomData);

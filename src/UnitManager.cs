@@ -1696,7 +1696,7 @@ namespace EllaLor
 
 			bool isForceMove = false;
 
-			// The manual state aims units at the enemy nexus. Hold keeps them on the spawn node,
+			// The advance state aims units at the enemy nexus. Hold keeps them on the spawn node,
 			// retreat sends them to the own nexus, and gather sends them to the chosen node. Any
 			// other state keeps the default set above.
 			if (pm.pum.panel_control.controlState == ControlState.advance)

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -138,6 +137,8 @@ namespace EllaLor.Tests
 			Assert.Equal("1", game.Show("ArenaPlayerPanel.canvasGroup.alpha"));
 			Assert.Equal(ella, game.Show("ArenaPlayerPanel.text_playername"));
 			Assert.Equal(unit, game.Show("ArenaPlayerPanel.text_unitname"));
+			Assert.Equal("True", game.Show("UIManager.image_unitpreview.enabled"));
+			Assert.NotEqual("null", game.Show("UIManager.image_unitpreview.sprite"));
 			Assert.Equal("", game.Errors);
 		}
 
@@ -146,16 +147,31 @@ namespace EllaLor.Tests
 		{
 			using Game game = new Game();
 			game.NewPlayerInLobby();
-			game.Run("press MessagePanel.button_b", "press LobbyUIManager.button_settingpanel",
+			// The lobby's track plays; a buy's sound reaches the sound source.
+			Assert.Equal("True", game.Show("MusicManager.audioSource.isPlaying"));
+			game.Run("press MessagePanel.button_b", "press LobbyUIManager.button_coin", "press ShopItemListItem#6.button");
+			Assert.Equal("success", game.Show("SoundManager.audioSource.clip.name"));
+			game.Run("press ShopPanel.button_close", "press LobbyUIManager.button_settingpanel",
 				"press SettingPanel.button_quality", "press SettingPanel.button_music", "press SettingPanel.button_sfx",
 				"press SettingPanel.button_camera", "press SettingPanel.button_camerazoom", "press SettingPanel.button_cameraprojection", "press SettingPanel.button_cameraback",
 				"press SettingPanel.button_contact", "press SettingPanel.button_contact_type_0", "press SettingPanel.button_contactback", "press SettingPanel.button_privacy");
-			Assert.Equal("Quality : Low", game.Show("SettingPanel.text_quality"));
 			Assert.Equal("Music : Off", game.Show("SettingPanel.text_music"));
-			Assert.Equal("Zoom : Middle", game.Show("SettingPanel.text_camerazoom"));
-			JToken saved = JObject.Parse(File.ReadAllText(Path.Combine(Application.persistentDataPath, "playerprefs.json")))["ints"];
-			Assert.Equal(new[] { 1, 0, 0, 1, 0 }, new[] { "quality", "music", "sfx", "cameraZoom", "cameraProjection" }.Select(k => (int)saved[k]));
+			Assert.Equal("False", game.Show("MusicManager.audioSource.isPlaying"));
 			Assert.Equal("", game.Errors);
+
+			// Started again on the same device, the game reads the settings back; with sound off a buy plays nothing.
+			using Game again = new Game(game);
+			again.Run("press MainUIManager.button_start", "wait 3", "press LobbyUIManager.button_settingpanel", "press SettingPanel.button_camera");
+			Assert.Equal(new[] { "Quality : Low", "Music : Off", "Sound : Off", "Zoom : Middle", "Projection : Perspective" },
+				new[] { "quality", "music", "sfx", "camerazoom", "cameraprojection" }.Select(k => again.Show("SettingPanel.text_" + k)));
+			Assert.Equal("False", again.Show("MusicManager.audioSource.isPlaying"));
+			again.Run("press SettingPanel.button_close", "press LobbyUIManager.button_coin", "press ShopItemListItem#6.button");
+			Assert.Equal("null", again.Show("SoundManager.audioSource.clip"));
+			// Music on plays the lobby's track again.
+			again.Run("press ShopPanel.button_close", "press LobbyUIManager.button_settingpanel", "press SettingPanel.button_music");
+			Assert.Equal("track_1", again.Show("MusicManager.audioSource.clip.name"));
+			Assert.Equal("True", again.Show("MusicManager.audioSource.isPlaying"));
+			Assert.Equal("", again.Errors);
 		}
 	}
 }

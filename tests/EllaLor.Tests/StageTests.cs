@@ -104,8 +104,28 @@ namespace EllaLor.Tests
 		{
 			using Game game = EnterStage();
 			string pid = PlayerManager.Instance.playerData.PlayerId;
-			// A stone lies on each tile beside the enemy nexus, where the unit's path ends.
+			// The enemy stage 1 gives a reward (a coin, iron ore or lumber) drops it where the unit kills it.
 			RoomComponent room = Room(game);
+			UnitThinker unit = game.Play.um.playerUnitComponentDictionary["u2"];
+			UnitThinker[] Enemies() => room.unitGameObjectList.Select(u => u.GetComponent<UnitThinker>()).Where(u => u.myCamp == Camp.camp_b).ToArray();
+			UnitThinker carrier = Enemies().First(e => !string.IsNullOrEmpty(e.unitOp.contents));
+			string reward = carrier.unitOp.contents;
+			Assert.True(RunUntil(() => carrier.unitHealth.dead || unit.GetDistance(carrier.unitMovement.mapNode) <= 2, 30));
+			carrier.unitHealth.TakeDamage(1000, 0, Direction.down, false, unit);
+			MapNode fell = carrier.unitMovement.mapNode;
+			Assert.Contains(room.fieldItemDictionary[fell], i => i.itemOp.objectId == reward);
+			// Sent there, and spared the enemies that come, the unit picks it up.
+			unit.SetTargetMapNode(fell, true);
+			Assert.True(RunUntil(() =>
+			{
+				foreach (UnitThinker enemy in Enemies())
+				{
+					enemy.unitHealth.TakeDamage(1000, 0, Direction.down, false, unit);
+				}
+				return game.Play.pum.panel_spoil.spoilDictionary.ContainsKey(reward);
+			}, 10));
+			unit.SetTargetMapNode(room.bravoNexusTower.mapNode, false);
+			// A stone lies on each tile beside the enemy nexus, where the unit's path ends.
 			foreach (MapNode side in new[] { new MapNode(-1, 0), new MapNode(1, 0), new MapNode(0, -1), new MapNode(0, 1) })
 			{
 				room.AddFieldItemDynamically("ore_stone", new SYNONEX.ObjectProperty { objectType = "material", quantity = 1 }, room.bravoNexusTower.mapNode + side);
@@ -115,11 +135,20 @@ namespace EllaLor.Tests
 			Assert.True(game.Play.pum.panel_spoil.spoilDictionary.ContainsKey("ore_stone"));
 			game.Run("wait 1");
 			Assert.Equal("inactive", game.Show("StageResultPanel.panel_waiting"));
+			// The result pays the dropped reward: a coin in the coin gain, a material into the player's materials.
+			if (reward == "coin")
+			{
+				Assert.Matches(@"^\+[1-9]", game.Show("StageResultPanel.text_addcoin"));
+			}
+			else
+			{
+				Assert.True(RepositoryManager.Instance.GetPlayerMaterialQuantity(reward) > 0);
+			}
 			Assert.Contains(1, game.Server.Player(pid)["StageClearRecord"][0]["ClearedStage"].Select(s => (int)s));
-			game.Run("press StageResultPanel.button_gonow", "wait 3");
-			Assert.Equal(2, game.Play.sm.currentStage.stageId);
+			game.Run("press StageResultPanel.button_gonow");
+			Assert.True(RunUntil(() => game.Play?.sm.currentStage.stageId == 2 && game.Play.um.playerUnitComponentDictionary.ContainsKey("u2"), 5));
 			// Stage 2's attack tower shells the deck unit: its fire clip's event launches the shell, which lands on the unit.
-			UnitThinker unit = game.Play.um.playerUnitComponentDictionary["u2"];
+			unit = game.Play.um.playerUnitComponentDictionary["u2"];
 			Room(game).SetRoomUnitThink(false);
 			game.Run("wait 1");
 			int life = unit.unitHealth.life;

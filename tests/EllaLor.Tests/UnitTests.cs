@@ -34,6 +34,10 @@ namespace EllaLor.Tests
 			Assert.Equal(first, game.Show("UnitInfoPanel.unitId"));
 			game.Run("press UnitInfoPanel.unitListItems.1.button");
 			Assert.Equal(RepositoryManager.Instance.playerUnitList[1].name, game.Show("UnitInfoPanel.text_unitname"));
+			// The preview shows its portrait and its weapon's mask.
+			Assert.Equal("True", game.Show("UIManager.image_unitpreview.enabled"));
+			Assert.NotEqual("null", game.Show("UIManager.image_unitpreview.sprite"));
+			Assert.Equal("itemmask_sword", game.Show("UIManager.image_unitpreviewitem.sprite.name"));
 			game.Run("press UnitInfoPanel.equippedItems.0.button");
 			Assert.Equal("item", game.Show("UnitInfoPanel.unitInfoPanelState"));
 			Assert.Equal("Short Sword", game.Show("UnitInfoPanel.text_itemname"));
