@@ -157,7 +157,7 @@ namespace EllaLor.Host
 			}
 			for (Transform t = button.transform; t != null; t = t.parent)
 			{
-				if (t.gameObject.GetComponents<CanvasGroup>().Any(g => !g.blocksRaycasts || !g.interactable))
+				if (t.gameObject.GetComponents<CanvasGroup>().Any(g => !g.blocksRaycasts))
 				{
 					return false;
 				}

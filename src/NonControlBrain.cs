@@ -5,10 +5,10 @@ namespace EllaLor
 {
 	/// <summary>
 	/// The brain of units that act on their own. Each think, in order: attack what is in weapon
-	/// range; open or switch a thing next to it; chase the nearest enemy unit, enemy tower or (for
-	/// workers) tree or rock within sight; go for the nearest item or thing to use within
-	/// itemSight; otherwise walk to the target tile. A force-moved unit skips all but the walk and
-	/// fights only once it has arrived.
+	/// range; open or switch a thing next to it; chase the nearest enemy unit within sight; go for
+	/// the nearest item or thing to use within itemSight; chase the nearest (for workers) tree or
+	/// rock, or enemy tower, within sight; otherwise walk to the target tile. A force-moved unit
+	/// skips all but the walk and fights only once it has arrived.
 	/// </summary>
 	public class NonControlBrain : UnitBrain
 	{
@@ -41,6 +41,13 @@ namespace EllaLor
 					return;
 				}
 
+				MapNode goal;
+				if (unitThinker.FindNearestItemOrInteractable(itemSight, out goal))
+				{
+					unitThinker.MoveToward(goal);
+					return;
+				}
+
 				// A worker (axe or pickaxe, no weapon) does no harm to towers: it goes for trees or rocks first.
 				ThingComponent workThing = unitThinker.FindNearestWorkThing(sight);
 				if (workThing != null)
@@ -53,13 +60,6 @@ namespace EllaLor
 				if (tower != null)
 				{
 					unitThinker.MoveToward(tower.mapNode);
-					return;
-				}
-
-				MapNode goal;
-				if (unitThinker.FindNearestItemOrInteractable(itemSight, out goal))
-				{
-					unitThinker.MoveToward(goal);
 					return;
 				}
 			}

@@ -1254,7 +1254,10 @@ namespace EllaLor
                         List<MapNode> greenZoneCoordinateList = new List<MapNode>();
                         foreach (GreenZoneComponent greenZoneComponent in sm.currentRoomComponent.greenZones)
                         {
-                            if (greenZoneComponent.camp != Camp.camp_a) continue;
+                            if (greenZoneComponent.camp != Camp.camp_a)
+                            {
+                                continue;
+                            }
                             greenZoneCoordinateList.Add(greenZoneComponent.mapNode);
                         }
 

@@ -99,14 +99,26 @@ namespace EllaLor
         }
 
         /// <summary>
-        /// Shows the unit's portrait and its weapon's item mask, as the hire panel does: a unit
-        /// without a weapon, and a giant, show the fist.
+        /// Shows the unit's portrait and the item mask of its weapon, else of its tool, as the hire
+        /// panel does: a unit holding neither, and a giant, show the fist.
         /// </summary>
         public void UpdateUnitPreview(UnitModel unitData, UnitStyle unitStyle, List<EquipmentSlot> equipmentSlots)
         {
             string weaponTypeStr = "fist";
             WeaponModel weapon = equipmentSlots[UnitEquipment.weaponSlotIndex].itemData as WeaponModel;
-            if (weapon != null && unitData.unitType != UnitType.giant) weaponTypeStr = weapon.weaponType.ToString();
+            ToolModel tool = equipmentSlots[UnitEquipment.toolSlotIndex].itemData as ToolModel;
+            if (weapon != null)
+            {
+                weaponTypeStr = weapon.weaponType.ToString();
+            }
+            else if (tool != null)
+            {
+                weaponTypeStr = tool.toolType.ToString();
+            }
+            if (unitData.unitType == UnitType.giant)
+            {
+                weaponTypeStr = "fist";
+            }
             image_unitpreviewitem.sprite = SpriteManager.Instance.GetSprite("itemmask_" + weaponTypeStr);
             image_unitpreview.sprite = SpriteManager.Instance.GetPortrait(unitData, unitStyle);
             image_unitpreview.enabled = true;

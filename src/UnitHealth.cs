@@ -189,9 +189,10 @@ namespace EllaLor
 		}
 
 		/// <summary>
-		/// A shield point absorbs a whole hit. Otherwise the unit takes the damage as it comes (the
-		/// attacker's hit roll already counts defense), then a surviving unit may be knocked one
-		/// tile in the given direction.
+		/// A shield point absorbs a whole hit. Otherwise the unit takes the damage as it comes (a
+		/// unit's attack first rolls to hit against the victim's defense, block and resist rates;
+		/// traps and bombs pass their raw damage with no roll), then a surviving unit may be knocked
+		/// one tile in the given direction.
 		/// </summary>
 		public void TakeDamage(int physical, int magic, Direction direction, bool isKnockBack, UnitThinker from)
 		{

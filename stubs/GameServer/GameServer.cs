@@ -1001,12 +1001,12 @@ namespace EllaLor.Server
 		}
 
 		/// <summary>
-		/// A reward chest holds one item: the game data's consumables, then its materials (coin and
-		/// gem aside), each in turn; the reward ChestProgress Count counts the chests opened.
+		/// A reward chest holds one of the game data's consumables, each in turn; the reward
+		/// ChestProgress Count counts the chests opened.
 		/// </summary>
 		private Answer OpenRewardChest(Call c)
 		{
-			List<JObject> rows = data.Rows("select itemId from item where itemType in ('consumable', 'material') and itemId not in ('coin', 'gem') order by itemType, odr, itemId");
+			List<JObject> rows = data.Rows("select itemId from item where itemType = 'consumable' order by odr, itemId");
 			JObject progress = Each(c.Player?["ChestProgress"]).FirstOrDefault(p => S(p, "ChestType") == "reward");
 			JObject chest = progress == null || rows.Count == 0 ? null : TakeChest(c, "reward", "opened");
 			if (chest == null)

@@ -50,8 +50,8 @@ namespace EllaLor.Tests
 			Assert.Equal(0, RepositoryManager.Instance.GetPlayerMaterialQuantity("ore_iron"));
 			Assert.Equal(450, PlayerManager.Instance.coin);
 
-			// Tools and armour are crafted from their tabs.
-			foreach ((string tab, string itemId) in new[] { ("1", "pickaxe_iron"), ("2", "bodyarmor_leather") })
+			// Tools, armour and accessories are crafted from their tabs.
+			foreach ((string tab, string itemId) in new[] { ("1", "pickaxe_iron"), ("2", "bodyarmor_leather"), ("3", "ring_copper") })
 			{
 				game.Run("press CraftPanel.button_resultclose", "press CraftPanel.buttons_craftitemtypetab." + tab + ".button", "press CraftPanel.button_shop",
 					"press ShopPanel.button_buymaterial", "press ShopPanel.button_craft", "press CraftPanel.button_processcraft");

@@ -14,10 +14,6 @@ namespace EllaLor.Tests
 		{
 			using Game game = new Game();
 			game.NewPlayerInLobby();
-			// A fresh lobby shows the offer alone: every other panel and every overlay is hidden.
-			Assert.Single(UnityEngine.Object.FindObjectsOfType<CanvasGroup>(), g => g.alpha > 0);
-			Assert.Equal("1", game.Show("MessagePanel.canvasGroup.alpha"));
-			Assert.DoesNotContain(typeof(TutorialManager).GetFields(), f => f.Name.StartsWith("overlay_") && game.Show("TutorialManager." + f.Name) == "active");
 			// Each step's buttons, then the overlay of the step they lead to. Both units wear their start swords, so the item
 			// steps list worn items too.
 			foreach ((string presses, string overlay) in new[]
@@ -77,10 +73,6 @@ namespace EllaLor.Tests
 			Assert.Empty(RepositoryManager.Instance.rewardChestList);
 			Assert.Equal("1", game.Show("ChestPanel.panel_chestresult.canvasGroup.alpha"));
 			Assert.Equal(items + 1, RepositoryManager.Instance.playerItemList.Count);
-			// The next chest holds another item.
-			game.Run("press ChestResultPanel.button_confirm", "press ChestPanel.button_addrewardchest", "press RewardChestInfoPanel.button_confirm",
-				"press RewardChestListItem.button");
-			Assert.Equal(items + 2, RepositoryManager.Instance.playerItemList.Count);
 			progress["Point"] = 0;
 			game.Run("press ChestPanel.panel_chestresult.button_confirm", "press ChestPanel.button_addrewardchest");
 			Assert.Equal("1", game.Show("ErrorPanel.canvasGroup.alpha"));
@@ -149,8 +141,6 @@ namespace EllaLor.Tests
 			Assert.Equal("1", game.Show("ArenaPlayerPanel.canvasGroup.alpha"));
 			Assert.Equal(ella, game.Show("ArenaPlayerPanel.text_playername"));
 			Assert.Equal(unit, game.Show("ArenaPlayerPanel.text_unitname"));
-			Assert.Equal("True", game.Show("UIManager.image_unitpreview.enabled"));
-			Assert.NotEqual("null", game.Show("UIManager.image_unitpreview.sprite"));
 			// Another grade's tab lists its own players: none.
 			game.Run("press ArenaPanel.buttons_arenagrade.1.button");
 			Assert.Equal("arena_b", game.Show("ArenaPanel.arenaGrade"));

@@ -90,6 +90,36 @@ namespace EllaLor.Tests
 		}
 
 		[Fact]
+		public void AnItemWithinItemSightGoesBeforeTheEnemyNexus()
+		{
+			using Game game = EnterStage();
+			RoomComponent room = Room(game);
+			UnitThinker unit = game.Play.um.playerUnitComponentDictionary["u2"];
+			void FellEnemies()
+			{
+				foreach (UnitThinker enemy in room.unitGameObjectList.Select(u => u.GetComponent<UnitThinker>()).Where(u => u.myCamp == Camp.camp_b).ToArray())
+				{
+					enemy.unitHealth.TakeDamage(1000, 0, Direction.down, false, unit);
+				}
+			}
+			// Spared the enemies, the unit comes within sight of the enemy nexus; there an item is put two tiles aside.
+			Assert.True(RunUntil(() =>
+			{
+				FellEnemies();
+				return unit.GetDistance(room.bravoNexusTower.mapNode) <= 6;
+			}, 30));
+			room.SetRoomUnitThink(false);
+			game.Run("wait 1");
+			FellEnemies();
+			MapNode aside = unit.unitMovement.mapNode + new MapNode(-2, 0);
+			room.AddFieldItemDynamically("ore_stone", new SYNONEX.ObjectProperty { objectType = "material", quantity = 1 }, aside);
+			// It heads for the nearest item (this one, or a drop of the enemies felled), not for the nexus.
+			unit.brain.Think(unit);
+			Assert.True(room.fieldItemDictionary.ContainsKey(unit.pathGoal));
+			Assert.Equal("", game.Errors);
+		}
+
+		[Fact]
 		public void PauseResumesRestartsAndGivesUp()
 		{
 			using Game game = EnterStage();
@@ -116,35 +146,31 @@ namespace EllaLor.Tests
 			// One exp short of level 13, where the first slot to buy opens: the clear brings the player there.
 			game.Server.Player(pid)["Level"] = 12;
 			game.Server.Player(pid)["Exp"] = RepositoryManager.Instance.GetPlayerUpgrade(13).exp - 1;
-			// A stone lies on each tile beside the enemy nexus, where the unit's path ends.
+			// The unit comes up to the enemy that carries a reward and kills it.
 			RoomComponent room = Room(game);
 			UnitThinker unit = game.Play.um.playerUnitComponentDictionary["u2"];
 			UnitThinker[] Enemies() => room.unitGameObjectList.Select(u => u.GetComponent<UnitThinker>()).Where(u => u.myCamp == Camp.camp_b).ToArray();
 			UnitThinker carrier = Enemies().First(e => !string.IsNullOrEmpty(e.unitOp.contents));
 			string reward = carrier.unitOp.contents;
-			Assert.True(RunUntil(() => carrier.unitHealth.dead || unit.GetDistance(carrier.unitMovement.mapNode) <= 2, 30));
+			MapNode coin = room.fieldItemDictionary.First(k => k.Value.Any(i => i.itemOp.objectId == "coin")).Key;
+			Assert.True(RunUntil(() => carrier.unitHealth.dead || unit.GetDistance(carrier.unitMovement.mapNode) <= 1, 30));
 			carrier.unitHealth.TakeDamage(1000, 0, Direction.down, false, unit);
 			MapNode fell = carrier.unitMovement.mapNode;
 			Assert.Contains(room.fieldItemDictionary[fell], i => i.itemOp.objectId == reward);
-			// Sent there, and spared the enemies that come, the unit picks it up.
-			unit.SetTargetMapNode(fell, true);
+			// An item as near (a map item) goes first and may take the unit out of the drop's itemSight.
+			bool nearerItem = room.fieldItemDictionary.Keys.Any(k => k != fell && unit.GetDistance(k) <= unit.GetDistance(fell));
+			// Spared the enemies that come, it picks up the drop and the map's coin on its way to the enemy nexus, and fells it.
 			Assert.True(RunUntil(() =>
 			{
 				foreach (UnitThinker enemy in Enemies())
 				{
 					enemy.unitHealth.TakeDamage(1000, 0, Direction.down, false, unit);
 				}
-				return game.Play.pum.panel_spoil.spoilDictionary.ContainsKey(reward);
-			}, 10));
-			unit.SetTargetMapNode(room.bravoNexusTower.mapNode, false);
-			// A stone lies on each tile beside the enemy nexus, where the unit's path ends.
-			foreach (MapNode side in new[] { new MapNode(-1, 0), new MapNode(1, 0), new MapNode(0, -1), new MapNode(0, 1) })
-			{
-				room.AddFieldItemDynamically("ore_stone", new SYNONEX.ObjectProperty { objectType = "material", quantity = 1 }, room.bravoNexusTower.mapNode + side);
-			}
-			Assert.True(RunUntil(() => game.Play.playSceneState == PlaySceneState.stageresult, 60));
+				return game.Play.playSceneState == PlaySceneState.stageresult;
+			}, 120));
 			Assert.True(room.bravoNexusTower.dead);
-			Assert.True(game.Play.pum.panel_spoil.spoilDictionary.ContainsKey("ore_stone"));
+			Assert.False(room.fieldItemDictionary.ContainsKey(fell) && !nearerItem || room.fieldItemDictionary.ContainsKey(coin));
+			Assert.True(game.Play.pum.panel_spoil.spoilDictionary.ContainsKey(reward));
 			game.Run("wait 1");
 			Assert.Equal("inactive", game.Show("StageResultPanel.panel_waiting"));
 			// The result pays the dropped reward: a coin in the coin gain, a material into the player's materials.

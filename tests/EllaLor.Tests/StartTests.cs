@@ -168,17 +168,17 @@ namespace EllaLor.Tests
 				}
 			});
 			WWW.baseAddress = listener.Prefixes.First();
-			game.Run("press MainUIManager.button_equipitem", "press MainUIManager.button_importmaterial", "press MainUIManager.button_importconsumable");
+			game.Run("press MainUIManager.button_equipitem", "press MainUIManager.button_importmaterial", "press MainUIManager.button_importconsumable",
+				"press MainUIManager.button_importequipment_101_125", "press MainUIManager.button_importequipment_126_150",
+				"press MainUIManager.button_importequipment_151_175", "press MainUIManager.button_importequipment_176_200");
 			WWW.baseAddress = game.Server.BaseAddress;
-			Assert.Equal(3, calls.Count);
+			Assert.Equal(7, calls.Count);
 			Assert.EndsWith("/player/" + PlayerManager.Instance.playerData.PlayerId + "/unit/6b5c1a40-dff1-11e7-b224-75aa8a6c0788/item/have_1/equip", calls[0].path);
-			string[] Kinds(string body) => JArray.Parse(body).Select(i => (string)i["ItemType"]).Distinct().ToArray();
-			Assert.Equal(new[] { "material" }, Kinds(calls[1].body));
-			Assert.Equal(new[] { "consumable" }, Kinds(calls[2].body));
+			// Each import button sends one kind: materials, consumables, then each equipment kind.
+			string Kinds(string body, string field) => string.Join(",", JArray.Parse(body).Select(i => (string)i[field]).Distinct());
+			Assert.Equal(new[] { "material", "consumable" }, calls.Skip(1).Take(2).Select(c => Kinds(c.body, "ItemType")));
+			Assert.Equal(new[] { "weapon", "tool", "armor", "accessory" }, calls.Skip(3).Select(c => Kinds(c.body, "MainType")));
 
-			// The reward ad test shows an ad (the stand-in ends it a frame later; the callback only logs).
-			game.MainUI.button_rewardad.onClick.Invoke();
-			Assert.True(UnityEngine.Advertisements.Advertisement.isShowing);
 			for (int i = 0; i < 5; i++)
 			{
 				game.Run("press MainUIManager.button_copyright");

@@ -31,23 +31,23 @@ namespace EllaLor.Tests
 		public void BrowseUnitsAndTheirItems()
 		{
 			using Game game = new Game().NewPlayerInLobby();
-			game.Run("press LobbyUIManager.button_hirepanel", "press HirePanel.button_hire", "press UnitInfoPanel.button_close");
+			game.Run("press LobbyUIManager.button_hirepanel", "call HirePanel.SelectStartItem axe_iron true", "press HirePanel.button_hire", "press UnitInfoPanel.button_close");
 			game.Run("press LobbyUIManager.button_unitinfo");
 			string first = RepositoryManager.Instance.playerUnitList[0].unitId;
 			Assert.Equal(first, game.Show("UnitInfoPanel.unitId"));
 			game.Run("press UnitInfoPanel.unitListItems.1.button");
 			Assert.Equal(RepositoryManager.Instance.playerUnitList[1].name, game.Show("UnitInfoPanel.text_unitname"));
-			// The preview shows its portrait and its weapon's mask.
+			// The preview shows its portrait and, with no weapon, its tool's mask.
 			Assert.Equal("True", game.Show("UIManager.image_unitpreview.enabled"));
 			Assert.NotEqual("null", game.Show("UIManager.image_unitpreview.sprite"));
-			Assert.Equal("itemmask_sword", game.Show("UIManager.image_unitpreviewitem.sprite.name"));
+			Assert.Equal("itemmask_axe", game.Show("UIManager.image_unitpreviewitem.sprite.name"));
 			game.Run("press UnitInfoPanel.equippedItems.0.button");
 			Assert.Equal("item", game.Show("UnitInfoPanel.unitInfoPanelState"));
-			Assert.Equal("Short Sword", game.Show("UnitInfoPanel.text_itemname"));
+			Assert.Equal("Iron Axe", game.Show("UnitInfoPanel.text_itemname"));
 
 			game.Run("press UnitInfoPanel.button_close", "press LobbyUIManager.button_iteminfo", "press UnitInfoPanel.button_showequippeditemtoggle",
-				"press UnitInfoPanel.buttons_itemtypetab.0.button", "press UnitInfoPanel.itemListItems.1.button");
-			Assert.Equal("2 entries", game.Show("UnitInfoPanel.itemListItems"));
+				"press UnitInfoPanel.buttons_itemtypetab.1.button", "press UnitInfoPanel.itemListItems.0.button");
+			Assert.Equal("1 entries", game.Show("UnitInfoPanel.itemListItems"));
 			Assert.Equal(RepositoryManager.Instance.playerItemList[1].haveId, game.Show("UnitInfoPanel.haveId"));
 			Assert.Equal("", game.Errors);
 		}
