@@ -210,6 +210,8 @@ namespace EllaLor.Tests
 			{
 				buffs.Add(new JObject { ["BuffId"] = buff, ["ExpireDateTime"] = System.DateTime.UtcNow.AddHours(1).ToString("o") });
 			}
+			// The unit stands still, so that it picks nothing up.
+			Room(game).SetRoomUnitThink(false);
 			game.Play.pum.panel_spoil.expDictionary["u2"] = 3;
 			game.Play.pum.panel_spoil.spoilDictionary["coin"] = 5;
 			int coin = PlayerManager.Instance.coin;
