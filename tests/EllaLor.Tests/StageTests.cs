@@ -24,6 +24,17 @@ namespace EllaLor.Tests
 
 		static RoomComponent Room(Game game) => game.Play.sm.currentRoomComponent;
 
+		static UnitThinker[] Enemies(Game game) => Room(game).unitGameObjectList.Select(u => u.GetComponent<UnitThinker>()).Where(u => u.myCamp == Camp.camp_b).ToArray();
+
+		/// <summary>Fells every enemy in the room as the given unit's kill: each drops its reward.</summary>
+		static void FellEnemies(Game game, UnitThinker by)
+		{
+			foreach (UnitThinker enemy in Enemies(game))
+			{
+				enemy.unitHealth.TakeDamage(1000, 0, Direction.down, false, by);
+			}
+		}
+
 		/// <summary>The tap command on a tile's top face.</summary>
 		static string TapOn(MapNode tile)
 		{
@@ -95,22 +106,15 @@ namespace EllaLor.Tests
 			using Game game = EnterStage();
 			RoomComponent room = Room(game);
 			UnitThinker unit = game.Play.um.playerUnitComponentDictionary["u2"];
-			void FellEnemies()
-			{
-				foreach (UnitThinker enemy in room.unitGameObjectList.Select(u => u.GetComponent<UnitThinker>()).Where(u => u.myCamp == Camp.camp_b).ToArray())
-				{
-					enemy.unitHealth.TakeDamage(1000, 0, Direction.down, false, unit);
-				}
-			}
 			// Spared the enemies, the unit comes within sight of the enemy nexus; there an item is put two tiles aside.
 			Assert.True(RunUntil(() =>
 			{
-				FellEnemies();
+				FellEnemies(game, unit);
 				return unit.GetDistance(room.bravoNexusTower.mapNode) <= 6;
 			}, 30));
 			room.SetRoomUnitThink(false);
 			game.Run("wait 1");
-			FellEnemies();
+			FellEnemies(game, unit);
 			MapNode aside = unit.unitMovement.mapNode + new MapNode(-2, 0);
 			room.AddFieldItemDynamically("ore_stone", new SYNONEX.ObjectProperty { objectType = "material", quantity = 1 }, aside);
 			// It heads for the nearest item (this one, or a drop of the enemies felled), not for the nexus.
@@ -149,8 +153,7 @@ namespace EllaLor.Tests
 			// The unit comes up to the enemy that carries a reward and kills it.
 			RoomComponent room = Room(game);
 			UnitThinker unit = game.Play.um.playerUnitComponentDictionary["u2"];
-			UnitThinker[] Enemies() => room.unitGameObjectList.Select(u => u.GetComponent<UnitThinker>()).Where(u => u.myCamp == Camp.camp_b).ToArray();
-			UnitThinker carrier = Enemies().First(e => !string.IsNullOrEmpty(e.unitOp.contents));
+			UnitThinker carrier = Enemies(game).First(e => !string.IsNullOrEmpty(e.unitOp.contents));
 			string reward = carrier.unitOp.contents;
 			MapNode coin = room.fieldItemDictionary.First(k => k.Value.Any(i => i.itemOp.objectId == "coin")).Key;
 			Assert.True(RunUntil(() => carrier.unitHealth.dead || unit.GetDistance(carrier.unitMovement.mapNode) <= 1, 30));
@@ -162,10 +165,7 @@ namespace EllaLor.Tests
 			// Spared the enemies that come, it picks up the drop and the map's coin on its way to the enemy nexus, and fells it.
 			Assert.True(RunUntil(() =>
 			{
-				foreach (UnitThinker enemy in Enemies())
-				{
-					enemy.unitHealth.TakeDamage(1000, 0, Direction.down, false, unit);
-				}
+				FellEnemies(game, unit);
 				return game.Play.playSceneState == PlaySceneState.stageresult;
 			}, 120));
 			Assert.True(room.bravoNexusTower.dead);
@@ -228,7 +228,7 @@ namespace EllaLor.Tests
 			// The only deck unit falls; once its tombstone breaks the stage is lost.
 			game.Run("press LobbyUIManager.button_campaign", "press StageListItem.button", "wait 2");
 			UnitThinker unit = game.Play.um.playerUnitComponentDictionary["u2"];
-			UnitThinker enemy = Room(game).unitGameObjectList.Select(u => u.GetComponent<UnitThinker>()).First(u => u.myCamp == Camp.camp_b);
+			UnitThinker enemy = Enemies(game).First();
 			unit.unitHealth.TakeDamage(1000, 1000, Direction.down, false, enemy);
 			Assert.True(RunUntil(() => game.Play.playSceneState == PlaySceneState.stageresult, 20));
 			Assert.Equal(LanguageManager.Instance.GetTranslate("ui_defeat"), game.Show("StageResultPanel.text_title"));
