@@ -23,6 +23,14 @@ namespace EllaLor.Host
 			Engine.RegisterScene("lobby", BuildLobby);
 			Engine.RegisterScene("play", BuildPlay);
 			Engine.RegisterScene("GoogleSignInSample", () => Root("GoogleSignInTest", null, typeof(GoogleSignInTest)));
+			// Every button of the scenes and prefabs carries the game's click sound.
+			Engine.ComponentAdded = c =>
+			{
+				if (c is Button)
+				{
+					c.gameObject.AddComponent<ButtonSoundComponent>();
+				}
+			};
 		}
 
 		static GameObject Root(string name, string tag, params Type[] components)
@@ -94,6 +102,8 @@ namespace EllaLor.Host
 			UnitInfoPanel unitInfoPanel = Root("UnitInfoPanel", null, typeof(UnitInfoPanel)).GetComponent<UnitInfoPanel>();
 			unitInfoPanel.buttons_unitinfo = Tabs<UnitInfoTabButton, UnitInfoPanelState>(unitInfoPanel,
 				new[] { UnitInfoPanelState.deck, UnitInfoPanelState.unit, UnitInfoPanelState.item }, (tab, state) => tab.unitInfoPanelState = state);
+			// Its unit list's type tabs, one per UnitType in enum order, as their counts are kept (src/UnitInfoPanel.cs:768-804).
+			unitInfoPanel.buttons_unittypetab = Tabs<UnitTypeTab, UnitType>(unitInfoPanel, Enum.GetValues<UnitType>(), (tab, type) => tab.unitType = type);
 			// Its item list's type tabs, in the order their counts are kept (src/UnitInfoPanel.cs:808-857).
 			unitInfoPanel.buttons_itemtypetab = Tabs<ItemTypeTab, (ItemType, EquipmentType)>(unitInfoPanel, new[]
 			{
@@ -114,6 +124,15 @@ namespace EllaLor.Host
 			arenaPanel.buttons_arenagrade = Tabs<ArenaGradeTabButton, ArenaGrade>(arenaPanel, Enum.GetValues<ArenaGrade>(), (tab, grade) => tab.arenaGrade = grade);
 			// Sub-panels the scene holds hidden until their panel opens them.
 			ShopPanel shopPanel = Root("ShopPanel", null, typeof(ShopPanel)).GetComponent<ShopPanel>();
+			// Its tab buttons, each lit as its category opens (coins share the gems' tab).
+			shopPanel.categories = new[] { ShopItemType.gem, ShopItemType.material, ShopItemType.buff, ShopItemType.gift, ShopItemType.package }.Select(type =>
+			{
+				Button tab = Child<Button>(shopPanel, "button_" + type);
+				typeof(ShopPanel).GetField(tab.name).SetValue(shopPanel, tab);
+				ShopCategoryButton category = tab.gameObject.AddComponent<ShopCategoryButton>();
+				category.shopItemType = type;
+				return category;
+			}).ToArray();
 			shopPanel.panel_giftresult = Hidden<ChestResultPanel>();
 			shopPanel.panel_packageresult = Hidden<PackageResultPanel>();
 			ChestPanel chestPanel = Root("ChestPanel", null, typeof(ChestPanel)).GetComponent<ChestPanel>();
@@ -137,16 +156,43 @@ namespace EllaLor.Host
 			BuildStage();
 		}
 
-		/// <summary>The hire panel's grade buttons (the grades it prices, src/HirePanel.cs:456-506) and its hire button, which the
-		/// scene wires to ProcessHireUnit.</summary>
+		/// <summary>The hire panel's style buttons (the unit types unit_upgrade levels, the data's weapons and tools, its hair and
+		/// skin colours, the hair, mustache and cloth styles style_unit uses), its grade buttons (the grades it prices,
+		/// src/HirePanel.cs:456-506) and its hire button, which the scene wires to ProcessHireUnit.</summary>
 		static void BuildHirePanel(SceneType sceneType)
 		{
 			HirePanel hirePanel = Root("HirePanel", null, typeof(HirePanel)).GetComponent<HirePanel>();
 			hirePanel.sceneType = sceneType;
+			hirePanel.buttons_unittype = StyleButtons(hirePanel, StyleType.unitType, "human", "skeleton", "goblin", "giant");
+			hirePanel.buttons_startitem = StyleButtons(hirePanel, StyleType.startItem, "sword_shortsword", "sword_longsword", "spear_shortspear",
+				"bow_shortbow", "staff_oak", "mace_club", "pickaxe_iron", "axe_iron");
+			hirePanel.buttons_haircolor = StyleButtons(hirePanel, StyleType.haircolor, "hair_A", "hair_B", "hair_C", "hair_D", "hair_E", "hair_F");
+			hirePanel.buttons_skincolor = StyleButtons(hirePanel, StyleType.skincolor, "skin_A", "skin_B", "skin_C", "skin_D", "skin_E", "skin_F");
+			hirePanel.buttons_hairstyle = StyleButtons(hirePanel, StyleType.hairstyle, 0, 1, 2, 3);
+			hirePanel.buttons_mustachestyle = StyleButtons(hirePanel, StyleType.mustachestyle, 0, 1, 2);
+			hirePanel.buttons_clothstyle = StyleButtons(hirePanel, StyleType.clothstyle, 0, 1, 2, 3, 4, 5);
 			hirePanel.buttons_unitgrade = Tabs<UnitGradeButton, UnitGrade>(hirePanel,
 				new[] { UnitGrade.trainee, UnitGrade.normal, UnitGrade.master }, (button, grade) => button.unitGrade = grade);
 			hirePanel.button_hire = Child<Button>(hirePanel, "button_hire");
 			hirePanel.button_hire.onClick.AddListener(hirePanel.ProcessHireUnit);
+		}
+
+		/// <summary>A row of the hire panel's style buttons, each with its Button and the Image it colours.</summary>
+		static StyleSelectButton[] StyleButtons<V>(HirePanel hirePanel, StyleType styleType, params V[] ids)
+		{
+			return Tabs<StyleSelectButton, V>(hirePanel, ids, (button, id) =>
+			{
+				(button.panel_hire, button.styleType, button.button) = (hirePanel, styleType, button.gameObject.AddComponent<Button>());
+				button.gameObject.AddComponent<Image>();
+				if (id is int integerId)
+				{
+					button.styleIntegerId = integerId;
+				}
+				else
+				{
+					button.styleStringId = id.ToString();
+				}
+			});
 		}
 
 		/// <summary>An object under parent carrying a T, as a panel holds its buttons and tabs.</summary>

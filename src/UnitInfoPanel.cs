@@ -770,7 +770,7 @@ namespace EllaLor {
 			// The array is indexed by the UnitType enum value, so buttons_unittypetab must be
 			// ordered to match the enum values. The "all" slot is overwritten with the full count
 			// below.
-			int[] tabCount = new int[(int)UnitType.beast + 1];
+			int[] tabCount = new int[(int)UnitType.giant + 1];
 
 			//카운팅
 			foreach (UnitModel unit in RepositoryManager.Instance.playerUnitList)

@@ -10,6 +10,8 @@
 //                                                    (scene builders stay registered).
 //   Engine.FillReferences(Component c)               fills c's unassigned serialized references with placeholders.
 //   Engine.NewPlaceholder(string name)               a blank placeholder GameObject (GetComponent<T> adds a filled-in T).
+//   Engine.ComponentAdded                            called with each component added or made as a placeholder (not cloned), so the
+//                                                    host can add what a scene's objects hold beside it.
 //   Engine.RunOnMain(Action body)                    runs game code now inside the main-thread context (use it to press buttons
 //                                                    or call handlers between frames, so ContinueWith/await land on the main thread).
 //   Engine.Post(Action action)                       queues an action for the start of the next frame.
@@ -46,6 +48,7 @@ namespace UnityEngine
 		public static bool LogToConsole = true;
 		public static bool QuitRequested;
 		public static string ActiveScene { get; private set; } = "";
+		public static Action<Component> ComponentAdded;
 
 		private static readonly Assembly stubs = typeof(Engine).Assembly;
 		private static readonly List<GameObject> objects = new List<GameObject>();
@@ -427,6 +430,7 @@ namespace UnityEngine
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			Attach(go, c);
+			ComponentAdded?.Invoke(c);
 			fill |= built != null;
 			if (fill && (go.isAsset || built == null))
 			{
@@ -832,6 +836,7 @@ namespace UnityEngine
 				Component engineComponent = (Component)Activator.CreateInstance(type, true);
 				placeholderDepth[engineComponent] = depth;
 				Attach(child, engineComponent);
+				ComponentAdded?.Invoke(engineComponent);
 				if (child.isAsset || built == null)
 				{
 					FillReferences(engineComponent);

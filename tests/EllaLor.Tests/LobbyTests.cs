@@ -157,15 +157,17 @@ namespace EllaLor.Tests
 			Assert.Equal("True", game.Show("MusicManager.audioSource.isPlaying"));
 			game.Run("press MessagePanel.button_b", "press LobbyUIManager.button_coin", "press ShopItemListItem#6.button");
 			Assert.Equal("success", game.Show("SoundManager.audioSource.clip.name"));
-			game.Run("press ShopPanel.button_close", "press LobbyUIManager.button_settingpanel",
-				"press SettingPanel.button_quality", "press SettingPanel.button_music", "press SettingPanel.button_sfx",
+			// A button press plays the click sound.
+			game.Run("press ShopPanel.button_close", "press LobbyUIManager.button_settingpanel");
+			Assert.Equal("pop", game.Show("SoundManager.audioSource.clip.name"));
+			game.Run("press SettingPanel.button_quality", "press SettingPanel.button_music", "press SettingPanel.button_sfx",
 				"press SettingPanel.button_camera", "press SettingPanel.button_camerazoom", "press SettingPanel.button_cameraprojection", "press SettingPanel.button_cameraback",
 				"press SettingPanel.button_contact", "press SettingPanel.button_contact_type_0", "press SettingPanel.button_contactback", "press SettingPanel.button_privacy");
 			Assert.Equal("Music : Off", game.Show("SettingPanel.text_music"));
 			Assert.Equal("False", game.Show("MusicManager.audioSource.isPlaying"));
 			Assert.Equal("", game.Errors);
 
-			// Started again on the same device, the game reads the settings back; with sound off a buy plays nothing.
+			// Started again on the same device, the game reads the settings back; with sound off a press or a buy plays nothing.
 			using Game again = new Game(game);
 			again.Run("press MainUIManager.button_start", "wait 3", "press LobbyUIManager.button_settingpanel", "press SettingPanel.button_camera");
 			Assert.Equal(new[] { "Quality : Low", "Music : Off", "Sound : Off", "Zoom : Middle", "Projection : Perspective" },

@@ -25,14 +25,19 @@ namespace EllaLor.Tests
 			Assert.Equal("6 entries", game.Show("ShopPanel.gemListItems"));
 			Assert.Equal("3 entries", game.Show("ShopPanel.coinListItems"));
 			Assert.Equal("inactive", game.Show("ShopPanel.panel_packagelist"));
+			// The open tab is the one lit (gem, material, buff, gift, package); coins light the gems' tab.
+			string Lit() => string.Join(" ", Enumerable.Range(0, 5).Where(i => game.Show("ShopPanel.categories." + i + ".image_active.enabled") == "True"));
+			Assert.Equal("0", Lit());
 			game.Run("press ShopPanel.button_material");
 			Assert.Equal("4 entries", game.Show("ShopPanel.materialListItems"));
+			Assert.Equal("1", Lit());
 			game.Run("press ShopPanel.button_buff");
 			Assert.Equal("4 entries", game.Show("ShopPanel.buffListItems"));
 			game.Run("press ShopPanel.button_gift");
 			Assert.Equal("active", game.Show("ShopPanel.noItemPanel"));
 			game.Run("press ShopPanel.button_close", "press LobbyUIManager.button_coin");
 			Assert.Equal("active", game.Show("ShopPanel.panel_gemlist"));
+			Assert.Equal("0", Lit());
 			Assert.Equal("", game.Errors);
 		}
 

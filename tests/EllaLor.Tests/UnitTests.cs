@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -28,10 +29,48 @@ namespace EllaLor.Tests
 		}
 
 		[Fact]
+		public void HireByStyleButtonsKeepsTypeStartItemAndLooks()
+		{
+			using Game game = new Game().NewPlayerInLobby();
+			// A giant takes no start item; a human takes an axe and the chosen looks.
+			game.Run("press LobbyUIManager.button_hirepanel", "press HirePanel.buttons_unittype.3.button");
+			Assert.Equal("False", game.Show("HirePanel.buttons_startitem.7.button.interactable"));
+			game.Run("press HirePanel.button_hire", "press UnitInfoPanel.button_hire", "press HirePanel.buttons_startitem.7.button",
+				"press HirePanel.buttons_haircolor.3.button", "press HirePanel.buttons_skincolor.1.button", "press HirePanel.buttons_hairstyle.3.button",
+				"press HirePanel.buttons_mustachestyle.2.button", "press HirePanel.buttons_clothstyle.5.button", "press HirePanel.button_hire");
+			game.Relogin();
+			Assert.Equal(UnitType.giant, RepositoryManager.Instance.playerUnitList.Single(u => u.name == "Ella02").unitType);
+			UnitModel human = RepositoryManager.Instance.playerUnitList.Single(u => u.name == "Ella03");
+			Assert.Equal(UnitType.human, human.unitType);
+			Assert.Equal("axe_iron", RepositoryManager.Instance.GetPlayerItem(human.unitId, 1).itemId);
+			HumanUnitStyle style = (HumanUnitStyle)RepositoryManager.Instance.GetPlayerUnitStyle(human.unitId);
+			Assert.Equal(("hair_D", "skin_B", 3, 2, 5), (style.hairColor, style.skinColor, style.hairStyle, style.mustacheStyle, style.clothStyle));
+			Assert.Equal("", game.Errors);
+		}
+
+		[Fact]
+		public void UnitTypeTabsCountAndFilterTheList()
+		{
+			using Game game = new Game().NewPlayerInLobby();
+			game.Run("press LobbyUIManager.button_hirepanel", "press HirePanel.buttons_unittype.3.button", "press HirePanel.button_hire");
+			Assert.Equal(("2", "1", "1"), (game.Show("UnitInfoPanel.buttons_unittypetab.0.text_count.text"),
+				game.Show("UnitInfoPanel.buttons_unittypetab.1.text_count.text"), game.Show("UnitInfoPanel.buttons_unittypetab.8.text_count.text")));
+			game.Run("press UnitInfoPanel.buttons_unittypetab.8.button");
+			Assert.Equal("1 entries", game.Show("UnitInfoPanel.unitListItems"));
+			Assert.Equal(UnitType.giant, RepositoryManager.Instance.playerUnitList.Single(u => u.unitId == game.Show("UnitInfoPanel.unitId")).unitType);
+			// A tab with no units ignores the press.
+			game.Run("press UnitInfoPanel.buttons_unittypetab.6.button");
+			Assert.Equal("giant", game.Show("UnitInfoPanel.unitType"));
+			game.Run("press UnitInfoPanel.buttons_unittypetab.0.button");
+			Assert.Equal("2 entries", game.Show("UnitInfoPanel.unitListItems"));
+			Assert.Equal("", game.Errors);
+		}
+
+		[Fact]
 		public void BrowseUnitsAndTheirItems()
 		{
 			using Game game = new Game().NewPlayerInLobby();
-			game.Run("press LobbyUIManager.button_hirepanel", "call HirePanel.SelectStartItem axe_iron true", "press HirePanel.button_hire", "press UnitInfoPanel.button_close");
+			game.Run("press LobbyUIManager.button_hirepanel", "press HirePanel.buttons_startitem.7.button", "press HirePanel.button_hire", "press UnitInfoPanel.button_close");
 			game.Run("press LobbyUIManager.button_unitinfo");
 			string first = RepositoryManager.Instance.playerUnitList[0].unitId;
 			Assert.Equal(first, game.Show("UnitInfoPanel.unitId"));
