@@ -124,15 +124,13 @@ namespace EllaLor.Host
 			arenaPanel.buttons_arenagrade = Tabs<ArenaGradeTabButton, ArenaGrade>(arenaPanel, Enum.GetValues<ArenaGrade>(), (tab, grade) => tab.arenaGrade = grade);
 			// Sub-panels the scene holds hidden until their panel opens them.
 			ShopPanel shopPanel = Root("ShopPanel", null, typeof(ShopPanel)).GetComponent<ShopPanel>();
-			// Its tab buttons, each lit as its category opens (coins share the gems' tab).
-			shopPanel.categories = new[] { ShopItemType.gem, ShopItemType.material, ShopItemType.buff, ShopItemType.gift, ShopItemType.package }.Select(type =>
-			{
-				Button tab = Child<Button>(shopPanel, "button_" + type);
-				typeof(ShopPanel).GetField(tab.name).SetValue(shopPanel, tab);
-				ShopCategoryButton category = tab.gameObject.AddComponent<ShopCategoryButton>();
-				category.shopItemType = type;
-				return category;
-			}).ToArray();
+			// Its tab buttons (button_gem...), each lit as its category opens (coins share the gems' tab).
+			shopPanel.categories = Tabs<ShopCategoryButton, ShopItemType>(shopPanel,
+				new[] { ShopItemType.gem, ShopItemType.material, ShopItemType.buff, ShopItemType.gift, ShopItemType.package }, (category, type) =>
+				{
+					category.shopItemType = type;
+					typeof(ShopPanel).GetField("button_" + type).SetValue(shopPanel, category.gameObject.AddComponent<Button>());
+				});
 			shopPanel.panel_giftresult = Hidden<ChestResultPanel>();
 			shopPanel.panel_packageresult = Hidden<PackageResultPanel>();
 			ChestPanel chestPanel = Root("ChestPanel", null, typeof(ChestPanel)).GetComponent<ChestPanel>();
