@@ -524,7 +524,8 @@ namespace EllaLor.Server
 		/// <summary>
 		/// Adds the request's unit (and its start item, worn in the given slot) for the price the
 		/// hire panel shows for its grade (src/HirePanel.cs:458-460): trainee 100 coin, normal 10
-		/// gem, master 100 gem.
+		/// gem, master 100 gem. A giant wears nothing (src/HirePanel.cs:276-281), so it gets no
+		/// item and the answer's Item is null.
 		/// </summary>
 		private Answer Hire(Call c)
 		{
@@ -532,7 +533,7 @@ namespace EllaLor.Server
 			{
 				return new Answer("GETPLAYERFAIL");
 			}
-			string startItemId = S(c.Body, "StartItemId");
+			string startItemId = S(c.Body["Unit"], "UnitType") == "giant" ? null : S(c.Body, "StartItemId");
 			JObject row = string.IsNullOrEmpty(startItemId) ? null : ItemRow(startItemId);
 			if (!string.IsNullOrEmpty(startItemId) && row == null)
 			{

@@ -32,14 +32,16 @@ namespace EllaLor.Tests
 		public void HireByStyleButtonsKeepsTypeStartItemAndLooks()
 		{
 			using Game game = new Game().NewPlayerInLobby();
-			// A giant takes no start item; a human takes an axe and the chosen looks.
-			game.Run("press LobbyUIManager.button_hirepanel", "press HirePanel.buttons_unittype.3.button");
+			// A giant takes no start item, even one chosen before it; a human takes an axe and the chosen looks.
+			game.Run("press LobbyUIManager.button_hirepanel", "press HirePanel.buttons_startitem.7.button", "press HirePanel.buttons_unittype.3.button");
 			Assert.Equal("False", game.Show("HirePanel.buttons_startitem.7.button.interactable"));
 			game.Run("press HirePanel.button_hire", "press UnitInfoPanel.button_hire", "press HirePanel.buttons_startitem.7.button",
 				"press HirePanel.buttons_haircolor.3.button", "press HirePanel.buttons_skincolor.1.button", "press HirePanel.buttons_hairstyle.3.button",
 				"press HirePanel.buttons_mustachestyle.2.button", "press HirePanel.buttons_clothstyle.5.button", "press HirePanel.button_hire");
 			game.Relogin();
-			Assert.Equal(UnitType.giant, RepositoryManager.Instance.playerUnitList.Single(u => u.name == "Ella02").unitType);
+			UnitModel giant = RepositoryManager.Instance.playerUnitList.Single(u => u.name == "Ella02");
+			Assert.Equal(UnitType.giant, giant.unitType);
+			Assert.DoesNotContain(RepositoryManager.Instance.playerItemList, item => item.ownerId == giant.unitId);
 			UnitModel human = RepositoryManager.Instance.playerUnitList.Single(u => u.name == "Ella03");
 			Assert.Equal(UnitType.human, human.unitType);
 			Assert.Equal("axe_iron", RepositoryManager.Instance.GetPlayerItem(human.unitId, 1).itemId);
