@@ -223,10 +223,12 @@ namespace EllaLor
 				if (mainCamera.orthographic)
 				{
 					mainCamera.orthographicSize = Mathf.Lerp(startCameraSize, endCameraSize, percent);
+					hudCamera.orthographicSize = mainCamera.orthographicSize;
 				}
 				else
 				{
 					mainCamera.fieldOfView = Mathf.Lerp(startCameraSize, endCameraSize, percent);
+					hudCamera.fieldOfView = mainCamera.fieldOfView;
 				}
 				yield return null;
 			}
