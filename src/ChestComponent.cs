@@ -54,11 +54,15 @@ namespace EllaLor
         }
 
         /// <summary>
-        /// Unlocks and opens in one step even if already opened, so calling it twice schedules the
-        /// removal twice.
+        /// Unlocks and opens in one step; does nothing if the chest is already opened, so the
+        /// removal is scheduled only once.
         /// </summary>
         public void UnlockChest()
         {
+            if (this.isChestOpened)
+            {
+                return;
+            }
             this.thingOp.isLocked = false;
             this.isChestOpened = true;
 
