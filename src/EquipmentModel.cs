@@ -59,9 +59,11 @@ namespace EllaLor
             equipmentType = that.equipmentType;
             durability = that.durability;
             requireLevel = that.requireLevel;
-            // Shares the same list rather than copying it, so a change through the clone shows in
-            // the original; spellOption and additionalOption2 are not copied.
-            basicOption2 = that.basicOption2;
+            // Copies the option lists, so adding or removing an option on the clone
+            // leaves the original's lists as they were.
+            basicOption2 = new List<ItemOptionSet>(that.basicOption2);
+            spellOption = that.spellOption;
+            additionalOption2 = new List<ItemOptionSet>(that.additionalOption2);
         }
 
         public override object Clone()
