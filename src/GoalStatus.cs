@@ -31,6 +31,9 @@ namespace EllaLor
         public int treeFallCount;
         public int rockBreakCount;
 
+        private int treeDestroyedAtLoad;
+        private int rockDestroyedAtLoad;
+
 
         /// <summary>
         /// Totals are counted from the room as loaded. Call this before UpdateGoalStatus, which
@@ -68,6 +71,7 @@ namespace EllaLor
 
             //  tree count
             count = 0;
+            this.treeDestroyedAtLoad = 0;
             foreach (SYNONEX.ObjectProperty op in roomData.thingOpList)
             {
                 ThingType thingType = (ThingType)System.Enum.Parse(typeof(ThingType), op.objectType);
@@ -75,18 +79,21 @@ namespace EllaLor
                 {
                     // Trees already destroyed at load are left out of the total.
                     if (op.isDestroyed == false) count++;
+                    else this.treeDestroyedAtLoad++;
                 }
             }
             this.treeTotal = count;
 
             //  rock count
             count = 0;
+            this.rockDestroyedAtLoad = 0;
             foreach (SYNONEX.ObjectProperty op in roomData.thingOpList)
             {
                 ThingType thingType = (ThingType)System.Enum.Parse(typeof(ThingType), op.objectType);
                 if (thingType == ThingType.rock)
                 {
                     if (op.isDestroyed == false) count++;
+                    else this.rockDestroyedAtLoad++;
                 }
             }
             this.rockTotal = count;
@@ -162,6 +169,8 @@ namespace EllaLor
                 }
             }
 
+            this.treeFallCount -= this.treeDestroyedAtLoad;
+
             //  rock count
             this.rockBreakCount = 0;
             foreach (SYNONEX.ObjectProperty op in roomData.thingOpList)
@@ -175,6 +184,7 @@ namespace EllaLor
                     }
                 }
             }
+            this.rockBreakCount -= this.rockDestroyedAtLoad;
 
             this.UpdateEnemySlider(this.enemyTotal, this.enemyDeadCount);
             this.UpdateTowerSlider(this.towerTotal, this.towerCollapseCount);
