@@ -35,7 +35,7 @@ namespace EllaLor
 			
 			if (Input.GetKeyDown(KeyCode.Comma))
 			{
-				// ProcessAction has no branch for attack, so attackTrigger is never set here.
+				// ProcessAction sets attackTrigger for attack.
 				ProcessAction(ActionSignal.attack);
 				return;
 			}
@@ -66,6 +66,10 @@ namespace EllaLor
 			{
 				// dashTrigger is only ever set to true here, so whatever reads it has to clear it.
 				dashTrigger = true;
+			}
+			else if (actionSignal == ActionSignal.attack)
+			{
+				attackTrigger = true;
 			}
 		}
 
