@@ -286,6 +286,7 @@ namespace EllaLor
 
                     this.unitId = dockUnitListItem.unitData.unitId;
                     this.pum.panel_control.button_gather.interactable = true;
+                    this.um.WaitUnitSpawnState(false);
 
                     Formation formation = RepositoryManager.Instance.GetFormation(this.unitId);
                     ObjectProperty op = PlayerManager.Instance.GetPlayerUnitOp(this.unitId);

@@ -91,6 +91,30 @@ namespace EllaLor.Tests
 		}
 
 		[Fact]
+		public void PickingAnotherUnitEndsTheWaitToDeployThePickedOne()
+		{
+			using Game game = new Game().NewPlayerInLobby();
+			// Level 2 opens a second deck slot: both units go into the deck, and the stage restarts without auto-spawn.
+			game.Server.Player(PlayerManager.Instance.playerData.PlayerId)["Level"] = 2;
+			game.Relogin();
+			game.Run("press LobbyUIManager.button_hirepanel", "press HirePanel.button_hire",
+				"press UnitInfoPanel.unitListItems.0.button", "press UnitInfoPanel.unitListItems.0.button_use", "press UnitInfoPanel.emptySlots.0.button",
+				"press UnitInfoPanel.unitListItems.1.button", "press UnitInfoPanel.unitListItems.1.button_use", "press UnitInfoPanel.emptySlots.0.button",
+				"press UnitInfoPanel.button_close", "press LobbyUIManager.button_campaign", "press StageListItem.button", "wait 2",
+				"press PlayUIManager.button_autospawn", "press PlayUIManager.button_pause", "press PausePanel.button_restart", "wait 2");
+			MapNode Zone() => Room(game).greenZones.First(z => z.camp == Camp.camp_a && Room(game).roomData.GetStandStatus(z.mapNode)).mapNode;
+			game.Run("press PlayDockPanel.dockUnits.0.button");
+			game.Run(TapOn(Zone()));
+			string deployed = game.Play.um.spawnedPlayerUnitIdList.Single();
+			// The other unit is picked to wait for a tap, then the deployed one is picked instead: a tap deploys neither.
+			game.Play.AddSp(game.Play.maxSp);
+			game.Run("press PlayDockPanel.dockUnits.1.button", "press PlayDockPanel.dockUnits.0.button");
+			game.Run(TapOn(Zone()));
+			Assert.Equal(new[] { deployed }, game.Play.um.spawnedPlayerUnitIdList);
+			Assert.Equal("", game.Errors);
+		}
+
+		[Fact]
 		public void AWorkerFellsATree()
 		{
 			using Game game = EnterStage("axe_iron");
