@@ -28,6 +28,8 @@ namespace EllaLor
 
             //일단 초기화
             DestroyChildGameObject(container_quickunit);
+            quickSlots.Clear();
+            quickUnitListItemDictionary.Clear();
 
             //유저가 보유하고 있는 유닛 보드 Refresh
             List<Formation> unitFormationList = PlayerManager.Instance.GetFormation(0, StageType.campaign);
@@ -42,8 +44,8 @@ namespace EllaLor
                 QuickUnitSlotScript quickUnitSlotScript = slot.GetComponent<QuickUnitSlotScript>();
                 quickUnitSlotScript.Init(i);
 
-                // quickSlots and quickUnitListItemDictionary are never cleared here, so calling
-                // Init again indexes stale slots and throws on duplicate unitIds.
+                // quickSlots and quickUnitListItemDictionary are cleared above, so calling
+                // Init again rebuilds them from scratch.
                 quickSlots.Add(quickUnitSlotScript);
             }
             foreach (Formation formation in unitFormationList)
