@@ -465,9 +465,16 @@ namespace EllaLor
 
         public void DeleteFormationData(Formation formation, bool deleteFromDatabase)
         {
-            // Only the list entry is removed. Both formation dictionaries still hold this
-            // formation.
+            // The list entry and both dictionary entries for this formation are removed.
             this.formationList.Remove(formation);
+            if (formationDictionaryFromSlotIndex.ContainsKey(formation.slotIndex) && formationDictionaryFromSlotIndex[formation.slotIndex] == formation)
+            {
+                formationDictionaryFromSlotIndex.Remove(formation.slotIndex);
+            }
+            if (formationDictionaryFromUnitId.ContainsKey(formation.unitId) && formationDictionaryFromUnitId[formation.unitId] == formation)
+            {
+                formationDictionaryFromUnitId.Remove(formation.unitId);
+            }
 
             if (deleteFromDatabase)
             {
@@ -729,10 +736,18 @@ namespace EllaLor
             }
             else
             {
+                if (unitItem.ownerId != null)
+                {
+                    playerItemDictionaryByOwnerIdAndSlotIndex[unitItem.ownerId].Remove(unitItem.slotIndex);
+                }
                 unitItem.slotIndex = newUnitItem.slotIndex;
                 unitItem.level = newUnitItem.level;
                 unitItem.quantity = newUnitItem.quantity;
                 unitItem.durability = newUnitItem.durability;
+                if (unitItem.ownerId != null)
+                {
+                    playerItemDictionaryByOwnerIdAndSlotIndex[unitItem.ownerId][unitItem.slotIndex] = unitItem;
+                }
             }
 
             // The same instance is written back under its haveId. Other references to it see the
@@ -1087,6 +1102,7 @@ namespace EllaLor
             // first prevents duplicate-key exceptions when Init runs again.
             itemList.Clear();
             itemDictionary.Clear();
+            materialSetDictionary.Clear();
             this.InitEquipmentItemList(EquipmentType.weapon, itemListByEquipmentType, itemDictionary);
             this.InitEquipmentItemList(EquipmentType.tool, itemListByEquipmentType, itemDictionary);
             this.InitEquipmentItemList(EquipmentType.armor, itemListByEquipmentType, itemDictionary);
@@ -2667,7 +2683,7 @@ namespace EllaLor
         public void InitUnitList(List<DDBUnit> unitList)
         {
             Debug.Log("RepositoryManager.InitUnitList()");
-            Debug.Log("unitList.Count : " + unitList.Count);
+            Debug.Log("unitList.Count : " + (unitList != null ? unitList.Count : 0));
 
             // All three player unit collections are cleared together, so the store never mixes
             // units, metas and styles from two loads. A null list leaves the store empty.
@@ -2953,7 +2969,7 @@ namespace EllaLor
         public void InitPlayerItemFromDDB(List<DDBItem> itemList)
         {
             Debug.Log("RepositoryManager.InitPlayerItemFromDDB()");
-            Debug.Log("itemList.Count : " + itemList.Count);
+            Debug.Log("itemList.Count : " + (itemList != null ? itemList.Count : 0));
 
             this.playerItemList.Clear();
 
@@ -3151,8 +3167,8 @@ namespace EllaLor
 
             // The search needs exp rows for levels 1 through unitUpgradeMaxLevel for this unit
             // type. A missing level throws KeyNotFoundException. A match returns a level from 1 to
-            // max-1. Exp below the level-1 threshold, or at or above the top level's threshold,
-            // falls through to -1.
+            // max-1, and exp at or above the top level's threshold returns max. Exp below the
+            // level-1 threshold falls through to -1.
             for (int i = 1; i < unitUpgradeMaxLevel; i++)
             {
                 UnitUpgrade nowUpgrade = unitUpgradeDictionary[unitType][i];
@@ -3165,6 +3181,10 @@ namespace EllaLor
                 {
                     return i;
                 }
+            }
+            if (exp >= unitUpgradeDictionary[unitType][unitUpgradeMaxLevel].exp)
+            {
+                return unitUpgradeMaxLevel;
             }
             Debug.Log("Something wrong here");
             return -1;
