@@ -600,6 +600,11 @@ namespace EllaLor
                 {
                     SetTextureColorChange(ref portraitTexture, Color.red, skinColorData);
                 }
+                else
+                {
+                    SetTextureColorChange(ref portraitTexture, Color.red, RepositoryManager.Instance.GetColor(humanUnitData.clothColor, 1));
+                }
+                SetTextureColorChange(ref portraitTexture, Color.magenta, campColor);
 
                 // 머리카락 입히기
                 Texture2D hairTexture = portraitHairTexture[humanUnitData.hairStyle];
