@@ -393,7 +393,7 @@ public class Stats
 		}
 		var itemModel = (ItemModel)RepositoryManager.Instance.GetItemData (unitItem.itemId).Clone ();
 		EquipmentModel equipData = itemModel as EquipmentModel;
-		if (unitItem != null) {
+		if (equipData != null) {
 			equipData.additionalOption2 = RepositoryManager.Instance.GetPlayerItemOption (unitItem.haveId);
 		}
 		float statValue = 0.0F;
