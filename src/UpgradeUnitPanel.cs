@@ -162,6 +162,8 @@ namespace EllaLor
             // These are reset before each refresh so a previous unit's state does not carry over.
             image_upgradable.gameObject.SetActive(false);
             updowneffect_unitupgrade.SetActive(false);
+            image_upgradeunitcurrencytype.gameObject.SetActive(true);
+            text_upgradeunitcost.gameObject.SetActive(true);
             if (unitMeta.level < RepositoryManager.unitUpgradeMaxLevel)
             {
                 UnitUpgrade nextUpgrade = RepositoryManager.Instance.GetUnitUpgrade(unit.unitType, unitMeta.level + 1);
