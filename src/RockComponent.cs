@@ -205,7 +205,7 @@ namespace EllaLor
 
             SYNONEX.ObjectProperty rewardOp = new SYNONEX.ObjectProperty();
 
-            ItemModel itemModel = (ItemModel)RepositoryManager.Instance.GetItemData(thingOp.contents);
+            ItemModel itemModel = RepositoryManager.Instance.GetItemData(thingOp.contents);
             rewardOp.objectId = itemModel.itemId;
             rewardOp.objectType = itemModel.itemType.ToString();
             rewardOp.direction = Direction.down;

@@ -444,7 +444,7 @@ namespace EllaLor {
                     ExpRewardListItem expRewardListItem = listItemTransform.GetComponent<ExpRewardListItem>();
 
                     UnitModel unitData = RepositoryManager.Instance.GetPlayerUnitDataFromUnitId(unit.UnitId);
-                    expRewardListItem.Init(unitData, (int)unitExpDictionary[unit.UnitId]);
+                    expRewardListItem.Init(unitData, unitExpDictionary[unit.UnitId]);
                 }
             }
             else
@@ -475,7 +475,7 @@ namespace EllaLor {
                     SpoilRewardListItem spoilRewardListItem = listItemTransform.GetComponent<SpoilRewardListItem>();
 
                     MaterialModel materialData = (MaterialModel)RepositoryManager.Instance.GetItemData(item.ItemId);
-                    spoilRewardListItem.Init(materialData, (int)materialQuantityDictionary[materialData.itemId]);
+                    spoilRewardListItem.Init(materialData, materialQuantityDictionary[materialData.itemId]);
                 }
             }
             else

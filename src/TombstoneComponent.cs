@@ -194,7 +194,7 @@ namespace EllaLor
             //Make break effect
             if (breakEffect != null)
             {
-                ParticleSystem breakEffectParticle = (ParticleSystem)Instantiate(breakEffect, transform.position + effectOffset, Quaternion.Euler(new Vector3(-90f, 0f, 0f)));
+                ParticleSystem breakEffectParticle = Instantiate(breakEffect, transform.position + effectOffset, Quaternion.Euler(new Vector3(-90f, 0f, 0f)));
                 // The particle object outlives its main duration by one second.
                 Destroy(breakEffectParticle.gameObject, breakEffect.main.duration + 1f);
             }
@@ -221,7 +221,7 @@ namespace EllaLor
         {
             if (smokeEffect != null)
             {
-                ParticleSystem smokeEffectParticle = (ParticleSystem)Instantiate(smokeEffect, transform.position + effectOffset, Quaternion.Euler(new Vector3(-90f, 0f, 0f)));
+                ParticleSystem smokeEffectParticle = Instantiate(smokeEffect, transform.position + effectOffset, Quaternion.Euler(new Vector3(-90f, 0f, 0f)));
                 Destroy(smokeEffectParticle.gameObject, smokeEffect.main.duration + 1f);
             }
         }

@@ -351,7 +351,7 @@ namespace EllaLor
             // destroy effect
             if (smokeEffect != null)
             {
-                ParticleSystem smokeEffectParticle = (ParticleSystem)Instantiate(smokeEffect, transform.position, Quaternion.identity);
+                ParticleSystem smokeEffectParticle = Instantiate(smokeEffect, transform.position, Quaternion.identity);
                 // The smoke object is removed after startLifetimeMultiplier seconds.
                 Destroy(smokeEffectParticle.gameObject, smokeEffect.main.startLifetimeMultiplier);
             }
