@@ -534,7 +534,7 @@ namespace EllaLor
 
       // At level 30 or above the bar is shown full and the upgrade table is not read, so no level
       // + 1 row is needed there.
-      if(PlayerManager.Instance.playerData.Level >= 30)
+      if(PlayerManager.Instance.playerData.Level >= RepositoryManager.playerMaxLevel)
       {
         slider_playerexp.maxValue = 1;
         slider_playerexp.value = 1;

@@ -391,7 +391,7 @@ namespace EllaLor
             this.text_hello.text = "Hello " + PlayerManager.Instance.playerData.Name;
 
             // At level 30 or above the exp slider keeps its previous range and value.
-            if (PlayerManager.Instance.playerData.Level >= 30)
+            if (PlayerManager.Instance.playerData.Level >= RepositoryManager.playerMaxLevel)
             {
 
             }

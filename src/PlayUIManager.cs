@@ -414,7 +414,7 @@ namespace EllaLor
             this.text_playerlevel.text = PlayerManager.Instance.playerData.Level.ToString();
             this.text_playername.text = PlayerManager.Instance.playerData.Name;
 
-            if(PlayerManager.Instance.playerData.Level >= 30)
+            if(PlayerManager.Instance.playerData.Level >= RepositoryManager.playerMaxLevel)
             {
                 this.slider_playerexp.maxValue = 1f;
                 this.slider_playerexp.value = 1f;

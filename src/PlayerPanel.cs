@@ -123,7 +123,7 @@ namespace EllaLor
             // the slider shows progress within the current level. For example, with a current
             // total of 100, a next total of 250 and exp of 160, the text reads "160/250" and the
             // slider is at 60 of 150.
-            if (PlayerManager.Instance.playerData.Level >= 30)
+            if (PlayerManager.Instance.playerData.Level >= RepositoryManager.playerMaxLevel)
             {
                 text_playerexp.text = LanguageManager.Instance.GetTranslate("ui_maxlevel");
                 // The translated label can need a different font size and type than the number it

@@ -3207,9 +3207,6 @@ namespace EllaLor
         // player의 경험치를 토대로 레벨을 반환해준다.
         public int GetPlayerLevelFromExp(int exp)
         {
-            // This local 30 is used here instead of the static playerMaxLevel field, so a change
-            // to the field does not affect this method.
-            int playerMaxLevel = 30;
             for (int i = 1; i < playerMaxLevel; i++)
             {
                 // GetPlayerUpgrade returns null for a missing level, and the comparison on the
