@@ -277,8 +277,6 @@ namespace EllaLor
                 }
                 else
                 {
-                    List<EquipmentSlot> pueqsd = PlayerManager.Instance.GetEquipmentSlotsData(true, dockUnitListItem.unitData.unitId);
-
                     foreach (PlayDockUnitListItem du in this.dockUnits)
                     {
                         du.SetActiveState(du == dockUnitListItem, Color.white);
