@@ -24,6 +24,9 @@ namespace EllaLor.Tests
 
 		static RoomComponent Room(Game game) => game.Play.sm.currentRoomComponent;
 
+		/// <summary>The first own green zone that a unit can stand on now.</summary>
+		static MapNode FreeZone(Game game) => Room(game).greenZones.First(z => z.camp == Camp.camp_a && Room(game).roomData.GetStandStatus(z.mapNode)).mapNode;
+
 		static UnitThinker[] Enemies(Game game) => Room(game).unitGameObjectList.Select(u => u.GetComponent<UnitThinker>()).Where(u => u.myCamp == Camp.camp_b).ToArray();
 
 		/// <summary>Fells every enemy in the room as the given unit's kill: each drops its reward.</summary>
@@ -80,8 +83,7 @@ namespace EllaLor.Tests
 			Assert.Empty(game.Play.um.spawnedPlayerUnitIdList);
 			int sp = game.Play.currentSp;
 			game.Run("press PlayDockPanel.dockUnits.0.button");
-			MapNode zone = Room(game).greenZones.First(z => z.camp == Camp.camp_a && Room(game).roomData.GetStandStatus(z.mapNode)).mapNode;
-			game.Run(TapOn(zone));
+			game.Run(TapOn(FreeZone(game)));
 			Assert.Contains("u2", game.Play.um.spawnedPlayerUnitIdList);
 			Assert.True(game.Play.currentSp < sp);
 			// The retreat order sends it back to the own nexus.
@@ -102,14 +104,13 @@ namespace EllaLor.Tests
 				"press UnitInfoPanel.unitListItems.1.button", "press UnitInfoPanel.unitListItems.1.button_use", "press UnitInfoPanel.emptySlots.0.button",
 				"press UnitInfoPanel.button_close", "press LobbyUIManager.button_campaign", "press StageListItem.button", "wait 2",
 				"press PlayUIManager.button_autospawn", "press PlayUIManager.button_pause", "press PausePanel.button_restart", "wait 2");
-			MapNode Zone() => Room(game).greenZones.First(z => z.camp == Camp.camp_a && Room(game).roomData.GetStandStatus(z.mapNode)).mapNode;
 			game.Run("press PlayDockPanel.dockUnits.0.button");
-			game.Run(TapOn(Zone()));
+			game.Run(TapOn(FreeZone(game)));
 			string deployed = game.Play.um.spawnedPlayerUnitIdList.Single();
 			// The other unit is picked to wait for a tap, then the deployed one is picked instead: a tap deploys neither.
 			game.Play.AddSp(game.Play.maxSp);
 			game.Run("press PlayDockPanel.dockUnits.1.button", "press PlayDockPanel.dockUnits.0.button");
-			game.Run(TapOn(Zone()));
+			game.Run(TapOn(FreeZone(game)));
 			Assert.Equal(new[] { deployed }, game.Play.um.spawnedPlayerUnitIdList);
 			Assert.Equal("", game.Errors);
 		}
