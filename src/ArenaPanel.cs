@@ -233,9 +233,11 @@ namespace EllaLor
 				arenaResponseDictionary[arenaGrade] = arenaLeaderboardResponse;
 			}
 
-			// This redraws with the arriving data even if the player has switched to another tab
-			// in the meantime.
-			MakeArenaLeaderboard(arenaLeaderboardResponse);
+			// A late reply for a tab the player has left is only cached, not drawn.
+			if(arenaGrade == this.arenaGrade)
+			{
+				MakeArenaLeaderboard(arenaLeaderboardResponse);
+			}
 
 			waitingPanel.SetActive(false);
 		}

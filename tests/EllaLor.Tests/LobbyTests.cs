@@ -145,6 +145,13 @@ namespace EllaLor.Tests
 			game.Run("press ArenaPanel.buttons_arenagrade.1.button");
 			Assert.Equal("arena_b", game.Show("ArenaPanel.arenaGrade"));
 			Assert.Equal("0", game.Show("ArenaPanel.container_rankerlist.childCount"));
+			// A refresh's late reply is not drawn under the tab chosen since.
+			game.Run("press ArenaPanel.buttons_arenagrade.0.button");
+			Assert.Equal("2", game.Show("ArenaPanel.container_rankerlist.childCount"));
+			ArenaPanel arena = UnityEngine.Object.FindObjectOfType<ArenaPanel>();
+			Engine.RunOnMain(() => { arena.button_refresh.onClick.Invoke(); arena.buttons_arenagrade[1].button.onClick.Invoke(); });
+			game.Run("wait 1");
+			Assert.Equal("0", game.Show("ArenaPanel.container_rankerlist.childCount"));
 			Assert.Equal("", game.Errors);
 		}
 
