@@ -401,11 +401,13 @@ namespace EllaLor
 		private void ProcessUnitData(StageModel stageData, ref RoomModel roomData)
 		{
 			int staticUnitCount = roomData.unitPosition.Count;
-			// This loop has no attempt cap: if the room has fewer eligible free cells than
-			// staticUnitCount plus enemyCount, it never ends. The count includes units already
-			// placed from the layout.
+			// The count includes units already placed from the layout. protectAnomaly caps the
+			// draws, so a room with fewer eligible free cells than staticUnitCount plus enemyCount
+			// ends with as many enemies as fit instead of looping forever.
+			int protectAnomaly = 0;
 			while (roomData.unitOpDictionary.Count <
-					staticUnitCount + roomData.enemyCount)
+					staticUnitCount + roomData.enemyCount &&
+					protectAnomaly++ < roomData.w * roomData.h * (staticUnitCount + roomData.enemyCount))
 			{
 				int randomX = prng.Next(0, roomData.w);
 				int randomY = prng.Next(0, roomData.h);

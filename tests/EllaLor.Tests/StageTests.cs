@@ -159,8 +159,11 @@ namespace EllaLor.Tests
 			Assert.Equal(PlaySceneState.root, game.Play.playSceneState);
 			Assert.Equal(1, Time.timeScale);
 			int loads = game.Play.loadStageCounter;
+			// A stage asking for more enemies than its room has free cells still loads, with as many as fit.
+			game.Play.sm.currentStage.unitCount = 1000;
 			game.Run("press PlayUIManager.button_pause", "press PausePanel.button_restart", "wait 2");
 			Assert.Equal(loads + 1, game.Play.loadStageCounter);
+			Assert.True(Enemies(game).Length > 1);
 			Assert.Equal(1, game.Play.sm.currentStage.stageId);
 			game.Run("press PlayUIManager.button_pause", "press PausePanel.button_giveup", "wait 2");
 			Assert.Equal("lobby", Engine.ActiveScene);
