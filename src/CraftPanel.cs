@@ -645,7 +645,10 @@ namespace EllaLor
             if (itemData.equipmentType == EquipmentType.weapon)
             {
                 var weaponData = (WeaponModel)itemData;
-                MakeCraftItemOption(UnitProp.damage_physical, weaponData.damage, container_option, true);
+                // The damage row's property follows the weapon type, as in the result panel.
+                UnitProp damageProp = (weaponData.weaponType == WeaponType.bow || weaponData.weaponType == WeaponType.crossbow) ? UnitProp.damage_missile
+                    : (weaponData.weaponType == WeaponType.staff) ? UnitProp.damage_magic : UnitProp.damage_physical;
+                MakeCraftItemOption(damageProp, weaponData.damage, container_option, true);
                 MakeCraftItemOption(UnitProp.speed_attack, weaponData.speed, container_option, true);
             }
             else if (itemData.equipmentType == EquipmentType.tool)
