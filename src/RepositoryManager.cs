@@ -565,6 +565,20 @@ namespace EllaLor
                 Debug.Log("there is key[" + unitMeta.unitId + "] already check logic");
                 playerUnitMetaDictionary[unitMeta.unitId] = unitMeta;
             }
+
+            if (putToDatabase)
+            {
+                SQLiteDB sQLiteDB = new SQLiteDB();
+                string filePath = Application.persistentDataPath + "/player.db";
+                sQLiteDB.Open(filePath);
+                SQLiteQuery q = new SQLiteQuery(sQLiteDB, "insert into unit_meta (unitId, level, exp) values (?, ?, ?)");
+                q.Bind(unitMeta.unitId);
+                q.Bind(unitMeta.level);
+                q.Bind(unitMeta.exp);
+                q.Step();
+                q.Release();
+                sQLiteDB.Close();
+            }
         }
 
         /// <summary>
@@ -2655,8 +2669,7 @@ namespace EllaLor
                     unitId, unit.UnitMeta.Level, unit.UnitMeta.Exp, unit.UnitMeta.Rebirth);
 
             unitModel.unitMeta = unitMeta;
-            // Passing false only tells the store this meta is not new. The call itself makes no
-            // database write.
+            // Passing false keeps the call from writing a unit_meta row.
             this.PutPlayerUnitMeta(unitMeta, false);
 
             // unitStyle
